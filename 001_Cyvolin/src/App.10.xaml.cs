@@ -1,0 +1,87 @@
+using JalteTo.Mobile.Core.Base;
+using JalteTo.Mobile.Core.Settings;
+using Cyvolin.Handlers;
+using Cyvolin.Models;
+using Cyvolin.Services;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Cyvolin
+{
+    public partial class App : BaseApp
+    {
+        /// <summary>
+        /// Builds the card template used for each media item; the template factory runs once per
+        /// realized item, so every card gets its own controls and tap recognizer.
+        /// </summary>
+        protected override DataTemplate LoadDataTemplate()
+        {
+            return new DataTemplate(() => {
+                var frame = new Frame
+                {
+                    BackgroundColor = (Color)Resources["White"],
+                    Padding = 0,
+                    CornerRadius = 5,
+                    WidthRequest = 150,
+                };
+
+                // The command lives on the page's view model, not the item, so it is found through
+                // the nearest ContentPageBase ancestor; the parameter passes the tapped item
+                // itself.
+                frame.GestureRecognizers.Add(new TapGestureRecognizer() {
+                    Command = new Binding("BindingContext.CommandMediaTapped", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ContentPageBase))),
+                    CommandParameter = new Binding(".")
+                });
+
+                // Row 0 sizes to the icon, row 1 takes the remaining height for the caption.
+                var grid = new Grid()
+                {
+                    RowSpacing = 0,
+                    RowDefinitions = {
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = GridLength.Star },
+                }
+                };
+                #region Head
+                var label_avatar = new Label
+                {
+                    TextColor = (Color)Resources["PrimaryDark"],
+                    Style = (Style)Resources["FontIconLabel"],
+                    Text = "\uDB81\uDD9F",
+                    FontSize = 40,
+                    HorizontalOptions = LayoutOptions.Center
+                };
+
+                grid.Children.Add(label_avatar);
+
+                #endregion
+
+                #region Main
+
+                var label_nickname = new Label
+                {
+                    TextColor = (Color)Resources["PrimaryDark"],
+                    HorizontalOptions = LayoutOptions.Center,
+                    HorizontalTextAlignment = TextAlignment.Center,
+                    MaxLines = 3
+                };
+
+                // Dynamic so the caption follows later changes to the LittleSize resource.
+                label_nickname.SetDynamicResource(Label.FontSizeProperty, "LittleSize");
+                label_nickname.SetBinding(Label.TextProperty, "Media_Description");
+
+                label_nickname.Padding = 5;
+                label_nickname.SetValue(Grid.RowProperty, 1);
+                label_nickname.FontAttributes = FontAttributes.Bold;
+
+                grid.Children.Add(label_nickname);
+
+                #endregion
+
+                frame.Content = grid;
+                return frame;
+            });
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Cyvolin.Models
+{
+    /// <summary>
+    /// Internal with no members yet.
+    /// </summary>
+    class GoogleProfile
+    {
+        public GoogleProfile()
+        {
+        }
+    }
+}

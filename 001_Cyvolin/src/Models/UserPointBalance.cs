@@ -1,0 +1,10 @@
+namespace Cyvolin.Models
+{
+    /// <summary>
+    /// Decimal so fractional points are kept.
+    /// </summary>
+    public class UserPointBalance
+    {
+        public decimal PointBalance { get; set; }
+    }
+}

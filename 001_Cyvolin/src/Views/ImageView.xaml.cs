@@ -1,0 +1,31 @@
+using System;
+using JalteTo.Mobile.Core.Base;
+using JalteTo.Mobile.Core.Exceptions;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Cyvolin.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ImageView : ContentPageBase
+    {
+        public ImageView()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnDisappearing()
+        {
+            try
+            {
+                base.OnDisappearing();
+
+                ViewModelBase.InitializeAsync("");
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.HandleException(ex);
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using JalteTo.Mobile.Core.Base;
+using JalteTo.Mobile.Core.Themes;
+using Cyvolin.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Cyvolin.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ProfileView :
+        ContentPageBase
+    {
+        /// <summary>
+        /// Code-behind for the profile page; its layout is compiled at build time via
+        /// XamlCompilation.
+        /// </summary>
+        public ProfileView()
+        {
+            // Builds the compiled layout; named elements stay null until this runs.
+            InitializeComponent();
+        }
+    }
+}
