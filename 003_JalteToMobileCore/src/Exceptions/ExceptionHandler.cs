@@ -72,7 +72,7 @@ namespace JalteTo.Mobile.Core.Exceptions
         /// InitializeExceptionHandler always clears it. In practice, only the network-failure toast
         /// is ever shown.
         /// </summary>
-        public static void HandleException(Exception ex)
+        public static void HandleException(this Exception ex)
         {
             try
             {

@@ -291,7 +291,7 @@ namespace JalteTo.Mobile.Core.Helpers
             return dictionary;
         }
 
-        public static void Analytics_TrackEvent(string eventName, System.Collections.Generic.Dictionary<string, string> additionalProperties = null)
+        public static void Analytics_TrackEvent(string EventName, System.Collections.Generic.Dictionary<string, string> additionalProperties = null)
         {
             try
             {
@@ -305,7 +305,7 @@ namespace JalteTo.Mobile.Core.Helpers
                 }
 
 
-                Analytics.TrackEvent(eventName, allProperties);
+                Analytics.TrackEvent(EventName, allProperties);
             }
             catch (Exception)
             {
@@ -416,7 +416,7 @@ namespace JalteTo.Mobile.Core.Helpers
 
         }
 
-        public static List<int> GetDaysSource(int month, int? year)
+        public static List<int> GetDaysSource(int month = 1, int? year = null)
         {
             try
             {

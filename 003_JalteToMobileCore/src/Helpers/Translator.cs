@@ -12,7 +12,7 @@ namespace JalteTo.Mobile.Core.Helpers
     {
         public const string TranslationResourceId = "JalteTo.Mobile.Core.Resources.AppResources";
 
-        public static string Translate(string resourceName)
+        public static string Translate(this string resourceName)
         {
             try
             {

@@ -845,6 +845,12 @@ namespace JalteTo.Mobile.Core.Resources {
             }
         }
         
+        public static string PHL_SearchItem {
+            get {
+                return ResourceManager.GetString("PHL_SearchItem", resourceCulture);
+            }
+        }
+        
         public static string PHL_Username {
             get {
                 return ResourceManager.GetString("PHL_Username", resourceCulture);

@@ -10,7 +10,7 @@ namespace JalteTo.Mobile.Core.Services
         /// without a token.
         /// </summary>
         Task<TResult> GetAsync<TResult>(string uri, bool requireToken = true);
-        Task<TResult> PostAsync<TResult>(string uri, object data, string header = "", bool requireToken = true);
+        Task<TResult> PostAsync<TResult>(string uri, object data = null, string header = "", bool requireToken = true);
         /// <summary>
         /// Unlike the generic overloads, this returns the raw response for the caller to inspect.
         /// </summary>

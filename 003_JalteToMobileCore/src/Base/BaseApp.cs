@@ -1,0 +1,32 @@
+using Xamarin.Forms;
+
+namespace JalteTo.Mobile.Core.Base
+{
+    /// <summary>
+    /// Base of the app's Application class.
+    /// </summary>
+    public class BaseApp : Application
+    {
+        /// <summary>
+        /// The signed-in user's id, stamped on exception logs. The app sets it when the user
+        /// changes.
+        /// </summary>
+        public int UserID { get; set; }
+
+        /// <summary>
+        /// Template for featured items; the app overrides it.
+        /// </summary>
+        public virtual DataTemplate AppFeaturedTemplate()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Template shown while data loads; the app overrides it.
+        /// </summary>
+        protected virtual DataTemplate LoadDataTemplate()
+        {
+            return null;
+        }
+    }
+}

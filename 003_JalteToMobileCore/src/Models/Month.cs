@@ -1,0 +1,11 @@
+namespace JalteTo.Mobile.Core.Models
+{
+    /// <summary>
+    /// A month for date pickers: ID 1 to 12 and its name in the current culture.
+    /// </summary>
+    public class Month
+    {
+        public int ID { get; set; }
+        public string Description { get; set; }
+    }
+}

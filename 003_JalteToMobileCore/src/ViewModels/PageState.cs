@@ -1,0 +1,11 @@
+namespace JalteTo.Mobile.Core.ViewModels
+{
+    /// <summary>
+    /// Whether a page's data is still loading or has loaded.
+    /// </summary>
+    public enum PageState
+    {
+        Loading,
+        Loaded
+    }
+}
