@@ -89,7 +89,7 @@ namespace JalteTo.Mobile.Controls
         {
             try
             {
-                string searchText = txtSearch.Text.Trim();
+                string searchText = (txtSearch.Text ?? string.Empty).Trim();
                 // Matching ignores case and surrounding spaces on both sides, so " abc " picks an
                 // item displayed as "ABC"; when several match, the first in list order is
                 // returned.

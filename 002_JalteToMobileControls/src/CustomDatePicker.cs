@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace JalteTo.Mobile.Controls
+{
+    public class CustomDatePicker : DatePicker
+    {
+    }
+}

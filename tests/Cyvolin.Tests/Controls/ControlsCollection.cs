@@ -1,0 +1,10 @@
+using Xunit;
+
+namespace Cyvolin.Tests.Controls
+{
+    /// <summary>The controls share Application.Current and UserDialogs.Instance, so their tests run alone.</summary>
+    [CollectionDefinition("Controls", DisableParallelization = true)]
+    public class ControlsCollection
+    {
+    }
+}

@@ -1,0 +1,44 @@
+using JalteTo.Mobile.Controls;
+using SignaturePad.Forms;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Cyvolin.Tests.Controls
+{
+    [Collection("Controls")]
+    public class CustomSignaturePadTests
+    {
+        readonly CustomSignaturePad pad;
+        readonly SignaturePadView surface;
+
+        public CustomSignaturePadTests()
+        {
+            TestPlatform.Init();
+            // App-level resource the pad's XAML names.
+            Application.Current.Resources["PrimaryColorDark"] = Color.DarkBlue;
+            pad = new CustomSignaturePad();
+            surface = pad.FindByName<SignaturePadView>("padView");
+            surface.AddStroke(new[] { new Point(2, 2), new Point(40, 30), new Point(60, 5) });
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task Capture_gives_a_png_of_the_signature()
+        {
+            byte[] png = await pad.GetImageByteArray();
+
+            Assert.Equal(new byte[] { 137, 80, 78, 71 }, png[..4]);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task Clear_and_leaving_input_mode_wipe_the_signature()
+        {
+            pad.Clear();
+            Assert.Null(await pad.GetImageByteArray());
+
+            surface.AddStroke(new[] { new Point(1, 1), new Point(9, 9) });
+            pad.IsInputMode = false;
+            Assert.Null(await pad.GetImageByteArray());
+            Assert.False(surface.IsVisible);
+        }
+    }
+}
