@@ -6,7 +6,6 @@ using JalteTo.Mobile.Core.Helpers;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Xamarin.Essentials;
-using ZXing;
 
 namespace Cyvolin
 {

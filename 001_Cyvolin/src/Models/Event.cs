@@ -1,6 +1,5 @@
 using JalteTo.Mobile.Core.Models.Base;
-using Cyvolin.Enumerations;
-using Cyvolin.Extension;
+using static Cyvolin.Enumerations;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

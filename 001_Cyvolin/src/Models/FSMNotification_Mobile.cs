@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using JalteTo.Mobile.Core.Exceptions;
 using JalteTo.Mobile.Core.Helpers;
 using JalteTo.Mobile.Core.Models.Base;
-using Cyvolin.Enumerations;
+using static Cyvolin.Enumerations;
 using Xamarin.Forms;
 
 namespace Cyvolin.Models

@@ -1,5 +1,5 @@
 using JalteTo.Mobile.Core.Helpers;
-using Cyvolin.Enumerations;
+using static Cyvolin.Enumerations;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

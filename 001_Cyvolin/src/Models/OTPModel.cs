@@ -1,3 +1,5 @@
+using System;
+
 namespace Cyvolin.Models
 {
     /// <summary>
@@ -6,6 +8,10 @@ namespace Cyvolin.Models
     public class OTPModel
     {
 
+        /// <summary>
+        /// Given by the server when the code is generated; the check names the code by it.
+        /// </summary>
+        public Guid GUID { get; set; }
         public int? UserID { get; set; }
         public int OTP { get; set; }
         public string DeviceUniqueID { get; set; }

@@ -1,5 +1,5 @@
 using JalteTo.Mobile.Core.Models.Base;
-using Cyvolin.Enumerations;
+using static Cyvolin.Enumerations;
 using Newtonsoft.Json;
 
 namespace Cyvolin.Models

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Enumerations;
+using static Cyvolin.Enumerations;
 using Cyvolin.Models;
 
 namespace Cyvolin.Services

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using Enumerations;
+using static Cyvolin.Enumerations;
 using Cyvolin.Models;
 
 namespace Cyvolin.Services

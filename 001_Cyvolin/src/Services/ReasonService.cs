@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Cyvolin.Models;
-using JalteTo.Mobile.Controls.Interfaces;
 using JalteTo.Mobile.Core;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;

@@ -1,13 +1,11 @@
 using JalteTo.Mobile.Core.Extensions;
 using JalteTo.Mobile.Core.Exceptions;
 using Newtonsoft.Json;
-using Plugin.Media.Abstractions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Cyvolin.Models;
-using Cyvolin.Messages;
 using Xamarin.Forms;
 using Cyvolin.Themes;
 
@@ -360,6 +358,8 @@ namespace Cyvolin.Services
 				UserID = 3; //hardset guest id 3
 				UserGUID = "E25B1EBA-1069-4348-941B-8DA3EDED9078"; //default guest GUID
 				Password = "GUEST_PASSWORD_PLACEHOLDER"; //default encrypted guest user password
+				// The next call gets a token for the guest's credentials.
+				AccessToken = string.Empty;
 				IsAgreeNotifications = false;
 				IsAgreeNotifications_BeautyTips = false;
 				IsAgreeNotifications_Events = false;

@@ -198,7 +198,7 @@ namespace Cyvolin.ViewModels
                 {
                     // The cached LoginViewModel is cleaned up so the new login page starts with
                     // fresh state, not the previous session's.
-                    ViewModelLocator.Cleanup(typeof(LoginViewModel));
+                    ViewModelLocator.Cleanup(typeof(LoginViewModel), true);
                     // Setting a new MainPage drops the whole shell navigation stack, so Back
                     // cannot return to signed-in pages.
                     Application.Current.MainPage = new NavigationPage(new LoginView());

@@ -11,7 +11,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
-using JalteTo.Mobile.Core.Models.Results;
 using Xamarin.Essentials;
 
 namespace Cyvolin.ViewModels

@@ -1,4 +1,4 @@
-using Cyvolin.Enumerations;
+using static Cyvolin.Enumerations;
 using Cyvolin.Models;
 using Cyvolin.Services;
 using System;
@@ -14,7 +14,6 @@ using JalteTo.Mobile.Core.Services;
 using JalteTo.Mobile.Core.Models;
 using JalteTo.Mobile.Core.Helpers;
 using JalteTo.Mobile.Core.Extensions;
-using Xamarin.CommunityToolkit.ObjectModel;
 using System.Runtime.CompilerServices;
 
 namespace Cyvolin.ViewModels

@@ -3,7 +3,6 @@ using JalteTo.Mobile.Core.Exceptions;
 using JalteTo.Mobile.Core.Extensions;
 using JalteTo.Mobile.Core.Helpers;
 using JalteTo.Mobile.Core.Services;
-using Cyvolin.Helpers;
 using Cyvolin.Models;
 using Cyvolin.Services;
 using System;
@@ -229,10 +228,6 @@ namespace Cyvolin.ViewModels
             }
         }
 
-        /// <summary>
-        /// IsBusy is set and never cleared here, so after one delete both this guard and the send
-        /// guard stay closed.
-        /// </summary>
         async void OnCommentDelete(UserComment param)
         {
             if (IsBusy)
@@ -282,6 +277,10 @@ namespace Cyvolin.ViewModels
             catch (Exception ex)
             {
                 ExceptionHandler.HandleException(ex);
+            }
+            finally
+            {
+                IsBusy = false;
             }
         }
     }

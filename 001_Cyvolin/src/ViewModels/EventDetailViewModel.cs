@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using System.Windows.Input;
 using Xamarin.Essentials;
-using Enumerations = Cyvolin.Helpers;
 
 namespace Cyvolin.ViewModels
 {

@@ -129,7 +129,7 @@ namespace Cyvolin.ViewModels
                 if (GiftItem != null && GiftItem.GiftItemMedias != null)
                 {
                     // Only media whose type is Image are shown; a null type counts as 0.
-                    var images = GiftItem.GiftItemMedias.Where(x => x.SystemMediaTypeID.GetValueOrDefault() == (int)GiftItemMediaType.Image).ToList();
+                    var images = GiftItem.GiftItemMedias.Where(x => x.SystemMediaTypeID.GetValueOrDefault() == (int)Enumerations.SystemMediaType.Image).ToList();
 
                     GiftItemImageSource = new System.Collections.ObjectModel.ObservableCollection<GiftItemMedia>(images);
                 }

@@ -565,7 +565,7 @@ namespace Cyvolin.ViewModels
                     // the setter, switches looping off.
                     Events = new ObservableCollection<Event>();
 
-                    List<Event> liveEvents = await EventService.GetItemsLiveAsync(businessEntityID: 0, forceRefresh: true);
+                    List<Event> liveEvents = await EventService.GetItemsLiveAsync(0, true);
                     // A null result keeps the previous list and leaves the timestamp unchanged.
                     // The section is then still stale on the next appearance and gets retried.
                     if (liveEvents != null)
@@ -610,7 +610,7 @@ namespace Cyvolin.ViewModels
                 {
                     FeaturedProducts = new ObservableCollection<FeaturedProduct>();
 
-                    List<FeaturedProduct> liveFeaturedProducts = await FeaturedProductService.GetItemsLiveAsync_List(businessEntityID: null, showOnDisplay: false, rowCount: 0, forceRefresh: true);
+                    List<FeaturedProduct> liveFeaturedProducts = await FeaturedProductService.GetItemsLiveAsync_Home();
                     if (liveFeaturedProducts != null)
                     {
                         LiveFeaturedProducts = liveFeaturedProducts;
@@ -658,7 +658,7 @@ namespace Cyvolin.ViewModels
                 {
                     Promos = new ObservableCollection<Promo>();
 
-                    List<Promo> livePromos = await PromoService.GetItemsLiveAsync_List(businessEntityID: null, promoTypeID: null, showOnDisplay: false, rowCount: 0, forceRefresh: true);
+                    List<Promo> livePromos = await PromoService.GetItemsLiveAsync_List(isTop10: true);
                     if (livePromos != null)
                     {
                         LivePromos = livePromos;
@@ -724,7 +724,7 @@ namespace Cyvolin.ViewModels
 
                 // The preview asks for at most three inbox rows. A null result leaves the previous
                 // preview in place.
-                List<FSMNotification_Mobile> notifications = await FSMNotificationService.GetInboxLiveAsync(businessUserAccountID: 0, rowCount: 3);
+                List<FSMNotification_Mobile> notifications = await FSMNotificationService.GetInboxLiveAsync(0, 3);
                 if (notifications != null)
                     Notifications = new ObservableCollection<FSMNotification_Mobile>(notifications);
 
@@ -943,7 +943,7 @@ namespace Cyvolin.ViewModels
                 }
                 finally
                 {
-                    _timerEvent?.Change(_notificationInterval, Timeout.Infinite);
+                    _timerEvent?.Change(_notificationInterval_Events, Timeout.Infinite);
                 }
             }
             catch (Exception)
@@ -1053,7 +1053,7 @@ namespace Cyvolin.ViewModels
                 }
                 finally
                 {
-                    _timerPromo?.Change(_notificationInterval, Timeout.Infinite);
+                    _timerPromo?.Change(_notificationInterval_Promos, Timeout.Infinite);
                 }
             }
             catch (Exception)

@@ -2,7 +2,6 @@ using JalteTo.Mobile.Core.Base;
 using JalteTo.Mobile.Core.Exceptions;
 using System;
 using JalteTo.Mobile.Core.Validations;
-using JalteTo.Mobile.Core.Rules;
 using Enumerations = Cyvolin.Enumerations;
 using Xamarin.Forms;
 using JalteTo.Mobile.Core.Helpers;
@@ -10,7 +9,6 @@ using System.Windows.Input;
 using JalteTo.Mobile.Core.Extensions;
 using System.Threading.Tasks;
 using Cyvolin.Services;
-using Cyvolin.Resources;
 using JalteTo.Mobile.Core.Services;
 using Cyvolin.Models;
 using Cyvolin.Views;
@@ -148,7 +146,7 @@ namespace Cyvolin.ViewModels
                     if (!isValid)
                         return;
 
-                    string hashedPassword = Encryption.GenerateHash(Password.Value, "PASSWORD_HASH_KEY_PLACEHOLDER");
+                    string hashedPassword = Encryption.GenerateHash(Password.Value, Definitions.PasswordKey);
                     App.SettingsService.Email = UserName.Value.Trim();
                     App.SettingsService.Password = hashedPassword;
 
@@ -448,17 +446,17 @@ namespace Cyvolin.ViewModels
                 if (facebook != null)
                 {
                     email = facebook.Email;
-                    userFound = await _userService.GetUser_ByFacebookId_Async(facebook.Id);
+                    userFound = await _userService.GetUser_ByFacebookId_Async(facebook.Id, false);
                 }
                 else if (google != null)
                 {
                     email = google.Email;
-                    userFound = await _userService.GetUser_ByGoogleId_Async(google.Id);
+                    userFound = await _userService.GetUser_ByGoogleId_Async(google.Id, false);
                 }
                 else if (apple != null)
                 {
                     email = apple.Email;
-                    userFound = await _userService.GetUser_ByAppleId_Async(apple.UserId);
+                    userFound = await _userService.GetUser_ByAppleId_Async(apple.UserId, false);
                 }
 
 
@@ -466,7 +464,7 @@ namespace Cyvolin.ViewModels
                 {
                     if (string.IsNullOrEmpty(email) == false)
                     {
-                        User userFoundEmail = await _userService.GetUser_ByMail_Async(email);
+                        User userFoundEmail = await _userService.GetUser_ByMail_Async(email, false);
                         if (userFoundEmail == null)
                         {
                             //User with Email NOT exists
@@ -565,7 +563,7 @@ namespace Cyvolin.ViewModels
 
                     User.SetAppleProfile(apple);
 
-                    User.PasswordEncrypted = Encryption.GenerateHash(User.Password, "PASSWORD_HASH_KEY_PLACEHOLDER");
+                    User.PasswordEncrypted = Encryption.GenerateHash(User.Password, Definitions.PasswordKey);
 
                     ISignUpService signUpService = ViewModelLocator.Resolve<ISignUpService>();
                     UserSignUp signUpResult = await signUpService.SignUpAsync(User);

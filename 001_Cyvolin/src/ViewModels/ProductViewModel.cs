@@ -11,7 +11,7 @@ using System.Windows.Input;
 using Cyvolin.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Cyvolin.Enumerations;
+using static Cyvolin.Enumerations;
 using FormsApp = Xamarin.Forms.Application;
 using JalteTo.Mobile.Core.Helpers;
 

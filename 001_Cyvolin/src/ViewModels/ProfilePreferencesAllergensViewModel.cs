@@ -8,7 +8,7 @@ using JalteTo.Mobile.Core.Base;
 using JalteTo.Mobile.Core.Exceptions;
 using JalteTo.Mobile.Core.Helpers;
 using JalteTo.Mobile.Core.Services;
-using Cyvolin.Enumerations;
+using static Cyvolin.Enumerations;
 using Cyvolin.Models;
 using Cyvolin.Services;
 using Xamarin.Forms;

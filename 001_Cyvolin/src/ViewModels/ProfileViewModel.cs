@@ -7,7 +7,6 @@ using Microsoft.AppCenter.Crashes;
 using Cyvolin.Services;
 using JalteTo.Mobile.Core.Services;
 using JalteTo.Mobile.Core.Helpers;
-using IdentityModel.Client;
 using Plugin.FacebookClient;
 using Plugin.GoogleClient;
 using System.Threading.Tasks;
@@ -297,8 +296,8 @@ namespace Cyvolin.ViewModels
         {
             try
             {
-                // A missing user or a UserID of 0 or less leaves the current User and OldEmail as
-                // they were.
+                // A missing user or a UserID of 0 or less gives an empty User and leaves OldEmail
+                // as it was.
                 if (user != null && user.UserID > 0)
                 {
                     User = user;
@@ -307,7 +306,7 @@ namespace Cyvolin.ViewModels
                     OldEmail = user.Email;
                 }
                 else
-                    user = new User();
+                    User = new User();
 
                 // Loading or reloading the profile discards the unsaved-change flag.
                 HasProfileChanged = false;
@@ -743,7 +742,7 @@ namespace Cyvolin.ViewModels
                         // Unlinking is refused when Facebook is the only social link left and the
                         // stored password equals the hash of an empty string under this key, so
                         // the member is told a password is required first.
-                        if (string.IsNullOrEmpty(User.GoogleId) && string.IsNullOrEmpty(User.AppleId) && App.SettingsService.Password == Encryption.GenerateHash("", "CyvolinDefaultPasswordKey"))
+                        if (string.IsNullOrEmpty(User.GoogleId) && string.IsNullOrEmpty(User.AppleId) && App.SettingsService.Password == Encryption.GenerateHash("", Definitions.PasswordKey))
                         {
                             MessageDialog.Show(Translator.Translate("SocialAccountDisconnectPasswordRequired"), "", "OK");
                             return;
@@ -840,7 +839,7 @@ namespace Cyvolin.ViewModels
                         // Same guard as for Facebook, with Facebook and Apple as the other links:
                         // Google cannot be unlinked when it is the last social link and the stored
                         // password matches the empty-string hash.
-                        if (string.IsNullOrEmpty(User.FacebookId) && string.IsNullOrEmpty(User.AppleId) && App.SettingsService.Password == Encryption.GenerateHash("", "CyvolinDefaultPasswordKey"))
+                        if (string.IsNullOrEmpty(User.FacebookId) && string.IsNullOrEmpty(User.AppleId) && App.SettingsService.Password == Encryption.GenerateHash("", Definitions.PasswordKey))
                         {
                             MessageDialog.Show(Translator.Translate("SocialAccountDisconnectPasswordRequired"), "", "OK");
                             return;
@@ -924,7 +923,7 @@ namespace Cyvolin.ViewModels
                         // Same guard with Facebook and Google as the other links: Apple cannot be
                         // unlinked while it is the last social link and the stored password
                         // matches the empty-string hash.
-                        if (string.IsNullOrEmpty(User.FacebookId) && string.IsNullOrEmpty(User.GoogleId) && App.SettingsService.Password == Encryption.GenerateHash("", "CyvolinDefaultPasswordKey"))
+                        if (string.IsNullOrEmpty(User.FacebookId) && string.IsNullOrEmpty(User.GoogleId) && App.SettingsService.Password == Encryption.GenerateHash("", Definitions.PasswordKey))
                         {
                             MessageDialog.Show(Translator.Translate("SocialAccountDisconnectPasswordRequired"), "", "OK");
                             return;
@@ -934,7 +933,6 @@ namespace Cyvolin.ViewModels
                         bool confirm = await MessageDialog.ConfirmAsync(message, "", Translator.Translate("Yes"), Translator.Translate("Cancel"));
                         if (confirm)
                         {
-                            SocialAccountService.LogoutGoogle();
                             User.AppleId = "";
                             HasProfileChanged = true;
                         }
@@ -975,17 +973,17 @@ namespace Cyvolin.ViewModels
                 if (facebook != null)
                 {
                     email = facebook.Email;
-                    userFound = await UserService.GetUser_ByFacebookId_Async(facebook.Id);
+                    userFound = await UserService.GetUser_ByFacebookId_Async(facebook.Id, false);
                 }
                 else if (google != null)
                 {
                     email = google.Email;
-                    userFound = await UserService.GetUser_ByGoogleId_Async(google.Id);
+                    userFound = await UserService.GetUser_ByGoogleId_Async(google.Id, false);
                 }
                 else if (apple != null)
                 {
                     email = apple.Email;
-                    userFound = await UserService.GetUser_ByAppleId_Async(apple.UserId);
+                    userFound = await UserService.GetUser_ByAppleId_Async(apple.UserId, false);
                 }
 
                 // The social ID already belongs to a user. If that user is this user, nothing is
@@ -1005,7 +1003,7 @@ namespace Cyvolin.ViewModels
                     // by ID alone.
                     if (!string.IsNullOrEmpty(email))
                     {
-                        User userFoundEmail = await UserService.GetUser_ByMail_Async(email);
+                        User userFoundEmail = await UserService.GetUser_ByMail_Async(email, false);
                         if (userFoundEmail != null)
                         {
                             if (userFoundEmail.UserGUID != User.UserGUID)

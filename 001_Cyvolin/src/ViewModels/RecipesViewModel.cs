@@ -10,7 +10,7 @@ using Cyvolin.Models;
 using Cyvolin.Services;
 using Cyvolin.Views;
 
-using Enumerations;
+using static Cyvolin.Enumerations;
 
 using JalteTo.Mobile.Core.Base;
 using JalteTo.Mobile.Core.Exceptions;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using ZXing;
-using ZXing.Net.Mobile.Forms;
 
 using Cyvolin.Models;
 

@@ -3,7 +3,6 @@ using JalteTo.Mobile.Core.Extensions;
 using JalteTo.Mobile.Core.Helpers;
 using JalteTo.Mobile.Core.Models;
 using JalteTo.Mobile.Core.Services;
-using Cyvolin.Extensions;
 using Cyvolin.Models;
 using Cyvolin.Services;
 using Cyvolin.Views;
@@ -761,7 +760,7 @@ namespace Cyvolin.ViewModels
                     // Password may be unset, and the behaviour of GenerateHash on that is not
                     // shown here.
                     User.PasswordEncrypted = Encryption.GenerateHash(
-                        this.User.Password, "<PASSWORD_HASH_KEY>");
+                        this.User.Password, Definitions.PasswordKey);
 
                     // Preferences and allergens are appended to any mappings already on User, so
                     // calling SignUp again, for example after a duplicate email error, adds them a
@@ -883,7 +882,7 @@ namespace Cyvolin.ViewModels
 
                 try
                 {
-                    mappings = await UserProductProfileMappingService.GetItemsLiveAsync();
+                    mappings = await UserProductProfileMappingService.GetItemsLiveAsync(null);
                 }
                 catch (Exception ex)
                 {

@@ -22,7 +22,7 @@ namespace Cyvolin.ViewModels
         /// Every password is hashed with this salt before it is sent or stored. The server's stored
         /// hashes depend on this value, so it must match.
         /// </summary>
-        private const string PasswordHashSalt = "<password-hash-salt>";
+        private const string PasswordHashSalt = Definitions.PasswordKey;
 
         private string _currentPassword;
 
@@ -261,6 +261,7 @@ namespace Cyvolin.ViewModels
             }
             finally
             {
+                IsBusy = false;
                 IsLoading = false;
                 // The OTP result is cleared on every exit. A later Save in recovery mode therefore
                 // asks for a new code.

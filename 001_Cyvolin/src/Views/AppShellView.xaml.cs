@@ -1,7 +1,6 @@
 using Cyvolin.ViewModels;
 using Cyvolin.Views;
 using Xamarin.Forms;
-using Xamarin.CommunityToolkit.Extensions;
 using JalteTo.Mobile.Core.Base;
 using Xamarin.Forms.Xaml;
 

@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+
+namespace Cyvolin.Services
+{
+    /// <summary>
+    /// Holds the services the platform project supplies (such as IDeviceInstallationService),
+    /// registered by the platform at start-up.
+    /// </summary>
+    public static class ServiceContainer
+    {
+        private static readonly Dictionary<Type, object> _services = new Dictionary<Type, object>();
+
+        public static void Register<T>(T service) where T : class
+        {
+            lock (_services)
+                _services[typeof(T)] = service;
+        }
+
+        /// <summary>
+        /// Throws when the platform has not registered the service.
+        /// </summary>
+        public static T Resolve<T>() where T : class
+        {
+            lock (_services)
+                return _services.TryGetValue(typeof(T), out object service)
+                    ? (T)service
+                    : throw new KeyNotFoundException($"No service registered for {typeof(T).FullName}");
+        }
+    }
+}
