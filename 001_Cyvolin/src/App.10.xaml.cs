@@ -1,6 +1,4 @@
 using JalteTo.Mobile.Core.Base;
-using JalteTo.Mobile.Core.Settings;
-using Cyvolin.Handlers;
 using Cyvolin.Models;
 using Cyvolin.Services;
 using Xamarin.Essentials;
@@ -29,10 +27,10 @@ namespace Cyvolin
                 // The command lives on the page's view model, not the item, so it is found through
                 // the nearest ContentPageBase ancestor; the parameter passes the tapped item
                 // itself.
-                frame.GestureRecognizers.Add(new TapGestureRecognizer() {
-                    Command = new Binding("BindingContext.CommandMediaTapped", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ContentPageBase))),
-                    CommandParameter = new Binding(".")
-                });
+                var tap = new TapGestureRecognizer();
+                tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.CommandMediaTapped", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ContentPageBase))));
+                tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+                frame.GestureRecognizers.Add(tap);
 
                 // Row 0 sizes to the icon, row 1 takes the remaining height for the caption.
                 var grid = new Grid()

@@ -1,14 +1,9 @@
 using System.Runtime.CompilerServices;
-using JalteTo.Mobile.Controls.Configuration;
-using Cyvolin.Helpers;
-using Cyvolin.Pages.StartPages;
 using Cyvolin.Services;
-using Cyvolin.Services.Clients;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using JalteTo.Mobile.Controls;
 using JalteTo.Mobile.Core.Base;
-using JalteTo.Mobile.Core.Models.Authentication;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -12,7 +12,7 @@ namespace Cyvolin
         /// Builds one card for an item that has DisplayDateTimeFrom, Name, Description and
         /// ImageURL; it reads app resources, so it must run after they are loaded.
         /// </summary>
-        Frame LoadDataTemplate()
+        Frame LoadEventCardTemplate()
         {
             var frame = new Frame
             {

@@ -2,9 +2,7 @@ using JalteTo.Mobile.Core;
 using JalteTo.Mobile.Core.Base;
 using JalteTo.Mobile.Core.Extensions;
 
-using Cyvolin.Dialogs.TextBox;
 
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 

@@ -1,10 +1,6 @@
 using JalteTo.Mobile.Core.Base;
-using JalteTo.Mobile.Core.Constants;
-using JalteTo.Mobile.Core.DataAccess;
-using Cyvolin.DataAccess;
+using Cyvolin.LocalDatabases;
 using Cyvolin.Services;
-using Cyvolin.Stores;
-using Cyvolin.ViewModel;
 using Cyvolin.Views;
 using Plugin.FacebookClient;
 using Plugin.GoogleClient;
@@ -27,5 +23,14 @@ namespace Cyvolin
         /// Null until assigned.
         /// </summary>
         public static string EventID { get; set; }
+
+        /// <summary>
+        /// The app-wide settings and local database that services and view models read.
+        /// </summary>
+        public static ISettingsService SettingsService { get; set; }
+
+        public static MainDatabase LocalDatabase { get; set; }
+
+        public override int UserID => SettingsService?.UserID ?? 0;
     }
 }

@@ -1,10 +1,6 @@
 using JalteTo.Mobile.Controls;
 using JalteTo.Mobile.Core.Base;
-using JalteTo.Mobile.Core.Handlers;
 using JalteTo.Mobile.Core.Resources;
-using JalteTo.Mobile.Core.Resources.Design;
-using Cyvolin.Pages.Login;
-using Cyvolin.Views.Administration.Main;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,10 +1,8 @@
 using Acr.UserDialogs;
-using JalteTo.Mobile.Controls.Pages;
 using JalteTo.Mobile.Core;
 using JalteTo.Mobile.Core.Base;
 using JalteTo.Mobile.Core.Database;
 using JalteTo.Mobile.Core.Helpers;
-using JalteTo.Mobile.Core.Helpers.FFImageLoading;
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;
 

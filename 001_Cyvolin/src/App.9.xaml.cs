@@ -1,16 +1,8 @@
 using JalteTo.Mobile.Core.Extensions;
-using JalteTo.Mobile.Core.ViewModels;
 using JalteTo.Mobile.Core.Base;
-using JalteTo.Mobile.Core.DependencyServices;
-using JalteTo.Mobile.Core.Interfaces.Service;
-using Cyvolin.Assets;
-using Cyvolin.Pages.AccountPages;
-using Cyvolin.Pages.Main;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Cyvolin.ViewModels;
-using JalteTo.Mobile.Core.Customers.Json;
-using Xamarin.CommunityToolkit.Effects;
 using System.Runtime.ExceptionServices;
 
 namespace Cyvolin
@@ -18,22 +10,13 @@ namespace Cyvolin
     public partial class App : BaseApp
     {
 
-        public App()
+        /// <summary>
+        /// The image tile of the media lists (MediaTemplateSelector.ImageTemplate).
+        /// </summary>
+        private DataTemplate CreateImageMediaTemplate()
         {
-            AppRefCode = "YOUR_APP_REF_CODE";
-            GoogleAppID = Assets.GlobalVariables.GoogleAppID;
-            UpdateVersion = "/update_ver_global_3.6.php";
-            DevelopMode = false;
-            ShowHasError = false;
-            InitializeComponent();
-
-            // The splash page is wrapped in a NavigationPage so later pages can be pushed onto it.
-            MainPage = new NavigationPage(new SplashScreenPage());
-            MainPage.BackgroundColor = Color.Black;
-
-            MicrophoneIconSource = GlobalVariables.MicrophoneIconSource;
             // Each media tile is a rounded Frame showing the item's MediaURL image.
-            SampleContentTemplate = new DataTemplate(() =>
+            return new DataTemplate(() =>
             {
 
                 // Reads the "Primary" color from application resources, so it must be defined

@@ -1,20 +1,19 @@
 using JalteTo.Mobile.Core.Base;
-using Cyvolin.DataAccess.DB;
+using Cyvolin.LocalDatabases;
 using Cyvolin.Services;
+using Cyvolin.TemplateSelectors;
+using Cyvolin.ViewModels;
+using Cyvolin.Views;
 using Plugin.Media;
 
 using Xamarin.Forms;
-using Cyvolin.Services.Models;
 using FFImageLoading.Forms;
-using FFImageLoading.Config;
-using Cyvolin.Helpers.CustomCache;
 using ZXing.Mobile;
 using Xamarin.Forms.PancakeView;
 using Cyvolin;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Analytics;
 using Acr.UserDialogs;
-using Cyvolin.Pages;
 using Xamarin.Forms.Xaml;
 using JalteTo.Mobile.Controls;
 
@@ -24,7 +23,27 @@ namespace Cyvolin
     {
         public App()
         {
+            // Loads App.xaml resources; templates and size keys are missing until this runs.
             InitializeComponent();
+            // The item templates the pages look up by key.
+            Resources["EventDataTemplate"] = new DataTemplate(LoadEventCardTemplate);
+            Resources["FeaturedProductDataTemplate"] = AppFeaturedTemplate();
+            Resources["NotificationDataTemplate"] = CreateNotificationTemplate();
+            Resources["MediaTemplateSelector"] = new MediaTemplateSelector
+            {
+                ImageTemplate = CreateImageMediaTemplate(),
+                URLTemplate = LoadDataTemplate(),
+                YouTubeTemplate = CreateMediaItemTemplate(),
+                FacebookTemplate = (DataTemplate)Resources["MediaTemplate"],
+                InstagramTemplate = new DataTemplate(() => new MediaItemTemplate().LoadDataTemplate())
+            };
+
+            // Settings come before the database: its schema upgrade logs the user out.
+            SettingsService = ViewModelLocator.Resolve<ISettingsService>();
+            SettingsService.LoadTheme();
+            LocalDatabase = new MainDatabase();
+
+            MainPage = SettingsService.IsLoggedIn ? (Page)new AppShellView() : new NavigationPage(new LoginView());
         }
 
         /// <summary>

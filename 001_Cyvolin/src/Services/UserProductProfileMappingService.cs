@@ -27,7 +27,7 @@ namespace Cyvolin.Services
                 if (type.HasValue) iType = (int)type;
 
                 string uri = UriHelper.CombineUri(App.SettingsService.ApiConnectionString, ApiUrlBase, "ByUser");
-                List<UserProductProfileMapping> list = await base.GetItemsLiveAsync_WithParams(uri, false, new string[] { iType.ToString() });
+                List<UserProductProfileMapping> list = await base.GetItemsLiveAsync_WithParams(uri, true, new string[] { iType.ToString() });
                 return list;
             }
             catch (Exception ex)

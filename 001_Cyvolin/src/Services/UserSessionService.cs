@@ -98,13 +98,18 @@ namespace Cyvolin.Services
             {
                 Functions.Analytics_TrackEvent("Logout_1_Request");
                 string uri = UriHelper.CombineUri(App.SettingsService.ApiConnectionString, ApiUrlBase);
-                UserSession param = new UserSession()
+                UserSession result = null;
+                // No session is stored when none was opened on the server: nothing to close there.
+                if (Guid.TryParse(App.SettingsService.UserSessionGUID, out Guid userSessionGUID))
                 {
-                    UserSessionGUID = Guid.Parse(App.SettingsService.UserSessionGUID.ToUpper()),
-                    StatusID = 2
-                };
+                    UserSession param = new UserSession()
+                    {
+                        UserSessionGUID = userSessionGUID,
+                        StatusID = 2
+                    };
 
-                UserSession result = await _requestProvider.PutAsync<UserSession>(uri, param);
+                    result = await _requestProvider.PutAsync<UserSession>(uri, param);
+                }
                 if (result == null) Functions.Analytics_TrackEvent("Logout_3_Failed ");
                 App.SettingsService.Logout();
                 Functions.Analytics_TrackEvent("Logout_2_Completed ");

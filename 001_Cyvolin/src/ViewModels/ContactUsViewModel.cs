@@ -127,9 +127,8 @@ namespace Cyvolin.ViewModels
             {
                 IsLoading = true;
 
-                // Content must hold more than whitespace. If Content is null, the exception goes
-                // to HandleException instead of this message.
-                if (ContactUs.Content.Trim().Length == 0)
+                // Content must hold more than whitespace; no Content at all counts as empty.
+                if ((ContactUs.Content ?? "").Trim().Length == 0)
                 {
                     MessageDialog.Show($"{Translator.Translate("Content")} {Translator.Translate("IsRequired")}", Translator.Translate("Invalid"), "OK");
                     return;

@@ -563,7 +563,7 @@ namespace Cyvolin.ViewModels
 
                     User.SetAppleProfile(apple);
 
-                    User.PasswordEncrypted = Encryption.GenerateHash(User.Password, Definitions.PasswordKey);
+                    User.PasswordEncrypted = Encryption.GenerateHash(User.Password ?? "", Definitions.PasswordKey);
 
                     ISignUpService signUpService = ViewModelLocator.Resolve<ISignUpService>();
                     UserSignUp signUpResult = await signUpService.SignUpAsync(User);

@@ -167,6 +167,11 @@ namespace Cyvolin.ViewModels
         {
             try
             {
+                // Opened (or returned to with nothing) without unsaved changes: shows the signed-in
+                // user's profile as the server has it now; the view model outlives a sign-out.
+                if (navigationData == null && !HasProfileChanged)
+                    GetUserProfile();
+
                 // A picture handed back from another screen is staged as a new picture. It is
                 // uploaded only on save.
                 if (navigationData is SnapAndSend snapAndSend)
@@ -182,7 +187,7 @@ namespace Cyvolin.ViewModels
                 // entry leaves the flags alone.
                 if (navigationData is IEnumerable<UserProductProfileMapping> returnedData)
                 {
-                    List<UserProductProfileMapping> existingPreferenceMapping = User.UserProducProfileMapping.ToList();
+                    List<UserProductProfileMapping> existingPreferenceMapping = User.UserProducProfileMapping?.ToList() ?? new List<UserProductProfileMapping>();
                     foreach (UserProductProfileMapping preferenceMapping in returnedData)
                     {
                         UserProductProfileMapping existingMapping = existingPreferenceMapping.Where(x => x.ProductProfileID == preferenceMapping.ProductProfileID).FirstOrDefault();
@@ -407,6 +412,7 @@ namespace Cyvolin.ViewModels
             {
                 IsLoading = false;
                 OTPResult = null;
+                IsBusy = false;
             }
         }
 

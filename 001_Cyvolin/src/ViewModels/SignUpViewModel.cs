@@ -586,13 +586,13 @@ namespace Cyvolin.ViewModels
                 if (User.IsGenderMale == false && User.IsGenderFemale == false && User.IsGenderOther == false)
                     errors.Add(Translator.Translate("Gender") + " " + Translator.Translate("IsRequired"));
 
-                if (String.IsNullOrEmpty(User.FirstName.Trim()))
+                if (String.IsNullOrEmpty(User.FirstName?.Trim()))
                     errors.Add(Translator.Translate("Firstname") + " " + Translator.Translate("IsRequired"));
 
-                if (String.IsNullOrEmpty(User.LastName.Trim()))
+                if (String.IsNullOrEmpty(User.LastName?.Trim()))
                     errors.Add(Translator.Translate("Lastname") + " " + Translator.Translate("IsRequired"));
 
-                if (String.IsNullOrEmpty(User.Nickname.Trim()))
+                if (String.IsNullOrEmpty(User.Nickname?.Trim()))
                     errors.Add(Translator.Translate("Nickname") + " " + Translator.Translate("IsRequired"));
 
                 if (SelectedMonth == null || SelectedDay == null)
@@ -615,7 +615,7 @@ namespace Cyvolin.ViewModels
             {
                 var errors = new List<string>();
 
-                if (String.IsNullOrEmpty(User.Email.Trim()))
+                if (String.IsNullOrEmpty(User.Email?.Trim()))
                     errors.Add(Translator.Translate("Email") + " " + Translator.Translate("IsRequired"));
 
                 return errors;
@@ -645,10 +645,10 @@ namespace Cyvolin.ViewModels
 
                     if (IsPasswordRequired)
                     {
-                        // Trim() assumes Password is not null. ConfirmPassword is not trimmed, so
+                        // ConfirmPassword is not trimmed, so
                         // a confirmation made only of spaces counts as given and then fails the
                         // match check.
-                        if (String.IsNullOrEmpty(User.Password.Trim()))
+                        if (String.IsNullOrEmpty(User.Password?.Trim()))
                         {
                             errors.Add(Translator.Translate("Password") + " " + Translator.Translate("IsRequired"));
                         }
@@ -757,10 +757,9 @@ namespace Cyvolin.ViewModels
                     Functions.Analytics_TrackEvent("SignUp_6_Finalizing");
 
                     // The password is hashed with a fixed key before sending. In social modes
-                    // Password may be unset, and the behaviour of GenerateHash on that is not
-                    // shown here.
+                    // Password is unset, so the hash of an empty password is sent.
                     User.PasswordEncrypted = Encryption.GenerateHash(
-                        this.User.Password, Definitions.PasswordKey);
+                        this.User.Password ?? "", Definitions.PasswordKey);
 
                     // Preferences and allergens are appended to any mappings already on User, so
                     // calling SignUp again, for example after a duplicate email error, adds them a

@@ -2,6 +2,7 @@ using System;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Xamarin.Forms.Internals;
 using FFImageLoading.Forms;
 using JalteTo.Mobile.Controls;
 using JalteTo.Mobile.Controls.Converters;
@@ -11,16 +12,10 @@ using Cyvolin.ViewModels;
 
 namespace Cyvolin.Views 
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class BeautyTipsDetailView : ContentPageBase
 	{	
 		private BeautyTipsDetailView beautyTipsDetailView;
 		private Button buttonLike;
-
-		public BeautyTipsDetailView ()
-		{
-			InitializeComponent ();
-		}
 
 		/// <summary>
 		/// Looks in the page's own resources first, then falls back to the application resources; a
@@ -41,6 +36,10 @@ namespace Cyvolin.Views
 		{
 			beautyTipsDetailView = this;
 			StyleId = "beautyTipsDetailView";
+			// The product template finds the page by this name (BeautyTipsDetailView.4).
+			INameScope nameScope = new NameScope();
+			NameScope.SetNameScope(this, nameScope);
+			nameScope.RegisterName(StyleId, this);
 
 			Resources = new ResourceDictionary
 			{
@@ -112,7 +111,7 @@ namespace Cyvolin.Views
 
 			var stepsLayout = new StackLayout { Padding = GetResource<Thickness>("PaddingHorizontalMargins") };
 			stepsLayout.SetBinding(BindableLayout.ItemsSourceProperty, "BeautyTip.BeautyTipSteps");
-			BindableLayout.SetItemTemplate(stepsLayout, new DataTemplate(LoadStepTemplate));
+			BindableLayout.SetItemTemplate(stepsLayout, new DataTemplate(CreateBeautyTipTemplate));
 			contentLayout.Children.Add(stepsLayout);
 
 			var productsLayout = new StackLayout { Padding = GetResource<Thickness>("PaddingHorizontalMargins") };
@@ -127,7 +126,7 @@ namespace Cyvolin.Views
 			productsLayout.Children.Add(new BoxView { Style = GetResource<Style>("BoxViewSeparatorStyle") });
 			var productsListLayout = new StackLayout();
 			productsListLayout.SetBinding(BindableLayout.ItemsSourceProperty, "BeautyTipProducts");
-			BindableLayout.SetItemTemplate(productsListLayout, new DataTemplate(LoadProductTemplate));
+			BindableLayout.SetItemTemplate(productsListLayout, new DataTemplate(() => new v { parentValues = new object[] { this } }.LoadDataTemplate()));
 			productsLayout.Children.Add(productsListLayout);
 			contentLayout.Children.Add(productsLayout);
 

@@ -6,19 +6,6 @@ namespace Cyvolin.Views
 {
     public partial class BeautyTipsDetailView : JalteTo.Mobile.Core.Base.ContentPageBase
     {
-        private global::JalteTo.Mobile.Core.Base.ContentPageBase beautyTipsDetailView;
-        private global::Xamarin.Forms.Button buttonLike;
-
-        /// <summary>
-        /// Cargar datos desde XAML
-        /// </summary>
-        private void __InitComponentRuntime()
-        {
-            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(global::Cyvolin.Views.BeautyTipsDetailView));
-            beautyTipsDetailView = this.FindByName<global::JalteTo.Mobile.Core.Base.ContentPageBase>("beautyTipsDetailView");
-            buttonLike = this.FindByName<global::Xamarin.Forms.Button>("buttonLike");
-        }
-
         /// <summary>
         /// Plantilla de un consejo: título, texto con productos y galería de medios
         /// </summary>

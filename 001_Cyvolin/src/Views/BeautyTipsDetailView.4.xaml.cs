@@ -10,6 +10,8 @@ namespace Cyvolin.Views
     {
         private sealed partial class v
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var productFrame = new Frame();

@@ -1,28 +1,12 @@
 using JalteTo.Mobile.Core.Base;
-using JalteTo.Mobile.Core.CustomControls.Controls;
 using Cyvolin.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Cyvolin.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BeautyTipsView : ContentPageBase
     {
-        public BeautyTipsView()
-        {
-            InitializeComponent();
-            BindingContext = new BeautyTipsViewModel();
-        }
-
-        /// <summary>
-        /// The cast assumes the picker reports string values.
-        /// </summary>
-        private void CustomColorPicker_OnSelected(object sender, CustomPickerSelectedItemArgs e)
-        {
-            ((BeautyTipsViewModel) BindingContext).ApplyFilter((string) e.Value);
-        }
-
         private DataTemplate CreateCategoryTemplate()
         {
             // The factory runs once per item, so every row gets its own grid and tap recognizer,

@@ -14,6 +14,7 @@ namespace Cyvolin.Views
         public BeautyTipsView()
         {
             InitializeComponent();
+            collectionCategories.ItemTemplate = CreateCategoryTemplate();
         }
 
         /// <summary>

@@ -117,12 +117,12 @@ namespace Cyvolin.Views
             }
         }
 
-        private sealed partial class ae
+        private sealed partial class ad
         {
             internal object[] parentValues;
             internal HomeView root;
 
-            public ae() { }
+            public ad() { }
         }
     }
 }

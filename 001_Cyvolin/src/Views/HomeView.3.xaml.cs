@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Cyvolin.Views {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomeView : ContentPageBase {
         #region " Methods "
 

@@ -1,9 +1,5 @@
 using Acr.UserDialogs;
 using JalteTo.Mobile.Core.Base;
-using Cyvolin.Base;
-using Cyvolin.Data;
-using Cyvolin.DataServices.Rest;
-using Cyvolin.DataServices.Rest.Models;
 using Cyvolin.Models;
 using Cyvolin.Services;
 using Cyvolin.ViewModels;
@@ -20,15 +16,6 @@ namespace Cyvolin.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomeView : ContentPageBase
     {
-        #region Data Members
-        /// <summary>
-        /// Holds the sample events built in the constructor; nothing shown here binds it to a view,
-        /// so changing it alone does not alter what the page displays.
-        /// </summary>
-        ObservableCollection<EventPost> _eventSource;
-
-        #endregion
-
         #region Constructor
 
         public HomeView()
@@ -39,38 +26,11 @@ namespace Cyvolin.Views
             
             SetupControlsForDevice();
 
-
-
-            // Two fixed sample posts with identifiers "1" and "2"; both share the same event
-            // period.
-            var eventSource = new List<EventPost>
-                {
-                    new EventPost
-                    {
-                        EventId = "1",
-                        EventName="Flash Sale February",
-                        BusinessName ="Robina Gold Coast",
-                        BusinessImage="ic_device1.png",
-                        EventPeriod ="from Friday 06 Nov 2020 to Sunday 08 Nov 2020",
-                        FeaturedImage= "img_event_logo1.png"
-                    },
-
-                    new EventPost
-                    {
-                        EventId = "2",
-                        EventName="Bull Market Monday",
-                        BusinessName ="Main Street",
-                        BusinessImage="ic_device2.png",
-                        EventPeriod ="from Friday 06 Nov 2020 to Sunday 08 Nov 2020",
-                        FeaturedImage= "img_event_logo2.png"
-                    },
-                 };
-
-            // Copied into an ObservableCollection so later adds or removes raise change
-            // notifications for any bound carousel.
-            _eventSource = new ObservableCollection<EventPost>(eventSource);
-
-            
+            // The featured-product card is the app's; the promo card and the notification row are
+            // this page's own templates (HomeView.2, HomeView.3).
+            carouselFeaturedProducts.ItemTemplate = (Application.Current as BaseApp)?.AppFeaturedTemplate();
+            carouselPromos.ItemTemplate = new DataTemplate(() => new ad { root = this, parentValues = new object[] { this } }.LoadDataTemplate());
+            BindableLayout.SetItemTemplate(stackNotifications, new DataTemplate(LoadDataTemplate));
         }
         #endregion
 

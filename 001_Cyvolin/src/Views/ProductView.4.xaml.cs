@@ -8,6 +8,8 @@ namespace Cyvolin.Views
     {
         private sealed partial class ProductNameTemplate
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var frame = new Frame();

@@ -27,18 +27,9 @@ namespace Cyvolin.Views
 
         void ProductView_BindingContextChanged(object sender, System.EventArgs e)
         {
-            // Only a loaded ProductViewModel fills the try-me list and carousel indicator; any
-            // other context, including a page still loading, hides the carousel block.
-            if ((BindingContext is ProductViewModel productViewModel)
-                && (productViewModel.PageState == JalteTo.Mobile.Core.ViewModels.PageState.Loaded))
-            {
-                collectionTryMe.ItemsSource = productViewModel.TryList;
-                indicatorView_iOS.NumberOfPages = productViewModel.TryList.Count;
-                // With two or more try-me items the indicator starts on the second dot, otherwise
-                // on the first; an empty list gives zero pages.
-                indicatorView_iOS.SelectedIndex = productViewModel.TryList.Count > 1 ? 1 : 0;
-            }
-            else
+            // The try-me list and the carousel indicator follow the view model through their
+            // bindings (TryMeModels, ProductImageSource); any other context hides the carousel block.
+            if (!(BindingContext is ProductViewModel))
             {
                 stk_iOS.IsVisible = false;
             }
@@ -233,7 +224,7 @@ namespace Cyvolin.Views
                     HorizontalOptions = LayoutOptions.Center
                 },
                 ItemsLayout = new GridItemsLayout(ItemsLayoutOrientation.Vertical) { Span = 3 },
-                ItemTemplate = new DataTemplate(LoadTryMeTemplate)
+                ItemTemplate = CreateTryMeItemTemplate()
             };
             collectionTryMe.SetBinding(ItemsView.ItemsSourceProperty, "TryMeModels");
             collectionTryMe.SetBinding(VisualElement.IsVisibleProperty, new Binding("TryMeModels", converter: countToBoolConverter));
@@ -256,7 +247,7 @@ namespace Cyvolin.Views
             {
                 Margin = new Thickness(0, 30, 0, 0),
                 ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical) { ItemSpacing = 10 },
-                ItemTemplate = new DataTemplate(LoadOutletPromoTemplate)
+                ItemTemplate = new DataTemplate(() => new ProductNameTemplate { parentValues = new object[] { this } }.LoadDataTemplate())
             };
             promosCollection.SetBinding(ItemsView.ItemsSourceProperty, "OutletPromos");
 

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Cyvolin.Views
 {    
-    [XamlCompilation(options: XamlCompilationOptions.Compile)]
     public partial class ProfileView : ContentPageBase
     {
         

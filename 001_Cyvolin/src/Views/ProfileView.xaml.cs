@@ -1,5 +1,4 @@
 using JalteTo.Mobile.Core.Base;
-using JalteTo.Mobile.Core.Themes;
 using Cyvolin.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

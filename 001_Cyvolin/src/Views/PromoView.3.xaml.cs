@@ -9,11 +9,6 @@ namespace Cyvolin.Views {
     
     public partial class PromoView : JalteTo.Mobile.Core.Base.ContentPageBase {
         
-        private void __InitComponentRuntime() {
-            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(global::Cyvolin.Views.PromoView));
-            this.entrySearch = Xamarin.Forms.NameScopeExtensions.FindByName<JalteTo.Mobile.Controls.CustomEntry>(this, "entrySearch");
-        }
-
 		private sealed class PromoCardTemplateLoader
 		{
 			internal object[] parentValues;

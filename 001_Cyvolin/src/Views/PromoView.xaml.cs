@@ -18,6 +18,9 @@ namespace Cyvolin.Views
                 // A failure while building the page is passed to the shared handler instead of
                 // being thrown to the caller.
                 InitializeComponent();
+                collectionPromos.ItemTemplate = new DataTemplate(() => new PromoCardTemplateLoader { root = this }.LoadDataTemplate());
+                collectionOutletPromos.ItemTemplate = OutletPromoTemplate;
+                collectionCategories.ItemTemplate = ProductOnlineCategoryTemplate;
             }
             catch (Exception ex)
             {

@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Cyvolin.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RecipesDetailView : JalteTo.Mobile.Core.Base.ContentPageBase
     {
 
@@ -16,9 +15,9 @@ namespace Cyvolin.Views
         {
             try
             {
-                var mediaUrl = (((sender as PancakeView)?.BindingContext as Models.RecipeProduct)?.Product as Models.Product)?.MediaURL;
+                var mediaUrl = ((sender as PancakeView)?.BindingContext as Models.RecipeProduct)?.Product_MediaURL;
                 if (!string.IsNullOrEmpty(mediaUrl))
-                    await new ProductToBuyPopup(mediaUrl).ShowAsync();
+                    await (this.BindingContext as RecipesDetailViewModel).NavigateToModalAsync<ImageViewModel>(mediaUrl);
             }
             catch (Exception ex)
             {
@@ -29,7 +28,7 @@ namespace Cyvolin.Views
 
         private void TapGestureRecognizer_Tapped_1(object sender, EventArgs e)
         {
-            (this.BindingContext as RecipesDetailViewModel).CommandLikeTapped.Execute(null);
+            (this.BindingContext as RecipesDetailViewModel).CommandRecipeProductTapped.Execute((sender as BindableObject)?.BindingContext);
         }
 
         private void TapGestureRecognizer_Tapped_2(object sender, EventArgs e)

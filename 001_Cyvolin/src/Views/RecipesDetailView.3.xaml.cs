@@ -7,9 +7,6 @@ namespace Cyvolin.Views
 {
     public partial class RecipesDetailView: ContentPageBase
     {
-        private ContentPageBase recipesDetailView;
-        private Button buttonLike;
-
         /// <summary>
         /// Builds one section block. Its Name, Text and RecipeMedias bindings resolve against the
         /// section item it is bound to.

@@ -6,18 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Cyvolin.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RecipesDetailView : ContentPageBase
     {
-        #region Constructors
-
-        public RecipesDetailView()
-        {
-            InitializeComponent();
-        }
-
-        #endregion
-
         #region Templates
 
         /// <summary>

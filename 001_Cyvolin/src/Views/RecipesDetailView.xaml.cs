@@ -14,6 +14,8 @@ namespace Cyvolin.Views
         {
             // Must run first; it builds the controls that named fields refer to.
             InitializeComponent();
+            // Each step shows its name, its text (product names tappable) and its media.
+            BindableLayout.SetItemTemplate(stackSteps, new DataTemplate(CreateRecipeSectionView));
         }
     }
 }

@@ -1,8 +1,5 @@
 using JalteTo.Mobile.Controls;
 using JalteTo.Mobile.Core.Behaviors;
-using JalteTo.Mobile.Core.Constants;
-using JalteTo.Mobile.Core.Controls;
-using JalteTo.Mobile.Core.Controls.Extensions;
 using JalteTo.Mobile.Core.Exceptions;
 using JalteTo.Mobile.Core.ViewModels;
 using Cyvolin.Models;

@@ -13,6 +13,7 @@ namespace Cyvolin.Views
         public RecipesView()
         {
             InitializeComponent();
+            collectionCategories.ItemTemplate = CategoryTemplate;
         }
 
         protected override bool OnBackButtonPressed()

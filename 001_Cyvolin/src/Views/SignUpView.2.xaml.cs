@@ -1,11 +1,5 @@
 using JalteTo.Mobile.Core.Base;
-using JalteTo.Mobile.Core.Services.Dependency.Interfaces;
-using JalteTo.Mobile.Core.Services.Navigation.Interfaces;
 using Microsoft.AppCenter.Crashes;
-using Cyvolin.Api.Services;
-using Cyvolin.Core;
-using Cyvolin.Helpers;
-using Cyvolin.Interfaces;
 using Cyvolin.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -15,6 +15,7 @@ namespace Cyvolin.Views
             try
             {
                 InitializeComponent();
+                BindableLayout.SetItemTemplate(AllergensLayout, new DataTemplate(LoadDataTemplate));
             }
             catch (Exception ex)
             {

@@ -8,10 +8,9 @@ namespace JalteTo.Mobile.Core.Base
     public class BaseApp : Application
     {
         /// <summary>
-        /// The signed-in user's id, stamped on exception logs. The app sets it when the user
-        /// changes.
+        /// The signed-in user's id, stamped on exception logs. The app gives it from its settings.
         /// </summary>
-        public int UserID { get; set; }
+        public virtual int UserID { get; }
 
         /// <summary>
         /// Template for featured items; the app overrides it.

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Cyvolin.Tests.Controls
 {
-    /// <summary>The controls share Application.Current and UserDialogs.Instance, so their tests run alone.</summary>
+    /// <summary>The controls share Application.Current and the phone's answers, so their tests run alone.</summary>
     [CollectionDefinition("Controls", DisableParallelization = true)]
     public class ControlsCollection
     {

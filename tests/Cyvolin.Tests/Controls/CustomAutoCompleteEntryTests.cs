@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Linq;
 using System.Threading.Tasks;
+using Cyvolin.Tests.Services;
 using JalteTo.Mobile.Controls;
 using JalteTo.Mobile.Core.Base;
 using JalteTo.Mobile.Core.Models.Base;
@@ -10,7 +11,7 @@ using Xunit;
 namespace Cyvolin.Tests.Controls
 {
     [Collection("Controls")]
-    public class CustomAutoCompleteEntryTests
+    public class CustomAutoCompleteEntryTests : PhoneTest
     {
         public class Fruit : BaseModel
         {
@@ -40,8 +41,7 @@ namespace Cyvolin.Tests.Controls
 
         public CustomAutoCompleteEntryTests()
         {
-            TestPlatform.Init();
-            control = new CustomAutoCompleteEntry(caller, new[] { apple, grape, pineapple }, nameof(Fruit.Name));
+            control = OnMain(() => new CustomAutoCompleteEntry(caller, new[] { apple, grape, pineapple }, nameof(Fruit.Name)));
             search = control.FindByName<CustomEntry>("txtSearch");
             list = control.FindByName<CollectionView>("collectionView");
         }
@@ -59,9 +59,9 @@ namespace Cyvolin.Tests.Controls
         [Fact]
         public void Picking_an_item_returns_it_to_the_caller()
         {
-            list.SelectedItem = grape;
+            OnMain(() => list.SelectedItem = grape);
 
-            TestPlatform.Until(() => caller.WentBack);
+            Assert.True(caller.WentBack);
             Assert.Same(grape, caller.Returned);
         }
 
@@ -72,9 +72,9 @@ namespace Cyvolin.Tests.Controls
         public void Completing_returns_the_matching_item_or_else_the_typed_text(string typed, string returned)
         {
             search.Text = typed;
-            search.SendCompleted();
+            OnMain(search.SendCompleted);
 
-            TestPlatform.Until(() => caller.WentBack);
+            Assert.True(caller.WentBack);
             Assert.Equal(returned, caller.Returned is Fruit f ? f.Name : caller.Returned);
         }
     }

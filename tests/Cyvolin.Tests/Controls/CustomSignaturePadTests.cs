@@ -1,3 +1,4 @@
+using Cyvolin.Tests.Services;
 using JalteTo.Mobile.Controls;
 using SignaturePad.Forms;
 using Xamarin.Forms;
@@ -6,14 +7,13 @@ using Xunit;
 namespace Cyvolin.Tests.Controls
 {
     [Collection("Controls")]
-    public class CustomSignaturePadTests
+    public class CustomSignaturePadTests : PhoneTest
     {
         readonly CustomSignaturePad pad;
         readonly SignaturePadView surface;
 
         public CustomSignaturePadTests()
         {
-            TestPlatform.Init();
             // App-level resource the pad's XAML names.
             Application.Current.Resources["PrimaryColorDark"] = Color.DarkBlue;
             pad = new CustomSignaturePad();
@@ -36,7 +36,7 @@ namespace Cyvolin.Tests.Controls
             Assert.Null(await pad.GetImageByteArray());
 
             surface.AddStroke(new[] { new Point(1, 1), new Point(9, 9) });
-            pad.IsInputMode = false;
+            OnMain(() => pad.IsInputMode = false); // the XAML binding follows on the main thread
             Assert.Null(await pad.GetImageByteArray());
             Assert.False(surface.IsVisible);
         }

@@ -1,17 +1,18 @@
 using System;
 using System.Collections.Generic;
-using Acr.UserDialogs;
+using Cyvolin.Tests.Services;
 using JalteTo.Mobile.Controls;
 using JalteTo.Mobile.Controls.Converters;
+using Phone;
 using Xamarin.Forms;
 using Xunit;
 
 namespace Cyvolin.Tests.Controls
 {
+    /// <summary>The prompts are the phone's dialogs (stubs/Phone), answered from Host.Answers.</summary>
     [Collection("Controls")]
-    public class CustomViewCellTests
+    public class CustomViewCellTests : PhoneTest
     {
-        readonly ScriptedDialogs dialogs = new ScriptedDialogs();
         readonly List<object> changes = new List<object>();
         readonly TappableCell cell;
 
@@ -23,26 +24,26 @@ namespace Cyvolin.Tests.Controls
 
         public CustomViewCellTests()
         {
-            TestPlatform.Init();
             // App-level resources the cell's XAML names.
             Application.Current.Resources["PaddingEntry"] = new Thickness(10);
             Application.Current.Resources["InverseBoolConverter"] = new InverseBoolConverter();
-            UserDialogs.Instance = dialogs;
             cell = new TappableCell { Label = "Nickname", Text = "old", CommandValueChanged = new Command(changes.Add) };
         }
 
+        static string Asked { get { lock (Host.Log) return string.Join("\n", Host.Log); } }
+
         [Theory]
-        [InlineData(true, "Neo", "Neo")]
-        [InlineData(true, "", "")]
-        [InlineData(false, null, "old")]
-        public void Text_prompt_stores_the_answer_and_reports_it_unless_cancelled(bool ok, string answer, string expected)
+        [InlineData("Neo", "Neo")]
+        [InlineData("", "old")] // cancelled
+        public void Text_prompt_stores_the_answer_and_reports_it_unless_cancelled(string answer, string expected)
         {
-            dialogs.Prompt = c => c.Message == "Nickname" && c.Text == "old" ? new PromptResult(ok, answer) : null;
+            Host.Answers.Enqueue(answer);
 
-            cell.SendTapped();
+            OnMain(cell.SendTapped);
 
-            TestPlatform.Until(() => dialogs.Asked.Count == 1);
+            Assert.Contains("Nickname (old)", Asked);
             Assert.Equal(expected, cell.Text);
+            bool ok = answer != "";
             Assert.Equal(ok ? new object[] { answer } : new object[0], changes);
             Assert.Equal(ok ? answer : null, cell.Value);
         }
@@ -52,14 +53,14 @@ namespace Cyvolin.Tests.Controls
         {
             cell.PromptType = CustomViewCellPromptType.Date;
             cell.Value = new DateTime(1990, 1, 2);
-            dialogs.DatePrompt = (t, d) => d == new DateTime(1990, 1, 2) ? new DatePromptResult(true, new DateTime(2024, 3, 5)) : null;
+            Host.Answers.Enqueue("2024-03-05");
 
-            cell.SendTapped();
+            OnMain(cell.SendTapped);
 
-            TestPlatform.Until(() => changes.Count == 1);
+            Assert.Contains("(1990-01-02)", Asked);
             Assert.Equal(new DateTime(2024, 3, 5), cell.Value);
             Assert.Equal(new DateTime(2024, 3, 5).ToString("dd MMM yyyy"), cell.Text);
-            Assert.Equal(cell.Text, changes[0]);
+            Assert.Equal(new object[] { cell.Text }, changes);
         }
 
         [Fact]
@@ -69,10 +70,10 @@ namespace Cyvolin.Tests.Controls
             cell.IsPromptEnabled = false;
             cell.CommandTapped = new Command(() => taps++);
 
-            cell.SendTapped();
+            OnMain(cell.SendTapped);
 
             Assert.Equal(1, taps);
-            Assert.Empty(dialogs.Asked);
+            Assert.Equal("", Asked);
             Assert.Equal("old", cell.Text);
         }
     }

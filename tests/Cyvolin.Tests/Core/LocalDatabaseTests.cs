@@ -1,21 +1,14 @@
-using System;
-using System.IO;
 using System.Linq;
+using Cyvolin.Tests.Services;
 using JalteTo.Mobile.Core.Database;
 using SQLite;
-using Xamarin.Forms;
 using Xunit;
 
 namespace Cyvolin.Tests.Core
 {
-    public class LocalDatabaseTests : IDisposable
+    /// <summary>The database lives in the phone's data folder (stubs/Phone's IDatabasePathService).</summary>
+    public class LocalDatabaseTests : PhoneTest
     {
-        class TempDatabasePath : IDatabasePathService
-        {
-            public static string Folder;
-            public string GetDatabasePath() => Folder;
-        }
-
         // The base constructor reads these before a derived constructor could set fields.
         class TestDatabase : BaseLocalDatabase
         {
@@ -32,15 +25,6 @@ namespace Cyvolin.Tests.Core
                 return Succeeds;
             }
         }
-
-        public LocalDatabaseTests()
-        {
-            TestPlatform.Init();
-            TempDatabasePath.Folder = Directory.CreateTempSubdirectory().FullName;
-            DependencyService.Register<IDatabasePathService, TempDatabasePath>();
-        }
-
-        public void Dispose() => Directory.Delete(TempDatabasePath.Folder, true);
 
         static int Open(int targetVersion, bool succeeds = true)
         {

@@ -50,14 +50,13 @@ namespace Cyvolin.Views
 namespace Cyvolin.Tests.Services
 {
     [Collection("AppServices")]
-    public class NavigationServiceTests
+    public class NavigationServiceTests : PhoneTest
     {
         readonly INavigationService nav;
         readonly ProbeViewModel rootViewModel;
 
         public NavigationServiceTests()
         {
-            Cyvolin.Tests.Controls.TestPlatform.Init();
             var root = new ProbeView();
             Application.Current.MainPage = new NavigationPage(root);
             rootViewModel = (ProbeViewModel)root.BindingContext;

@@ -1,13 +1,13 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using Cyvolin.Services;
 using CyvolinApi;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using Phone;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Cyvolin.Tests.Services
@@ -18,31 +18,50 @@ namespace Cyvolin.Tests.Services
     {
     }
 
-    /// <summary>Settings kept in memory: every property reads back what was set.</summary>
-    public class MemorySettings : DispatchProxy
+    /// <summary>
+    /// A test on the Phone host's platform (stubs/Phone), the one the jobs run on: its own data folder
+    /// and a plain Application; the process-wide state others left (app, settings, phone's answers and log)
+    /// is cleared first, and what it leaves is cleared at the end.
+    /// </summary>
+    public abstract class PhoneTest : IDisposable
     {
-        readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        protected readonly string DataDir = Directory.CreateTempSubdirectory("phone-").FullName;
 
-        public static ISettingsService Create(string api)
+        protected PhoneTest()
         {
-            var settings = Create<ISettingsService, MemorySettings>();
-            settings.ApiConnectionString = api;
-            return settings;
+            Host.Init(DataDir);
+            Clear();
+            Application.Current = new Application();
         }
 
-        protected override object Invoke(MethodInfo method, object[] args)
+        static void Clear()
         {
-            string name = method.Name.Length > 4 ? method.Name.Substring(4) : method.Name;
-            if (method.Name.StartsWith("set_"))
-                values[name] = args[0];
-            else if (method.Name.StartsWith("get_") && values.TryGetValue(name, out var value))
-                return value;
-            return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+            Application.Current = null;
+            App.SettingsService = null;
+            Host.Answers.Clear();
+            lock (Host.Log) Host.Log.Clear();
+        }
+
+        /// <summary>Does a on the phone's main thread, as a tap does, and waits for what it started.</summary>
+        protected static void OnMain(Action a) => OnMain(() => { a(); return true; });
+
+        protected static T OnMain<T>(Func<T> f)
+        {
+            var result = Host.Loop.Invoke(f);
+            Assert.True(Host.Loop.WaitIdle(TimeSpan.FromSeconds(10)), "the app is still busy");
+            return result;
+        }
+
+        public virtual void Dispose()
+        {
+            Host.Loop.WaitIdle(TimeSpan.FromSeconds(10));
+            Clear();
+            try { Directory.Delete(DataDir, true); } catch (IOException) { }
         }
     }
 
-    /// <summary>stubs/CyvolinApi on 127.0.0.1 with a small seed: one e-mail user and one product.</summary>
-    public abstract class ApiServerTest : IAsyncLifetime
+    /// <summary>stubs/CyvolinApi on 127.0.0.1 with a small seed: one e-mail user and one product; the app's settings point at it.</summary>
+    public abstract class ApiServerTest : PhoneTest, IAsyncLifetime
     {
         const string Seed = """
         {
@@ -54,15 +73,15 @@ namespace Cyvolin.Tests.Services
         WebApplication app;
         string seedFile;
         protected Store Store;
-        protected ISettingsService Settings;
+        protected ISettingsService Settings = new SettingsService();
 
         public Task InitializeAsync()
         {
             seedFile = Path.GetTempFileName();
             File.WriteAllText(seedFile, Seed);
-            app = Program.Start(new[] { "--urls", "http://127.0.0.1:0", "--seed", seedFile, "--Logging:LogLevel:Default=Warning" });
+            app = CyvolinApi.Program.Start(new[] { "--urls", "http://127.0.0.1:0", "--seed", seedFile, "--Logging:LogLevel:Default=Warning" });
             Store = app.Services.GetRequiredService<Store>();
-            Settings = MemorySettings.Create(app.Urls.First());
+            Settings.ApiConnectionString = app.Urls.First();
             return Task.CompletedTask;
         }
 

@@ -1,0 +1,254 @@
+using System;
+using System.Linq;
+using CyvolinApi;
+using Xunit;
+using static CyvolinApi.Store;
+
+namespace Cyvolin.Tests.Jobs
+{
+    /// <summary>
+    /// Jobs 20-30 of JOBS.md: points (QR scan, balance and movements), notifications, contact us, about,
+    /// the profile and what it opens, each done through the Phone against CyvolinApi.
+    /// </summary>
+    public class AccountTests
+    {
+        static Harness Home()
+        {
+            var h = new Harness();
+            h.Type("Username", Harness.Email);
+            h.Type("Password", Harness.Password);
+            h.Tap("Sign In");
+            return h;
+        }
+
+        /// <summary>Home, then the profile (the initials of the seeded user).</summary>
+        static Harness Profile()
+        {
+            var h = Home();
+            h.Tap("\"TT\"");
+            return h;
+        }
+
+        /// <summary>Opens a flyout entry.</summary>
+        static void Menu(Harness h, string entry)
+        {
+            h.Screen.Menu();
+            h.Screen.Tap(h.Screen.Find(entry));
+        }
+
+        static System.Text.Json.Nodes.JsonObject Tester(Harness h) => h.Store.User(1);
+
+        [Fact]
+        public void ScanQrCode_AddsItsPointsOnce()
+        {
+            using var h = Home();
+            h.Tap("Scan a QR code");
+            h.Screen.Scan("CYV-WELCOME-2026");
+            Assert.Contains("You have earned 100 points.", h.Shown);
+            Assert.True(h.Screen.Find("button \"150\"") > 0, h.Screen.Render());
+
+            h.Tap("Scan a QR code");
+            h.Screen.Scan("CYV-WELCOME-2026");
+            Assert.Contains("You have already earned the points of this QR code.", h.Shown);
+            Assert.Equal(150, h.Store.MovementsOf(1).Sum(m => G<int>(m, "Points")));
+        }
+
+        [Theory]
+        [InlineData("NO-SUCH-CODE", "This QR code is not valid.")]
+        [InlineData("CYV-SUMMER-2025", "This QR code has expired.")]
+        [InlineData("CYV-LAUNCH-2029", "This QR code is not valid yet.")]
+        public void ScanQrCode_RefusesCodesThatGiveNoPoints(string code, string message)
+        {
+            using var h = Home();
+            h.Tap("Scan a QR code");
+            h.Screen.Scan(code);
+            Assert.Contains(message, h.Shown);
+            Assert.True(h.Screen.Find("button \"50\"") > 0, h.Screen.Render());
+        }
+
+        [Fact]
+        public void Points_BalanceAndMovements_FilteredByDate()
+        {
+            using var h = Home();
+            h.Tap("Scan a QR code");
+            h.Screen.Scan("CYV-STORE-500");
+            h.Tap("button \"550\"");
+            var page = h.Screen.Render();
+            Assert.Contains("550 pts", page);
+            Assert.Contains("In-store purchase", page);
+            Assert.Contains("Sign-up bonus", page);
+
+            h.Screen.Toggle(h.Screen.Find("switch off"));
+            h.Screen.Pick(h.Screen.Find("date"), DateTime.Today.ToString("yyyy-MM-dd"));
+            Assert.DoesNotContain("In-store purchase", h.Screen.Render());   // a new range clears the list until refreshed
+            h.Tap("\U000F0450");
+            page = h.Screen.Render();
+            Assert.Contains("In-store purchase", page);
+            Assert.DoesNotContain("Sign-up bonus", page);                   // 1 Nov 2026, before the range
+        }
+
+        [Fact]
+        public void Notifications_ReadOneThenMarkAllRead()
+        {
+            using var h = Home();
+            h.Tap("button \"5\"");
+            h.Tap("Redeem your points");
+            Assert.Contains("New gift items are waiting.", h.Screen.Render());
+            Assert.Equal(4, h.Store.Unread(1));
+            h.Tap("View Gifts");                                           // the notification's action opens its target
+            Assert.Contains("Travel kit", h.Screen.Render());
+
+            h.Screen.Back();
+            h.Screen.Back();
+            h.Tap("Mark All as Read");
+            h.Screen.Back();
+            Assert.Equal(0, h.Screen.Find("button \"5\""));
+            Assert.Equal(0, h.Screen.Find("button \"4\""));
+            Assert.Equal(0, h.Store.Unread(1));
+        }
+
+        [Fact]
+        public void ContactUs_StoresTheMessage_EmptyTextRefused()
+        {
+            using var h = Home();
+            Menu(h, "About");
+            h.Tap("Contact Us");
+            h.Tap("Submit");
+            Assert.Contains("Content is required.", h.Shown);
+            Assert.Empty(h.Store.Contacts);
+
+            h.Screen.Type(h.Screen.Find("entry"), "Hello");
+            h.Screen.Type(h.Screen.Find("editor"), "I love the app");
+            h.Tap("Submit");
+            Assert.Contains("Thank you Tess, your message has been sent.", h.Shown);
+            var sent = Assert.Single(h.Store.Contacts);
+            Assert.Equal("I love the app", G<string>(sent, "Content"));
+        }
+
+        [Fact]
+        public void About_ThemeSwitchKeptAfterRestart_LinkAndShareOpen()
+        {
+            using var h = Home();
+            Menu(h, "About");
+            h.Tap("FAQ");
+            h.Tap("Share the App");
+            Assert.Contains("faq.html", h.Shown);
+            Assert.Contains("share: ", h.Shown);
+            Assert.Contains("Dark", h.Screen.Render());
+            h.Tap("Theme");
+            Assert.Contains("Light", h.Screen.Render());
+
+            h.Restart();
+            Menu(h, "About");
+            Assert.Contains("Light", h.Screen.Render());
+        }
+
+        [Theory]
+        [InlineData("Save", "Tessa")]
+        [InlineData("Cancel", "Tess")]
+        public void Profile_NicknameEdited_SavedOrCancelled(string button, string nickname)
+        {
+            using var h = Profile();
+            Phone.Host.Answers.Enqueue("Tessa");
+            h.Tap("Nickname");
+            h.Tap(button);
+            Assert.Equal(nickname, G<string>(Tester(h), "Nickname"));
+            Assert.Contains(nickname, h.Screen.Render());
+            Assert.Equal(0, h.Screen.Find("Save"));
+        }
+
+        [Fact]
+        public void Profile_BirthdayPickedWithTheDatePicker_Saved()
+        {
+            using var h = Profile();
+            h.Tap("Date of Birth");
+            h.Screen.Pick(h.Screen.Find("picker \"Year\""), "1991");
+            h.Tap("Accept");
+            Assert.Contains("01 May 1991", h.Screen.Render());
+            h.Tap("Save");
+            Assert.Equal(new DateTime(1991, 5, 1), G<DateTime>(Tester(h), "DateOfBirth"));
+        }
+
+        [Fact]
+        public void Profile_EmailChange_SavedOnceTheOtpIsEntered()
+        {
+            using var h = Profile();
+            Phone.Host.Answers.Enqueue("tess.new@example.com");
+            h.Tap("Email");
+            h.Tap("Save");
+            Assert.Equal("tester@example.com", G<string>(Tester(h), "Email"));   // not before the code
+
+            var code = h.Store.Otps.Values.Single().Code.ToString("D4");
+            int first = h.Screen.Find("entry");
+            for (int i = 0; i < 4; i++) h.Screen.Type(first + i, code[i].ToString());
+            Assert.Equal("tess.new@example.com", G<string>(Tester(h), "Email"));
+            Assert.Equal(0, h.Screen.Find("Save"));
+        }
+
+        [Fact]
+        public void Profile_ChangePassword_NewOneSignsIn()
+        {
+            using var h = Profile();
+            h.Tap("Change Password");
+            h.Screen.Type(h.Screen.Find("entry"), Harness.Password);
+            h.Screen.Type(h.Screen.Find("entry") + 1, "NewPass#99");
+            h.Screen.Type(h.Screen.Find("entry") + 2, "NewPass#99");
+            h.Tap("Accept");
+            Assert.Contains("Your password has been changed.", h.Shown);
+
+            Menu(h, "Sign Out");
+            h.Type("Username", Harness.Email);
+            h.Type("Password", "NewPass#99");
+            h.Tap("Sign In");
+            Assert.Contains("Hello Tess", h.Screen.Render());
+        }
+
+        [Fact]
+        public void Profile_NotificationPreferences_SavedWithTheProfile()
+        {
+            using var h = Profile();
+            h.Tap("Notification Preferences");
+            h.Tap("Recipes");
+            h.Screen.Tap(1);                                                  // back
+            h.Tap("Save");
+            Assert.False(G<bool>(Tester(h), "IsAgreeNotifications_Recipes"));
+            Assert.True(G<bool>(Tester(h), "IsAgreeNotifications_Events"));
+        }
+
+        [Theory]
+        [InlineData("Dairy", new[] { 1, 5, 6 }, "Nuts, Dairy")]
+        [InlineData("None", new[] { 1 }, "N/A")]
+        public void Profile_Allergens_SavedWithTheProfile(string tap, int[] profiles, string shown)
+        {
+            using var h = Profile();
+            h.Tap("Allergens");
+            h.Tap(tap);
+            h.Tap("Accept");
+            Assert.True(h.Screen.Find("Allergens | " + shown) > 0, h.Screen.Render());
+            h.Tap("Save");
+            Assert.Equal(profiles, Ints(Tester(h), "ProductProfileIDs").OrderBy(i => i));
+        }
+
+        [Fact]
+        public void AccountRemoval_NeedsAReason_ThenTheAccountIsRefusedAtLogin()
+        {
+            using var h = Profile();
+            h.Tap("Account Removal Request");
+            h.Tap("Submit");
+            Assert.Contains("Reason is required.", h.Shown);
+            Assert.Empty(h.Store.Removals);
+
+            h.Screen.Pick(h.Screen.Find("picker"), "Privacy concerns");
+            h.Tap("Submit");
+            Assert.Contains("Your account removal request has been sent.", h.Shown);
+            Assert.Equal(2, G<int>(Assert.Single(h.Store.Removals), "ReasonID"));
+
+            Menu(h, "Sign Out");
+            h.Type("Username", Harness.Email);
+            h.Type("Password", Harness.Password);
+            h.Tap("Sign In");
+            Assert.Contains("This account has been deactivated.", h.Shown);
+            Assert.Equal(0, h.Screen.Find("Hello Tess"));
+        }
+    }
+}

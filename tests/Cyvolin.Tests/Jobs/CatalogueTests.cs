@@ -1,0 +1,173 @@
+using System.IO;
+using System.Linq;
+using CyvolinApi;
+using Phone;
+using Xunit;
+
+namespace Cyvolin.Tests.Jobs
+{
+    /// <summary>
+    /// Jobs 7-14 and 17 of JOBS.md: home, the beauty tip and recipe catalogues, a tip's like, comments,
+    /// snap and send, a recipe and a product, each done through the Phone against CyvolinApi.
+    /// </summary>
+    public class CatalogueTests
+    {
+        static Harness SignedIn()
+        {
+            var h = new Harness();
+            h.Type("Username", Harness.Email);
+            h.Type("Password", Harness.Password);
+            h.Tap("Sign In");
+            return h;
+        }
+
+        static void Menu(Harness h, string entry)
+        {
+            h.Screen.Menu();
+            h.Screen.Tap(h.Screen.Find(entry));   // Harness.Tap renders the page first, which leaves the menu
+        }
+
+        static void Open(Harness h, string menuEntry, string item)
+        {
+            Menu(h, menuEntry);
+            h.Tap(item);
+        }
+
+        [Fact]
+        public void Home_ShowsTheRunningFeaturedProductsPromosAndEvents_AndATapOpensTheProduct()
+        {
+            using var h = SignedIn();
+            var home = h.Screen.Render();
+
+            foreach (var shown in new[] { "Hello Tess", "Our best-selling face cream.", "New: almond butter.",
+                                          "Argan Hair Oil", "Oat Flour", "Winter skincare workshop", "Spring cooking class" })
+                Assert.Contains(shown, home);
+            Assert.DoesNotContain("Summer yogurt (ended).", home);   // featured product past its end date
+            Assert.DoesNotContain("Greek Yogurt", home);             // its promo ended too
+
+            h.Tap("Argan Hair Oil");
+            Assert.Contains("Cold-pressed organic argan oil", h.Screen.Render());
+        }
+
+        [Fact]
+        public void BeautyTips_ListsNewestFirst_AndACategoryNarrowsTheLists()
+        {
+            using var h = SignedIn();
+            Menu(h, "Beauty Tips");
+            var list = h.Screen.Render();
+            var fresh = list.Substring(list.IndexOf("New"), list.IndexOf("Popular") - list.IndexOf("New"));
+            Assert.True(fresh.IndexOf("Shiny hair") < fresh.IndexOf("Morning glow") && fresh.IndexOf("Morning glow") < fresh.IndexOf("Calm skin"), list);
+
+            h.Tap("Search");
+            h.Tap("Hair");
+            list = h.Screen.Render();
+            Assert.Contains("Shiny hair in 5 minutes", list);
+            Assert.DoesNotContain("Morning glow routine", list);
+
+            h.Tap("Clear");
+            Assert.Contains("Morning glow routine", h.Screen.Render());
+        }
+
+        [Fact]
+        public void BeautyTip_LikeThenUnlike_CountFollowsAndStaysOnTheServer()
+        {
+            using var h = SignedIn();
+            Open(h, "Beauty Tips", "Morning glow routine");
+            Assert.Contains("Three minutes to a fresh face.", h.Screen.Render());
+            Assert.Contains("Aloe Face Cream", h.Screen.Render());   // the tip's product
+
+            h.Tap("button \"0\"");                                   // like
+            Assert.Single(h.Store.Reactions, r => !Store.G<bool>(r, "IsDeleted"));
+            h.Screen.Back();
+            h.Tap("Morning glow routine");
+            Assert.True(h.Screen.Find("button \"1\"") > 0, h.Screen.Render());
+
+            h.Tap("button \"1\"");                                   // un-like
+            Assert.True(h.Screen.Find("button \"0\"") > 0, h.Screen.Render());
+            Assert.All(h.Store.Reactions, r => Assert.True(Store.G<bool>(r, "IsDeleted")));
+        }
+
+        [Fact]
+        public void Comment_AddedEditedDeleted_AndTheCountFollows()
+        {
+            using var h = SignedIn();
+            Open(h, "Recipes", "Oat pancakes");
+            int comment = h.Screen.Find("button \"0\"") + 1;         // like, then comment
+            h.Screen.Tap(comment);
+
+            h.Type("Write a comment", "Lovely recipe");
+            h.Screen.Tap(h.Screen.Find("Write a comment") + 1);     // send
+            Assert.Equal("Lovely recipe", Store.G<string>(h.Store.Comments.Single(), "Text"));
+            Assert.Contains("Lovely recipe", h.Screen.Render());
+
+            h.Tap("swipe \"Edit\"");
+            h.Type("Write a comment", "Lovely, quick recipe");
+            h.Screen.Tap(h.Screen.Find("Write a comment") + 1);
+            Assert.Equal("Lovely, quick recipe", Store.G<string>(h.Store.Comments.Single(), "Text"));
+
+            h.Screen.Tap(1);                                         // back to the recipe
+            Assert.Equal(comment, h.Screen.Find("button \"1\""));
+            h.Screen.Tap(comment);
+
+            Host.Answers.Enqueue("Yes");
+            h.Tap("swipe \"Delete\"");
+            Assert.True(Store.G<bool>(h.Store.Comments.Single(), "IsDeleted"));
+            Assert.DoesNotContain("Lovely, quick recipe", h.Screen.Render());
+            h.Screen.Tap(1);
+            Assert.Equal(comment, h.Screen.Find("button \"0\"") + 1);
+        }
+
+        [Fact]
+        public void SnapAndSend_ThePictureTakenIsStoredForTheRecipe()
+        {
+            using var h = SignedIn();
+            var picture = Path.Combine(h.DataDir, "photo.jpg");
+            File.WriteAllBytes(picture, new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 0xFF, 0xD9 });
+            Open(h, "Recipes", "Oat pancakes");
+
+            h.Tap("toolbar");                                        // the camera
+            Host.Answers.Enqueue("1");                               // take a picture
+            Host.Answers.Enqueue(picture);
+            h.Screen.Tap(1);
+            h.Type("Write a comment (optional)", "My pancakes");
+            h.Tap("Accept");
+
+            var snap = h.Store.Snaps.Single();
+            Assert.Equal("Oat pancakes", Store.G<string>(snap, "Title"));
+            Assert.Equal("My pancakes", Store.G<string>(snap, "Comments"));
+            Assert.Equal(File.ReadAllBytes(picture), h.Store.Pictures.Values.Single());
+        }
+
+        [Fact]
+        public void Recipe_ShowsItsStepsAndProducts_AndAProductIconOpensTheProduct()
+        {
+            using var h = SignedIn();
+            Open(h, "Recipes", "Oat pancakes");
+            var recipe = h.Screen.Render();
+            foreach (var shown in new[] { "Fluffy gluten-free pancakes.", "Mix", "Whisk 200 g oat flour", "Fry", "Oat Flour", "Greek Yogurt" })
+                Assert.Contains(shown, recipe);
+
+            h.Tap("\uF12E");                                         // the first product's icon
+            Assert.Contains("Stone-ground gluten-free oat flour.", h.Screen.Render());
+            Assert.Empty(h.Store.Reactions);                         // the recipe was not liked
+        }
+
+        [Fact]
+        public void Product_ShowsItsTryMeItemsAndOutlets_AndATryMeItemOpens()
+        {
+            using var h = SignedIn();
+            h.Tap("Our best-selling face cream.");
+            Assert.Contains("Aloe Face Cream", h.Screen.Render());
+
+            h.Tap("Promos");
+            Assert.Contains("Harbour Pharmacy", h.Screen.Render());
+            h.Tap("Try Me");
+            var tryMe = h.Screen.Render();
+            Assert.Contains("Morning glow routine", tryMe);
+            Assert.DoesNotContain("Shiny hair", tryMe);              // a tip of another product
+
+            h.Tap("Calm skin at night");
+            Assert.Contains("An evening routine for sensitive skin.", h.Screen.Render());
+        }
+    }
+}

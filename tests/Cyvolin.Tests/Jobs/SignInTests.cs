@@ -1,0 +1,190 @@
+using System.Linq;
+using CyvolinApi;
+using Cyvolin.Models;
+using Cyvolin.Services;
+using Cyvolin.ViewModels;
+using Phone;
+using Xunit;
+
+namespace Cyvolin.Tests.Jobs
+{
+    /// <summary>Jobs 1-6, 31, 32: signing in, signing up, signing out and push, through the phone.</summary>
+    public class SignInTests
+    {
+        const string TessGuid = "a93d9b67-89d6-4497-b5ca-1578a7d33e64", VeganGuid = "e9a60c35-2792-494e-a08f-87c827b3ea45";
+
+        static void SignIn(Harness h, string email, string password)
+        {
+            h.Type("Username", email);
+            h.Type("Password", password);
+            h.Tap("Sign In");
+        }
+
+        static void SignOut(Harness h)
+        {
+            h.Screen.Menu();
+            h.Screen.Tap(h.Screen.Find("Sign Out"));    // not h.Tap: its message renders the page over the menu
+        }
+
+        /// <summary>Types the code the server mailed (its log) into the four OTP boxes; the last one submits.</summary>
+        static void EnterOtp(Harness h)
+        {
+            string code = h.Store.Otps.Values.Last().Code.ToString();
+            int first = h.Screen.Find("entry");
+            for (int i = 0; i < 4; i++) h.Screen.Type(first + i, code[i].ToString());
+        }
+
+        [Fact]
+        public void EmailLogin_OpensTheShellWithTheNickname()
+        {
+            using var h = new Harness();
+            SignIn(h, Harness.Email, Harness.Password);
+            Assert.Contains("Hello Tess", h.Screen.Render());
+            Assert.Contains("Hello Tess", h.Restart().Render());      // job 1: a signed-in start opens the shell
+        }
+
+        [Theory]
+        [InlineData(Harness.Email, "wrong", "The password is wrong.")]
+        [InlineData("nobody@example.com", Harness.Password, "The user was not found.")]
+        public void EmailLogin_Refused_SaysWhy(string email, string password, string message)
+        {
+            using var h = new Harness();
+            SignIn(h, email, password);
+            Assert.Contains(message, h.Shown);
+            Assert.Contains("Sign In", h.Screen.Render());
+        }
+
+        [Fact]
+        public void EmailLogin_EmptyFields_AreRequired()
+        {
+            using var h = new Harness();
+            h.Tap("Sign In");
+            var page = h.Screen.Render();
+            Assert.Contains("Username is required.", page);
+            Assert.Contains("Password is required.", page);
+            Assert.Empty(h.Store.Sessions);
+        }
+
+        [Fact]
+        public void Guest_OpensTheShell_AndSignsOut()
+        {
+            using var h = new Harness();
+            h.Tap("Continue as guest");
+            Assert.Contains("Sign Out", h.Screen.Menu());
+            h.Screen.Tap(h.Screen.Find("Sign Out"));
+            Assert.Contains("Continue as guest", h.Screen.Render());
+        }
+
+        [Fact]
+        public void ForgotPassword_WithOtp_NewPasswordWorksAtNextLogin()
+        {
+            using var h = new Harness();
+            h.Tap("Forgot Password");
+            h.Type("Email", Harness.Email);
+            int next = h.Screen.Find("Email") + 1;
+            h.Screen.Type(next, "NewPass#123");
+            h.Screen.Type(next + 1, "NewPass#123");
+            h.Tap("Accept");
+            EnterOtp(h);
+            Assert.Contains("Please sign in with your new password", h.Shown);
+
+            SignIn(h, Harness.Email, "NewPass#123");
+            Assert.Contains("Hello Tess", h.Screen.Render());
+        }
+
+        [Fact]
+        public void SignUp_FourSteps_ThenLogsInAgain()
+        {
+            using var h = new Harness();
+            h.Tap("Sign Up Now");
+            h.Tap("Next");
+            Assert.Contains("First Name is required.", h.Shown);
+
+            h.Type("First Name", "Ann", enter: true);
+            h.Type("Last Name", "Lee");
+            h.Screen.Toggle(h.Screen.Find("Female"));
+            h.Screen.Pick(h.Screen.Find("Month"), "May");
+            h.Screen.Pick(h.Screen.Find("Day"), "3");
+            h.Type("Password", "Secret#123");
+            h.Type("Confirm Password", "Secret#123");
+            h.Tap("Next");
+            h.Type("Email", "ann@example.com");
+            h.Tap("Next");
+            EnterOtp(h);
+            Assert.Contains("Vegan", h.Screen.Render());       // preferences
+            h.Tap("Next");
+            int none = h.Screen.Find("tap \"None\"") - 1;
+            Assert.Contains($"[{none}] check box [x]", h.Screen.Render());
+            h.Tap("Nuts");                                      // an allergen clears "None"
+            Assert.Contains($"[{none}] check box [ ]", h.Screen.Render());
+            h.Tap("I have read");
+            h.Tap("Next");
+            Assert.Contains("Hello Ann", h.Screen.Render());
+
+            SignOut(h);
+            SignIn(h, "ann@example.com", "Secret#123");
+            Assert.Contains("Hello Ann", h.Screen.Render());
+        }
+
+        [Theory]
+        [InlineData("g-1", Harness.Email, "Tess", "Hello Tess")]                  // known by e-mail: linked, signed in
+        [InlineData("g-2", "neo@example.com", "Neo", "entry \"First Name\": Neo")]  // unknown: sign-up prefilled
+        public void GoogleSignIn(string id, string email, string givenName, string shown)
+        {
+            using var h = new Harness();
+            Host.Answers.Enqueue($"{{\"Id\":\"{id}\",\"Email\":\"{email}\",\"GivenName\":\"{givenName}\",\"FamilyName\":\"Lee\"}}");
+            h.Tap("Google");
+            Assert.Contains(shown, h.Screen.Render());
+        }
+
+        [Fact]
+        public void GoogleSignUp_WithoutPassword_SignsInAgainWithGoogle()
+        {
+            using var h = new Harness();
+            const string account = "{\"Id\":\"g-3\",\"Email\":\"neo@example.com\",\"GivenName\":\"Neo\",\"FamilyName\":\"Lee\"}";
+            Host.Answers.Enqueue(account);
+            h.Tap("Google");
+            h.Screen.Toggle(h.Screen.Find("Other"));
+            h.Screen.Pick(h.Screen.Find("Month"), "May");
+            h.Screen.Pick(h.Screen.Find("Day"), "3");
+            h.Tap("Next");                                                // no password, no OTP
+            h.Tap("Next");
+            h.Tap("Next");
+            h.Tap("I have read");
+            h.Tap("Next");
+            Assert.Contains("Hello Neo", h.Screen.Render());
+
+            SignOut(h);
+            Host.Answers.Enqueue(account);
+            h.Tap("Google");
+            Assert.Contains("Hello Neo", h.Screen.Render());
+        }
+
+        [Fact]
+        public void SignOut_ClosesTheSession_AndShowsLogin()
+        {
+            using var h = new Harness();
+            SignIn(h, Harness.Email, Harness.Password);
+            SignOut(h);
+            Assert.Contains("Continue as guest", h.Screen.Render());
+            Assert.Equal(2, Store.G<int>(h.Store.Sessions.Single(), "StatusID"));
+        }
+
+        [Fact]
+        public void Push_RegisteredAtLogin_RemovedAtSignOut_TapOpensNotification()
+        {
+            using var h = new Harness();
+            SignIn(h, Harness.Email, Harness.Password);
+            var tags = h.Store.Installations.Values.Single()["tags"].AsArray().Select(t => t.ToString());
+            Assert.Contains(TessGuid, tags);
+            Assert.Contains(VeganGuid, tags);                             // her preference
+
+            Host.Loop.Invoke(() => ViewModelLocator.Resolve<IPushNotificationActionService>()
+                .TriggerAction(new FSMNotification_Mobile { FSMNotificationID = 1 }));
+            Assert.Contains("Welcome to Cyvolin", h.Screen.WaitIdle().Render());
+
+            SignOut(h);
+            Assert.Empty(h.Store.Installations);
+        }
+    }
+}
