@@ -12,14 +12,7 @@ namespace Cyvolin.Tests.Jobs
     /// </summary>
     public class AccountTests
     {
-        static Harness Home()
-        {
-            var h = new Harness();
-            h.Type("Username", Harness.Email);
-            h.Type("Password", Harness.Password);
-            h.Tap("Sign In");
-            return h;
-        }
+        static Harness Home() => new Harness().SignIn();
 
         /// <summary>Home, then the profile (the initials of the seeded user).</summary>
         static Harness Profile()
@@ -27,13 +20,6 @@ namespace Cyvolin.Tests.Jobs
             var h = Home();
             h.Tap("\"TT\"");
             return h;
-        }
-
-        /// <summary>Opens a flyout entry.</summary>
-        static void Menu(Harness h, string entry)
-        {
-            h.Screen.Menu();
-            h.Screen.Tap(h.Screen.Find(entry));
         }
 
         static System.Text.Json.Nodes.JsonObject Tester(Harness h) => h.Store.User(1);
@@ -111,7 +97,7 @@ namespace Cyvolin.Tests.Jobs
         public void ContactUs_StoresTheMessage_EmptyTextRefused()
         {
             using var h = Home();
-            Menu(h, "About");
+            h.Menu("About");
             h.Tap("Contact Us");
             h.Tap("Submit");
             Assert.Contains("Content is required.", h.Shown);
@@ -129,7 +115,7 @@ namespace Cyvolin.Tests.Jobs
         public void About_ThemeSwitchKeptAfterRestart_LinkAndShareOpen()
         {
             using var h = Home();
-            Menu(h, "About");
+            h.Menu("About");
             h.Tap("FAQ");
             h.Tap("Share the App");
             Assert.Contains("faq.html", h.Shown);
@@ -139,7 +125,7 @@ namespace Cyvolin.Tests.Jobs
             Assert.Contains("Light", h.Screen.Render());
 
             h.Restart();
-            Menu(h, "About");
+            h.Menu("About");
             Assert.Contains("Light", h.Screen.Render());
         }
 
@@ -196,7 +182,7 @@ namespace Cyvolin.Tests.Jobs
             h.Tap("Accept");
             Assert.Contains("Your password has been changed.", h.Shown);
 
-            Menu(h, "Sign Out");
+            h.Menu("Sign Out");
             h.Type("Username", Harness.Email);
             h.Type("Password", "NewPass#99");
             h.Tap("Sign In");
@@ -243,7 +229,7 @@ namespace Cyvolin.Tests.Jobs
             Assert.Contains("Your account removal request has been sent.", h.Shown);
             Assert.Equal(2, G<int>(Assert.Single(h.Store.Removals), "ReasonID"));
 
-            Menu(h, "Sign Out");
+            h.Menu("Sign Out");
             h.Type("Username", Harness.Email);
             h.Type("Password", Harness.Password);
             h.Tap("Sign In");

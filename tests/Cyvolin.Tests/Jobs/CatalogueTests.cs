@@ -12,24 +12,11 @@ namespace Cyvolin.Tests.Jobs
     /// </summary>
     public class CatalogueTests
     {
-        static Harness SignedIn()
-        {
-            var h = new Harness();
-            h.Type("Username", Harness.Email);
-            h.Type("Password", Harness.Password);
-            h.Tap("Sign In");
-            return h;
-        }
-
-        static void Menu(Harness h, string entry)
-        {
-            h.Screen.Menu();
-            h.Screen.Tap(h.Screen.Find(entry));   // Harness.Tap renders the page first, which leaves the menu
-        }
+        static Harness SignedIn() => new Harness().SignIn();
 
         static void Open(Harness h, string menuEntry, string item)
         {
-            Menu(h, menuEntry);
+            h.Menu(menuEntry);
             h.Tap(item);
         }
 
@@ -53,7 +40,7 @@ namespace Cyvolin.Tests.Jobs
         public void BeautyTips_ListsNewestFirst_AndACategoryNarrowsTheLists()
         {
             using var h = SignedIn();
-            Menu(h, "Beauty Tips");
+            h.Menu("Beauty Tips");
             var list = h.Screen.Render();
             var fresh = list.Substring(list.IndexOf("New"), list.IndexOf("Popular") - list.IndexOf("New"));
             Assert.True(fresh.IndexOf("Shiny hair") < fresh.IndexOf("Morning glow") && fresh.IndexOf("Morning glow") < fresh.IndexOf("Calm skin"), list);

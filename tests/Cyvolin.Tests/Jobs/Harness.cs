@@ -52,6 +52,22 @@ namespace Cyvolin.Tests.Jobs
         /// <summary>What the phone showed outside the page (alerts, toasts, opened links), newest last.</summary>
         public string Shown { get { lock (Host.Log) return string.Join("\n", Host.Log); } }
 
+        /// <summary>Signs in on the login page.</summary>
+        public Harness SignIn(string email = Email, string password = Password)
+        {
+            Type("Username", email);
+            Type("Password", password);
+            Tap("Sign In");
+            return this;
+        }
+
+        /// <summary>Opens an entry of the shell's flyout.</summary>
+        public Screen Menu(string entry)
+        {
+            Screen.Menu();
+            return Tap(entry);
+        }
+
         /// <summary>Taps the item whose line holds text; fails when the screen has none.</summary>
         public Screen Tap(string text)
         {

@@ -11,12 +11,8 @@ namespace Cyvolin.Tests.Jobs
         /// <summary>Signs in with the seeded account and opens a flyout entry.</summary>
         static Harness Open(string menu)
         {
-            var h = new Harness();
-            h.Type("Username", Harness.Email);
-            h.Type("Password", Harness.Password);
-            h.Tap("Sign In");
-            h.Screen.Menu();
-            h.Screen.Tap(h.Screen.Find(menu));                   // not h.Tap: its message renders the page first
+            var h = new Harness().SignIn();
+            h.Menu(menu);
             return h;
         }
 

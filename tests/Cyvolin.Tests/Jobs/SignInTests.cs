@@ -13,18 +13,8 @@ namespace Cyvolin.Tests.Jobs
     {
         const string TessGuid = "a93d9b67-89d6-4497-b5ca-1578a7d33e64", VeganGuid = "e9a60c35-2792-494e-a08f-87c827b3ea45";
 
-        static void SignIn(Harness h, string email, string password)
-        {
-            h.Type("Username", email);
-            h.Type("Password", password);
-            h.Tap("Sign In");
-        }
 
-        static void SignOut(Harness h)
-        {
-            h.Screen.Menu();
-            h.Screen.Tap(h.Screen.Find("Sign Out"));    // not h.Tap: its message renders the page over the menu
-        }
+        static void SignOut(Harness h) => h.Menu("Sign Out");
 
         /// <summary>Types the code the server mailed (its log) into the four OTP boxes; the last one submits.</summary>
         static void EnterOtp(Harness h)
@@ -38,7 +28,7 @@ namespace Cyvolin.Tests.Jobs
         public void EmailLogin_OpensTheShellWithTheNickname()
         {
             using var h = new Harness();
-            SignIn(h, Harness.Email, Harness.Password);
+            h.SignIn();
             Assert.Contains("Hello Tess", h.Screen.Render());
             Assert.Contains("Hello Tess", h.Restart().Render());      // job 1: a signed-in start opens the shell
         }
@@ -49,7 +39,7 @@ namespace Cyvolin.Tests.Jobs
         public void EmailLogin_Refused_SaysWhy(string email, string password, string message)
         {
             using var h = new Harness();
-            SignIn(h, email, password);
+            h.SignIn(email, password);
             Assert.Contains(message, h.Shown);
             Assert.Contains("Sign In", h.Screen.Render());
         }
@@ -88,7 +78,7 @@ namespace Cyvolin.Tests.Jobs
             EnterOtp(h);
             Assert.Contains("Please sign in with your new password", h.Shown);
 
-            SignIn(h, Harness.Email, "NewPass#123");
+            h.SignIn(Harness.Email, "NewPass#123");
             Assert.Contains("Hello Tess", h.Screen.Render());
         }
 
@@ -122,7 +112,7 @@ namespace Cyvolin.Tests.Jobs
             Assert.Contains("Hello Ann", h.Screen.Render());
 
             SignOut(h);
-            SignIn(h, "ann@example.com", "Secret#123");
+            h.SignIn("ann@example.com", "Secret#123");
             Assert.Contains("Hello Ann", h.Screen.Render());
         }
 
@@ -164,7 +154,7 @@ namespace Cyvolin.Tests.Jobs
         public void SignOut_ClosesTheSession_AndShowsLogin()
         {
             using var h = new Harness();
-            SignIn(h, Harness.Email, Harness.Password);
+            h.SignIn();
             SignOut(h);
             Assert.Contains("Continue as guest", h.Screen.Render());
             Assert.Equal(2, Store.G<int>(h.Store.Sessions.Single(), "StatusID"));
@@ -174,7 +164,7 @@ namespace Cyvolin.Tests.Jobs
         public void Push_RegisteredAtLogin_RemovedAtSignOut_TapOpensNotification()
         {
             using var h = new Harness();
-            SignIn(h, Harness.Email, Harness.Password);
+            h.SignIn();
             var tags = h.Store.Installations.Values.Single()["tags"].AsArray().Select(t => t.ToString());
             Assert.Contains(TessGuid, tags);
             Assert.Contains(VeganGuid, tags);                             // her preference
