@@ -225,6 +225,9 @@ namespace Phone
                 case Button b:
                     Add(depth, $"button \"{b.Text}\"" + Image(b.ImageSource) + Off(b), tap: () => b.SendClicked());
                     return;
+                case Image img:
+                    if (img.Source is UriImageSource u) Line(depth, $"picture {u.Uri}");
+                    return;
                 case ImageButton ib:
                     Add(depth, "image button" + Image(ib.Source) + Off(ib), tap: () => ib.SendClicked());
                     return;
@@ -245,7 +248,7 @@ namespace Phone
                     Add(depth, "check box " + (cb.IsChecked ? "[x]" : "[ ]") + Off(cb), toggle: () => cb.IsChecked = !cb.IsChecked);
                     return;
                 case RadioButton rb:
-                    Add(depth, $"radio {(rb.IsChecked ? "(o)" : "( )")} {rb.Content}" + Off(rb), toggle: () => rb.IsChecked = true);
+                    Add(depth, $"radio {(rb.IsChecked ? "(o)" : "( )")} {rb.Content}" + Off(rb), tap: () => rb.IsChecked = true, toggle: () => rb.IsChecked = true);
                     return;
                 case Picker p:
                     Add(depth, $"picker \"{p.Title}\": {(p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "")}   ({string.Join(" | ", p.Items)})" + Off(p),

@@ -172,6 +172,21 @@ namespace Cyvolin.Tests.Jobs
         }
 
         [Fact]
+        public void Profile_GoogleLinkedThenUnlinked_SavedOnTheServer()
+        {
+            using var h = Profile();
+            Phone.Host.Answers.Enqueue("{\"Id\":\"g-77\",\"Email\":\"tester@example.com\",\"GivenName\":\"Tess\"}");
+            h.Tap("Google");
+            h.Tap("Save");
+            Assert.Equal("g-77", G<string>(Tester(h), "GoogleId"));
+
+            Phone.Host.Answers.Enqueue("Yes");
+            h.Tap("Google");
+            h.Tap("Save");
+            Assert.True(string.IsNullOrEmpty(G<string>(Tester(h), "GoogleId")));
+        }
+
+        [Fact]
         public void Profile_ChangePassword_NewOneSignsIn()
         {
             using var h = Profile();

@@ -140,6 +140,32 @@ namespace Cyvolin.Tests.Jobs
         }
 
         [Fact]
+        public void Recipes_PreferredProductsOnly_LeavesOutTheOthers()
+        {
+            using var h = SignedIn();
+            h.Menu("Recipes");
+            Assert.Contains("Yogurt parfait", h.Screen.Render());
+
+            h.Screen.Toggle(h.Screen.Find("switch off"));
+            var list = h.Screen.Render();
+            Assert.Contains("Oat pancakes", list);
+            Assert.DoesNotContain("Yogurt parfait", list);   // none of its products is in the tester's preferences
+        }
+
+        [Fact]
+        public void Image_AStepPictureOpensFullScreen_AndCloses()
+        {
+            using var h = SignedIn();
+            Open(h, "Recipes", "Oat pancakes");
+            h.Tap("tap");                                     // the first step's picture
+            Assert.IsType<Cyvolin.Views.ImageView>(h.Screen.CurrentPage);
+            Assert.Contains("picture https://storage.brandapp.example/recipes/mix.jpg", h.Screen.Render());
+
+            h.Screen.Tap(1);                                  // close
+            Assert.Contains("Fluffy gluten-free pancakes.", h.Screen.Render());
+        }
+
+        [Fact]
         public void Product_ShowsItsTryMeItemsAndOutlets_AndATryMeItemOpens()
         {
             using var h = SignedIn();
