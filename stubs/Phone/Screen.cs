@@ -54,7 +54,7 @@ namespace Phone
                     var path = Path();
                     foreach (var p in path) platformEnabled.SetValue(p, true);
                     var page = path.LastOrDefault();
-                    if (page == shown) return false;
+                    if (page == shown) return ShowListEnds(page);
                     shown?.SendDisappearing();
                     shown = page;
                     page?.SendAppearing();
@@ -63,6 +63,31 @@ namespace Phone
                 stale = true;
                 if (!changed) return this;
             }
+        }
+
+        readonly ConditionalWeakTable<ItemsView, object> endShown = new ConditionalWeakTable<ItemsView, object>();
+
+        /// <summary>
+        /// The whole list is on this screen, so its end is in view: as the phone does when the end
+        /// scrolls into view, a list that asks for it (RemainingItemsThreshold) is told, once for
+        /// each length, and loads more. Returns whether one was told.
+        /// </summary>
+        bool ShowListEnds(Element e)
+        {
+            bool told = false;
+            if (e is ItemsView iv && iv.IsVisible && iv.RemainingItemsThreshold >= 0)
+            {
+                int count = iv.ItemsSource?.Cast<object>().Count() ?? 0;
+                if (count > 0 && !(endShown.TryGetValue(iv, out var seen) && (int)seen == count))
+                {
+                    endShown.AddOrUpdate(iv, count);
+                    iv.SendRemainingItemsThresholdReached();
+                    told = true;
+                }
+            }
+            if (e != null)
+                foreach (var child in ((IElementController)e).LogicalChildren.ToList()) told |= ShowListEnds(child);
+            return told;
         }
 
         List<Page> Path()
