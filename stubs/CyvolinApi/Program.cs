@@ -190,7 +190,7 @@ public static class Program
             app.MapPost("api/usermobile/" + route, async (HttpRequest req) =>
             {
                 var u = store.UserBy(key, G<string>(await Body(req), "SearchText"));
-                return u == null ? Results.NotFound() : Removed(u) ? Results.StatusCode(403) : J(store.UserOut(u));
+                return u == null ? Results.NotFound() : J(store.UserOut(u));
             });
 
         app.MapPost("api/usermobile/UpdateProfile", async (HttpContext ctx) =>
@@ -339,7 +339,7 @@ public static class Program
             DateTimeOffset Start(JsonObject e) => G<DateTimeOffset>(e, "StartDateTimeUTC");
             if (bool.TryParse(top10, out var top) && top)
                 return J(Arr(events.Where(e => (G<DateTimeOffset?>(e, "EndDateTimeUTC") ?? Start(e)) >= store.Now()).OrderBy(Start).Take(10)));
-            return J(Arr(events.OrderByDescending(Start).Skip(Math.Max(0, skip)).Take(PageSize)));
+            return J(Arr(events.OrderByDescending(Start).Skip(Math.Max(0, skip)).Take(ListPageSize)));
         });
         app.MapGet("api/EventMobile/{id:int}", (int id) => Find(store.Events, "EventID", id) is { } e ? J(Clone(e)) : Results.NotFound());
 
@@ -452,7 +452,7 @@ public static class Program
             return J(Clone(c));
         });
 
-        // The account is marked removed at once: its sessions close, its tokens lose it, and login answers 403.
+        // The account is marked removed: its open session goes on, and its next sign-in answers 403.
         app.MapPost("api/AccountRemovalRequest", async (HttpContext ctx) =>
         {
             var b = await Body(ctx.Request);
@@ -465,12 +465,6 @@ public static class Program
             r["CreatedDate"] = store.Now();
             store.Removals.Add(r);
             u["IsRemoved"] = true;
-            foreach (var t in store.Tokens.Values.Where(t => t.UserID == uid)) t.UserID = null;
-            foreach (var s in store.Sessions.Where(s => G<int>(s, "UserID") == uid && G<int>(s, "StatusID") == 1))
-            {
-                s["StatusID"] = 2;
-                s["LogoutDate"] = store.Now();
-            }
             return J(Clone(r));
         });
 
@@ -489,7 +483,7 @@ public static class Program
             DateTime? from = G<DateTime?>(p, "DateFrom")?.Date, to = G<DateTime?>(p, "DateTo")?.Date;
             var list = store.MovementsOf(uid).Where(m => G<DateTime>(m, "TransactionDate").Date is var d && (from == null || d >= from) && (to == null || d <= to))
                 .OrderByDescending(m => G<DateTime>(m, "TransactionDate")).ThenByDescending(m => G<DateTimeOffset>(m, "CreatedDate"));
-            return J(Arr(list.Skip(Math.Max(0, G<int>(p, "Skip"))).Take(PageSize)));
+            return J(Arr(Page(list, p, MovementPageSize)));
         });
 
         const string N = "api/FSMNotification/Mobile/";
@@ -498,8 +492,7 @@ public static class Program
             var p = await Body(ctx.Request);
             int uid = UserOr(ctx, p);
             if (uid == 0) return Results.Unauthorized();
-            int take = G<int>(p, "Take") is > 0 and var t ? t : PageSize;
-            return J(Arr(store.NotificationsOf(uid).Skip(Math.Max(0, G<int>(p, "Skip"))).Take(take).Select(n => store.NotificationOut(n, uid))));
+            return J(Arr(Page(store.NotificationsOf(uid), p).Select(n => store.NotificationOut(n, uid))));
         });
         app.MapPost(N + "Detail", async (HttpContext ctx) =>
         {

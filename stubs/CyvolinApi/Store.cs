@@ -19,7 +19,8 @@ public record Kind(int Type, string IdKey, string Steps, string Products);
 public class Store
 {
     public static readonly JsonNodeOptions NodeOpts = new() { PropertyNameCaseInsensitive = true };
-    public const int PageSize = 10;
+    /// <summary>Page sizes the app counts on: beauty tips and recipes; other lists; point movements.</summary>
+    public const int PageSize = 10, ListPageSize = 30, MovementPageSize = 50;
     public static readonly TimeSpan OtpLifetime = TimeSpan.FromMinutes(5), TokenLifetime = TimeSpan.FromHours(1);
     public static readonly Kind Tip = new(1, "BeautyTipID", "BeautyTipSteps", "BeautyTipProducts");
     public static readonly Kind Rec = new(2, "RecipeID", "RecipeSteps", "RecipeProducts");
@@ -67,8 +68,9 @@ public class Store
     public static bool Published(JsonObject o) => G<bool?>(o, "IsPublished") != false;
     public bool Active(JsonObject o) =>
         (o["StartDate"] == null || G<DateTimeOffset>(o, "StartDate") <= Now()) && (o["EndDate"] == null || Now() <= G<DateTimeOffset>(o, "EndDate"));
-    public static IEnumerable<JsonObject> Page(IEnumerable<JsonObject> items, JsonNode p) =>
-        G<bool>(p, "IsTop10") ? items.Take(10) : items.Skip(Math.Max(0, G<int>(p, "Skip"))).Take(PageSize);
+    /// <summary>The top 10, or a page from Skip of the request's Take, or of <paramref name="size"/> where it sends none.</summary>
+    public static IEnumerable<JsonObject> Page(IEnumerable<JsonObject> items, JsonNode p, int size = ListPageSize) =>
+        G<bool>(p, "IsTop10") ? items.Take(10) : items.Skip(Math.Max(0, G<int>(p, "Skip"))).Take(G<int>(p, "Take") is > 0 and var t ? t : size);
 
     // ---- users
     public JsonObject User(int id) => Find(Users, "UserID", id);
@@ -138,7 +140,10 @@ public class Store
     public JsonObject ProductOut(JsonObject p)
     {
         var o = Clone(p);
-        var cats = Ints(p, "ProductOnlineCategoryIDs").Select(id => G<string>(Find(OnlineCategories, "ProductOnlineCategoryID", id), "Description")).ToList();
+        // The path of the product's own (first) category: its parents at Level1 and Level2, then itself.
+        var own = Find(OnlineCategories, "ProductOnlineCategoryID", Ints(p, "ProductOnlineCategoryIDs").FirstOrDefault());
+        var cats = new[] { G<int>(own, "Level1"), G<int>(own, "Level2") }.Where(id => id != 0 && id != G<int>(own, "ProductOnlineCategoryID"))
+            .Select(id => Find(OnlineCategories, "ProductOnlineCategoryID", id)).Append(own).Where(c => c != null).Select(c => G<string>(c, "Description")).ToList();
         for (int i = 0; i < 4; i++) o[$"ProductOnlineCategory{i + 1}"] = i < cats.Count ? cats[i] : null;
         o["ProductProfiles"] = Arr(Ints(p, "ProductProfileIDs").Select(id => Find(Profiles, "ProductProfileID", id)).Where(x => x != null));
         return o;

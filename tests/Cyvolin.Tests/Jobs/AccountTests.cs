@@ -74,6 +74,25 @@ namespace Cyvolin.Tests.Jobs
         }
 
         [Fact]
+        public void PointsAndNotifications_LongerThanAPage_LoadTheRest()
+        {
+            using var h = new Harness();
+            for (int i = 1; i <= 60; i++)
+            {
+                h.Store.Movements.Add(new System.Text.Json.Nodes.JsonObject { ["UserID"] = 1, ["Points"] = 1, ["Description"] = $"Purchase {i}",
+                    ["TransactionDate"] = new DateTime(2026, 11, 2).AddHours(i), ["SystemPointTypeID"] = 2 });
+                h.Store.Notifications.Add(new System.Text.Json.Nodes.JsonObject { ["FSMNotificationID"] = 100 + i, ["Subject"] = $"Offer {i}",
+                    ["NotificationDateTime"] = new DateTimeOffset(2026, 12, 1, 0, 0, 0, TimeSpan.Zero).AddHours(i), ["UserIDs"] = new System.Text.Json.Nodes.JsonArray(1) });
+            }
+            h.SignIn();
+            h.Tap("button \"110\"");
+            Assert.Contains("Sign-up bonus", h.Screen.Render());              // the 61st movement, on the second page of 50
+            h.Screen.Back();
+            h.Tap("button \"65\"");
+            Assert.Contains("Welcome to Cyvolin", h.Screen.Render());         // the oldest, past the first page of 30
+        }
+
+        [Fact]
         public void Notifications_ReadOneThenMarkAllRead()
         {
             using var h = Home();
@@ -244,10 +263,16 @@ namespace Cyvolin.Tests.Jobs
             Assert.Contains("Your account removal request has been sent.", h.Shown);
             Assert.Equal(2, G<int>(Assert.Single(h.Store.Removals), "ReasonID"));
 
+            h.Screen.Back();
+            h.Screen.Back();
+            Assert.True(h.Screen.Find("button \"5\"") > 0, h.Screen.Render());   // still signed in until sign-out
+            Tester(h)["GoogleId"] = "g-77";
             h.Menu("Sign Out");
-            h.Type("Username", Harness.Email);
-            h.Type("Password", Harness.Password);
-            h.Tap("Sign In");
+            h.SignIn();
+            Assert.Contains("This account has been deactivated.", h.Shown);
+            lock (Phone.Host.Log) Phone.Host.Log.Clear();
+            Phone.Host.Answers.Enqueue("{\"Id\":\"g-77\",\"Email\":\"tester@example.com\",\"GivenName\":\"Tess\"}");
+            h.Tap("Google");
             Assert.Contains("This account has been deactivated.", h.Shown);
             Assert.Equal(0, h.Screen.Find("Hello Tess"));
         }

@@ -170,7 +170,12 @@ namespace Cyvolin.Tests.Jobs
         {
             using var h = SignedIn();
             h.Tap("Our best-selling face cream.");
-            Assert.Contains("Aloe Face Cream", h.Screen.Render());
+            var page = h.Screen.Render();
+            Assert.Contains("Aloe Face Cream", page);
+            Assert.Contains("Skin care", page);
+            Assert.Contains("External Links", page);
+            h.Tap("www.brandapp.example/shop/aloe-face-cream");
+            Assert.Contains("https://www.brandapp.example/shop/aloe-face-cream", h.Shown);
 
             h.Tap("Promos");
             Assert.Contains("Harbour Pharmacy", h.Screen.Render());
