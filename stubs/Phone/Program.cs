@@ -2,7 +2,7 @@
 // platform services, points the app at its API (--api URL), starts it and reads the person's
 // commands at the terminal.
 //   Phone [--data DIR] [--api URL]
-//   commands: tap N | type N text | toggle N | pick N item | back | menu | scan TEXT | quit
+//   commands: tap N | type N text | toggle N | pick N item | draw N x,y x,y ... | back | menu | scan TEXT | quit
 //   (a typed text ending in \n also presses the keyboard's return key)
 using System;
 using System.Collections.Generic;
@@ -135,11 +135,12 @@ namespace Phone
                         case "type": screen.Type(n, rest.EndsWith("\\n") ? rest[..^2] : rest, rest.EndsWith("\\n")); break;
                         case "toggle": screen.Toggle(n); break;
                         case "pick": screen.Pick(n, rest); break;
+                        case "draw": screen.Draw(n, rest); break;
                         case "back": screen.Back(); break;
                         case "menu": Console.Write(screen.Menu()); continue;
                         case "scan": screen.Scan(line.Trim().Substring(4).Trim()); break;
                         case "quit": Host.Stop(); return 0;
-                        default: Console.WriteLine("commands: tap N | type N text | toggle N | pick N item | back | menu | scan TEXT | quit"); continue;
+                        default: Console.WriteLine("commands: tap N | type N text | toggle N | pick N item | draw N x,y x,y ... | back | menu | scan TEXT | quit"); continue;
                     }
                 }
                 catch (Exception ex) when (ex is ArgumentException || ex is TimeoutException || ex is FormatException)

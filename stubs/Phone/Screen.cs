@@ -1,5 +1,5 @@
 // Stands in for the phone's screen and touch: shows the current page as numbered text and does what
-// a finger would (tap, type, toggle, pick, back, the flyout menu, the QR camera). Tests drive the app
+// a finger would (tap, type, toggle, pick, draw, back, the flyout menu, the QR camera). Tests drive the app
 // through the same class.
 using System;
 using System.Collections;
@@ -20,7 +20,7 @@ namespace Phone
         {
             public string Line;                     // as printed, with the texts inside it
             public Action Tap;
-            public Action<string> Type, Pick;
+            public Action<string> Type, Pick, Draw;
             public Action Toggle;
         }
 
@@ -144,6 +144,8 @@ namespace Phone
         public Screen Type(int n, string value, bool enter = false) => Do(n, i => i.Type, a => a(value + (enter ? "\n" : "")));
         public Screen Toggle(int n) => Do(n, i => i.Toggle, a => a());
         public Screen Pick(int n, string value) => Do(n, i => i.Pick, a => a(value));
+        /// <summary>A finger's stroke on a signature pad through points "x,y x,y ...".</summary>
+        public Screen Draw(int n, string points) => Do(n, i => i.Draw, a => a(points));
 
         Screen Fresh()
         {
@@ -204,9 +206,9 @@ namespace Phone
 
         void Line(int depth, string s) => text.Append(' ', 2 * depth).AppendLine(s);
 
-        void Add(int depth, string line, Action tap = null, Action<string> type = null, Action toggle = null, Action<string> pick = null, string inner = null)
+        void Add(int depth, string line, Action tap = null, Action<string> type = null, Action toggle = null, Action<string> pick = null, string inner = null, Action<string> draw = null)
         {
-            items.Add(new Item { Line = line + inner, Tap = tap, Type = type, Toggle = toggle, Pick = pick });
+            items.Add(new Item { Line = line + inner, Tap = tap, Type = type, Toggle = toggle, Pick = pick, Draw = draw });
             Line(depth, $"[{items.Count}] {line}");
         }
 
@@ -285,6 +287,10 @@ namespace Phone
                     return;
                 case DatePicker dp:
                     Add(depth, $"date {dp.Date:yyyy-MM-dd}" + Off(dp), pick: v => dp.Date = DateTime.ParseExact(v, "yyyy-MM-dd", CultureInfo.InvariantCulture));
+                    return;
+                case SignaturePad.Forms.SignaturePadView pad:
+                    Add(depth, $"signature pad \"{pad.PromptText}\": {pad.Strokes.Count()} stroke(s)" + Off(pad), draw: v => pad.AddStroke(v.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+                        .Select(w => w.Split(',')).Select(xy => new Point(double.Parse(xy[0], CultureInfo.InvariantCulture), double.Parse(xy[1], CultureInfo.InvariantCulture)))));
                     return;
                 case ActivityIndicator ai:
                     if (ai.IsRunning) Line(depth, "(busy)");

@@ -30,6 +30,8 @@ namespace SignaturePad.Forms
 
         readonly List<Point[]> strokes = new List<Point[]>();
 
+        public IEnumerable<IEnumerable<Point>> Strokes => strokes;
+
         /// <summary>One stroke drawn on the pad, in pad coordinates.</summary>
         public void AddStroke(IEnumerable<Point> points)
         {
