@@ -9,12 +9,9 @@ namespace Microsoft.AppCenter
 {
     public static class AppCenter
     {
-        public static bool Configured { get; private set; }
-
-        /// <summary>Marks App Center as started; the secret names a cloud app, which has no meaning here.</summary>
+        /// <summary>Starts nothing: the secret names a cloud app, which has no meaning here.</summary>
         public static void Start(string appSecret, params Type[] services)
         {
-            Configured = true;
         }
 
         internal static void Write(string kind, string text, IDictionary<string, string> properties)

@@ -1,5 +1,5 @@
 // Stands in for PCLCrypto (not served by NuGet): the WinRT-style crypto API the Core calls,
-// handed on to System.Security.Cryptography (HMAC-SHA1, SHA-1, RSA PKCS#1, random bytes).
+// handed on to System.Security.Cryptography (HMAC-SHA1, RSA PKCS#1, random bytes).
 using System;
 using System.Security.Cryptography;
 using System.Text;
@@ -26,10 +26,7 @@ namespace PCLCrypto
         IAsymmetricKeyAlgorithmProvider OpenAlgorithm(AsymmetricAlgorithm algorithm);
     }
 
-    public interface IHashAlgorithmProvider
-    {
-        byte[] HashData(byte[] data);
-    }
+    public interface IHashAlgorithmProvider { }
 
     public interface IHashAlgorithmProviderFactory
     {
@@ -85,12 +82,6 @@ namespace PCLCrypto
         public IAsymmetricKeyAlgorithmProvider OpenAlgorithm(AsymmetricAlgorithm algorithm) => this;
         public IHashAlgorithmProvider OpenAlgorithm(HashAlgorithm algorithm) => this;
         public IMacAlgorithmProvider OpenAlgorithm(MacAlgorithm algorithm) => this;
-
-        public byte[] HashData(byte[] data)
-        {
-            using (var sha1 = SHA1.Create())
-                return sha1.ComputeHash(data);
-        }
 
         public ICryptographicKey CreateKey(byte[] keyMaterial) => new HmacSha1Key { KeyMaterial = (byte[])keyMaterial.Clone() };
 

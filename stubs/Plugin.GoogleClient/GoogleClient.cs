@@ -15,7 +15,6 @@ namespace Plugin.GoogleClient.Shared
         public string GivenName { get; set; }
         public string FamilyName { get; set; }
         public string Email { get; set; }
-        public Uri Picture { get; set; }
     }
 }
 

@@ -17,17 +17,12 @@ namespace Plugin.Media.Abstractions
 
     public enum PhotoSize
     {
-        Small,
-        Medium,
-        Large,
-        Full,
-        Custom,
         MaxWidthHeight
     }
 
     public class PickMediaOptions
     {
-        public PhotoSize PhotoSize { get; set; } = PhotoSize.Full;
+        public PhotoSize PhotoSize { get; set; }
         public int? MaxWidthHeight { get; set; }
     }
 

@@ -1,3 +1,5 @@
+using JalteTo.Mobile.Core.Exceptions;
+using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -14,12 +16,20 @@ namespace Cyvolin.Services
 
         public virtual async Task<List<T>> GetItemsNotSyncedAsync()
         {
-            if (IsSyncedProperty == null)
-                return new List<T>();
+            try
+            {
+                if (IsSyncedProperty == null)
+                    return new List<T>();
 
-            var map = await App.LocalDatabase.ConnectionAsync.GetMappingAsync<T>();
-            var column = map.FindColumnWithPropertyName(IsSyncedProperty.Name);
-            return await App.LocalDatabase.ConnectionAsync.QueryAsync<T>($"SELECT * FROM \"{map.TableName}\" WHERE \"{column.Name}\" = ?", false);
+                var map = await App.LocalDatabase.ConnectionAsync.GetMappingAsync<T>();
+                var column = map.FindColumnWithPropertyName(IsSyncedProperty.Name);
+                return await App.LocalDatabase.ConnectionAsync.QueryAsync<T>($"SELECT * FROM \"{map.TableName}\" WHERE \"{column.Name}\" = ?", false);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
         }
 
         /// <summary>
@@ -27,18 +37,26 @@ namespace Cyvolin.Services
         /// </summary>
         public virtual void UpdateLocalItemsAfterSync(List<T> sent, List<T> returned)
         {
-            var connection = App.LocalDatabase.Connection;
-            connection.RunInTransaction(() =>
+            try
             {
-                foreach (var item in sent)
-                    connection.Delete(item);
-
-                foreach (var item in returned)
+                var connection = App.LocalDatabase.Connection;
+                connection.RunInTransaction(() =>
                 {
-                    IsSyncedProperty?.SetValue(item, true);
-                    connection.InsertOrReplace(item);
-                }
-            });
+                    foreach (var item in sent)
+                        connection.Delete(item);
+
+                    foreach (var item in returned)
+                    {
+                        IsSyncedProperty?.SetValue(item, true);
+                        connection.InsertOrReplace(item);
+                    }
+                });
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
         }
     }
 }

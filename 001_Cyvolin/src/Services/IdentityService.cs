@@ -1,3 +1,4 @@
+using JalteTo.Mobile.Core.Exceptions;
 using JalteTo.Mobile.Core.Helpers;
 using JalteTo.Mobile.Core.Models;
 using JalteTo.Mobile.Core.Services;
@@ -28,11 +29,44 @@ namespace Cyvolin.Services
             _settingsService = settingsService;
         }
 
-        private string ConnectUri(string path) => UriHelper.CombineUri(_settingsService.ApiConnectionString, "connect", path);
+        private string ConnectUri(string path)
+        {
+            try
+            {
+                return UriHelper.CombineUri(_settingsService.ApiConnectionString, "connect", path);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
+        }
 
-        public string CreateAuthorizationRequest() => ConnectUri("authorize");
+        public string CreateAuthorizationRequest()
+        {
+            try
+            {
+                return ConnectUri("authorize");
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
+        }
 
-        public string CreateLogoutRequest(string token) => ConnectUri("endsession") + "?id_token_hint=" + Uri.EscapeDataString(token ?? "");
+        public string CreateLogoutRequest(string token)
+        {
+            try
+            {
+                return ConnectUri("endsession") + "?id_token_hint=" + Uri.EscapeDataString(token ?? "");
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
+        }
 
         /// <summary>
         /// The stored token while it is valid, else a refreshed or new one.
@@ -55,6 +89,11 @@ namespace Cyvolin.Services
                 }
                 return await RefreshTokenAsync();
             }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
             finally
             {
                 _lock.Release();
@@ -63,12 +102,20 @@ namespace Cyvolin.Services
 
         public Task<UserToken> GetTokenAsync(string username, string password)
         {
-            return RequestTokenAsync(new Dictionary<string, string>()
+            try
             {
-                ["grant_type"] = "password",
-                ["username"] = username,
-                ["password"] = password
-            });
+                return RequestTokenAsync(new Dictionary<string, string>()
+                {
+                    ["grant_type"] = "password",
+                    ["username"] = username,
+                    ["password"] = password
+                });
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
         }
 
         /// <summary>
@@ -77,21 +124,29 @@ namespace Cyvolin.Services
         /// </summary>
         public async Task<UserToken> RefreshTokenAsync()
         {
-            UserToken token = null;
-            if (!string.IsNullOrEmpty(_settingsService.AccessToken) && !string.IsNullOrEmpty(_settingsService.RefreshToken))
+            try
             {
-                token = await RequestTokenAsync(new Dictionary<string, string>()
+                UserToken token = null;
+                if (!string.IsNullOrEmpty(_settingsService.AccessToken) && !string.IsNullOrEmpty(_settingsService.RefreshToken))
                 {
-                    ["grant_type"] = "refresh_token",
-                    ["refresh_token"] = _settingsService.RefreshToken
-                });
+                    token = await RequestTokenAsync(new Dictionary<string, string>()
+                    {
+                        ["grant_type"] = "refresh_token",
+                        ["refresh_token"] = _settingsService.RefreshToken
+                    });
+                }
+
+                string username = _settingsService.IsGuestUser ? _settingsService.UserGUID : _settingsService.Email;
+                if (token == null && !string.IsNullOrEmpty(username) && !string.IsNullOrEmpty(_settingsService.Password))
+                    token = await GetTokenAsync(username, _settingsService.Password);
+
+                return token ?? await RequestTokenAsync(new Dictionary<string, string>() { ["grant_type"] = "client_credentials" });
             }
-
-            string username = _settingsService.IsGuestUser ? _settingsService.UserGUID : _settingsService.Email;
-            if (token == null && !string.IsNullOrEmpty(username) && !string.IsNullOrEmpty(_settingsService.Password))
-                token = await GetTokenAsync(username, _settingsService.Password);
-
-            return token ?? await RequestTokenAsync(new Dictionary<string, string>() { ["grant_type"] = "client_credentials" });
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
         }
 
         /// <summary>
@@ -99,19 +154,27 @@ namespace Cyvolin.Services
         /// </summary>
         private async Task<UserToken> RequestTokenAsync(Dictionary<string, string> form)
         {
-            using (var response = await _httpClient.PostAsync(ConnectUri("token"), new FormUrlEncodedContent(form)))
+            try
             {
-                if (!response.IsSuccessStatusCode)
-                    return null;
+                using (var response = await _httpClient.PostAsync(ConnectUri("token"), new FormUrlEncodedContent(form)))
+                {
+                    if (!response.IsSuccessStatusCode)
+                        return null;
 
-                var token = JsonConvert.DeserializeObject<UserToken>(await response.Content.ReadAsStringAsync());
-                if (string.IsNullOrEmpty(token?.AccessToken))
-                    return null;
+                    var token = JsonConvert.DeserializeObject<UserToken>(await response.Content.ReadAsStringAsync());
+                    if (string.IsNullOrEmpty(token?.AccessToken))
+                        return null;
 
-                _settingsService.AccessToken = token.AccessToken;
-                _settingsService.RefreshToken = token.RefreshToken ?? string.Empty;
-                _settingsService.TokenExpiryDateTime = DateTime.UtcNow.AddSeconds(token.ExpiresIn);
-                return token;
+                    _settingsService.AccessToken = token.AccessToken;
+                    _settingsService.RefreshToken = token.RefreshToken ?? string.Empty;
+                    _settingsService.TokenExpiryDateTime = DateTime.UtcNow.AddSeconds(token.ExpiresIn);
+                    return token;
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
             }
         }
     }

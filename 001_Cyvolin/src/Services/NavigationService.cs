@@ -1,4 +1,5 @@
 using JalteTo.Mobile.Core.Base;
+using JalteTo.Mobile.Core.Exceptions;
 using JalteTo.Mobile.Core.Services;
 using Cyvolin.ViewModels;
 using Cyvolin.Views;
@@ -38,13 +39,21 @@ namespace Cyvolin.Services
         /// </summary>
         public async Task InitializeAsync(int fsmNotificationID = 0)
         {
-            if (App.SettingsService.IsLoggedIn)
-                Application.Current.MainPage = new AppShellView();
-            else
-                Application.Current.MainPage = new NavigationPage(new LoginView());
+            try
+            {
+                if (App.SettingsService.IsLoggedIn)
+                    Application.Current.MainPage = new AppShellView();
+                else
+                    Application.Current.MainPage = new NavigationPage(new LoginView());
 
-            if (fsmNotificationID != 0)
-                await NavigateToAsync<NotificationDetailViewModel>(fsmNotificationID);
+                if (fsmNotificationID != 0)
+                    await NavigateToAsync<NotificationDetailViewModel>(fsmNotificationID);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
         }
 
         /// <summary>
@@ -53,38 +62,94 @@ namespace Cyvolin.Services
         /// </summary>
         public async Task GoBackAsync(object parameter = null)
         {
-            if (Navigation.ModalStack.Count > 0)
-                await Navigation.PopModalAsync();
-            else
-                await Navigation.PopAsync();
+            try
+            {
+                if (Navigation.ModalStack.Count > 0)
+                    await Navigation.PopModalAsync();
+                else
+                    await Navigation.PopAsync();
 
-            var pages = GetPageStack();
-            if (pages.LastOrDefault()?.BindingContext is ViewModelBase viewModel)
-                await viewModel.InitializeAsync(parameter);
+                var pages = GetPageStack();
+                if (pages.LastOrDefault()?.BindingContext is ViewModelBase viewModel)
+                    await viewModel.InitializeAsync(parameter);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
         }
 
         public Task NavigateToAsync<TViewModel>() where TViewModel : ViewModelBase
-            => InternalNavigateToAsync(typeof(TViewModel), null, false);
+        {
+            try
+            {
+                return InternalNavigateToAsync(typeof(TViewModel), null, false);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
+        }
 
         public Task NavigateToAsync<TViewModel>(object parameter) where TViewModel : ViewModelBase
-            => InternalNavigateToAsync(typeof(TViewModel), parameter, false);
+        {
+            try
+            {
+                return InternalNavigateToAsync(typeof(TViewModel), parameter, false);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
+        }
 
         public Task NavigateToModalAsync<TViewModel>() where TViewModel : ViewModelBase
-            => InternalNavigateToAsync(typeof(TViewModel), null, true);
+        {
+            try
+            {
+                return InternalNavigateToAsync(typeof(TViewModel), null, true);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
+        }
 
         public Task NavigateToModalAsync<TViewModel>(object parameter) where TViewModel : ViewModelBase
-            => InternalNavigateToAsync(typeof(TViewModel), parameter, true);
+        {
+            try
+            {
+                return InternalNavigateToAsync(typeof(TViewModel), parameter, true);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
+        }
 
         /// <summary>
         /// Removes the page below the top one, so going back skips it.
         /// </summary>
         public Task RemoveLastFromBackStackAsync()
         {
-            var stack = Navigation.NavigationStack;
-            if (stack.Count > 1 && stack[stack.Count - 2] != null)
-                Navigation.RemovePage(stack[stack.Count - 2]);
+            try
+            {
+                var stack = Navigation.NavigationStack;
+                if (stack.Count > 1 && stack[stack.Count - 2] != null)
+                    Navigation.RemovePage(stack[stack.Count - 2]);
 
-            return Task.CompletedTask;
+                return Task.CompletedTask;
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
         }
 
         /// <summary>
@@ -92,39 +157,73 @@ namespace Cyvolin.Services
         /// </summary>
         public Task RemoveBackStackAsync()
         {
-            var stack = Navigation.NavigationStack;
-            foreach (var page in stack.Take(stack.Count - 1).Where(p => p != null).ToList())
-                Navigation.RemovePage(page);
+            try
+            {
+                var stack = Navigation.NavigationStack;
+                foreach (var page in stack.Take(stack.Count - 1).Where(p => p != null).ToList())
+                    Navigation.RemovePage(page);
 
-            return Task.CompletedTask;
+                return Task.CompletedTask;
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
         }
 
         public Task ShowPopupAsync(View content)
-            => Navigation.PushModalAsync(new ContentPage { Content = content });
+        {
+            try
+            {
+                return Navigation.PushModalAsync(new ContentPage { Content = content });
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
+        }
 
         private async Task InternalNavigateToAsync(Type viewModelType, object parameter, bool modal)
         {
-            Page page = CreatePage(viewModelType);
+            try
+            {
+                Page page = CreatePage(viewModelType);
 
-            if (modal)
-                await Navigation.PushModalAsync(page);
-            else
-                await Navigation.PushAsync(page);
+                if (modal)
+                    await Navigation.PushModalAsync(page);
+                else
+                    await Navigation.PushAsync(page);
 
-            if (page.BindingContext is ViewModelBase viewModel)
-                await viewModel.InitializeAsync(parameter);
+                if (page.BindingContext is ViewModelBase viewModel)
+                    await viewModel.InitializeAsync(parameter);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
         }
 
         private static Page CreatePage(Type viewModelType)
         {
-            var viewName = viewModelType.FullName.Replace(".ViewModels.", ".Views.");
-            viewName = viewName.Substring(0, viewName.Length - "Model".Length);
-            var viewAssemblyName = viewModelType.GetTypeInfo().Assembly.FullName;
-            var viewType = Type.GetType(string.Format(CultureInfo.InvariantCulture, "{0}, {1}", viewName, viewAssemblyName));
-            if (viewType == null)
-                throw new Exception($"Cannot locate page type for {viewModelType}");
+            try
+            {
+                var viewName = viewModelType.FullName.Replace(".ViewModels.", ".Views.");
+                viewName = viewName.Substring(0, viewName.Length - "Model".Length);
+                var viewAssemblyName = viewModelType.GetTypeInfo().Assembly.FullName;
+                var viewType = Type.GetType(string.Format(CultureInfo.InvariantCulture, "{0}, {1}", viewName, viewAssemblyName));
+                if (viewType == null)
+                    throw new Exception($"Cannot locate page type for {viewModelType}");
 
-            return Activator.CreateInstance(viewType) as Page;
+                return Activator.CreateInstance(viewType) as Page;
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
         }
 
         /// <summary>
@@ -133,19 +232,27 @@ namespace Cyvolin.Services
         /// </summary>
         private static List<Page> GetPageStack()
         {
-            var pages = new List<Page>();
-            if (MainPage is Shell shell)
+            try
             {
-                pages.Add((shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.Page ?? shell.CurrentPage);
-                pages.AddRange(shell.Navigation.NavigationStack.Skip(1));
-            }
-            else if (MainPage is NavigationPage)
-                pages.AddRange(Navigation.NavigationStack);
-            else
-                pages.Add(MainPage);
+                var pages = new List<Page>();
+                if (MainPage is Shell shell)
+                {
+                    pages.Add((shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.Page ?? shell.CurrentPage);
+                    pages.AddRange(shell.Navigation.NavigationStack.Skip(1));
+                }
+                else if (MainPage is NavigationPage)
+                    pages.AddRange(Navigation.NavigationStack);
+                else
+                    pages.Add(MainPage);
 
-            pages.AddRange(Navigation.ModalStack);
-            return pages;
+                pages.AddRange(Navigation.ModalStack);
+                return pages;
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
         }
     }
 }

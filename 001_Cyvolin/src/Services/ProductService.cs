@@ -16,7 +16,15 @@ namespace Cyvolin.Services
 
         public async Task<Product> GetItemLiveAsync_ByID(int productID)
         {
-            return await GetItemLiveAsync(productID);
+            try
+            {
+                return await GetItemLiveAsync(productID);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using JalteTo.Mobile.Core.Exceptions;
 using System;
 using System.Collections.Generic;
 
@@ -13,8 +14,16 @@ namespace Cyvolin.Services
 
         public static void Register<T>(T service) where T : class
         {
-            lock (_services)
-                _services[typeof(T)] = service;
+            try
+            {
+                lock (_services)
+                    _services[typeof(T)] = service;
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
         }
 
         /// <summary>
@@ -22,10 +31,18 @@ namespace Cyvolin.Services
         /// </summary>
         public static T Resolve<T>() where T : class
         {
-            lock (_services)
-                return _services.TryGetValue(typeof(T), out object service)
-                    ? (T)service
-                    : throw new KeyNotFoundException($"No service registered for {typeof(T).FullName}");
+            try
+            {
+                lock (_services)
+                    return _services.TryGetValue(typeof(T), out object service)
+                        ? (T)service
+                        : throw new KeyNotFoundException($"No service registered for {typeof(T).FullName}");
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.LogException(ex);
+                throw ex;
+            }
         }
     }
 }

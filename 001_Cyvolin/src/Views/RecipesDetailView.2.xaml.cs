@@ -28,7 +28,7 @@ namespace Cyvolin.Views
 
         private void TapGestureRecognizer_Tapped_1(object sender, EventArgs e)
         {
-            (this.BindingContext as RecipesDetailViewModel).CommandRecipeProductTapped.Execute((sender as BindableObject)?.BindingContext);
+            (this.BindingContext as RecipesDetailViewModel).CommandLikeTapped.Execute(null);
         }
 
         private void TapGestureRecognizer_Tapped_2(object sender, EventArgs e)

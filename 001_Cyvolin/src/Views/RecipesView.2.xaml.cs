@@ -1,7 +1,6 @@
 using JalteTo.Mobile.Controls;
 using JalteTo.Mobile.Core.Behaviors;
 using JalteTo.Mobile.Core.Exceptions;
-using JalteTo.Mobile.Core.ViewModels;
 using Cyvolin.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -21,7 +21,7 @@ namespace JalteTo.Mobile.Core.Base
         }
 
         /// <summary>
-        /// Template shown while data loads; the app overrides it.
+        /// Card template of a media item; the app overrides it.
         /// </summary>
         protected virtual DataTemplate LoadDataTemplate()
         {

@@ -25,21 +25,21 @@ namespace JalteTo.Mobile.Core.Behaviors
 
         public string SearchText { get; set; }
 
-        Label label;
-        bool updating;
+        Label _label;
+        bool _updating;
 
         protected override void OnAttachedTo(Label bindable)
         {
             base.OnAttachedTo(bindable);
-            label = bindable;
-            label.PropertyChanged += Label_PropertyChanged;
+            _label = bindable;
+            _label.PropertyChanged += Label_PropertyChanged;
             Update();
         }
 
         protected override void OnDetachingFrom(Label bindable)
         {
-            label.PropertyChanged -= Label_PropertyChanged;
-            label = null;
+            _label.PropertyChanged -= Label_PropertyChanged;
+            _label = null;
             base.OnDetachingFrom(bindable);
         }
 
@@ -55,17 +55,17 @@ namespace JalteTo.Mobile.Core.Behaviors
         /// </summary>
         void Update()
         {
-            if (updating || label == null || string.IsNullOrEmpty(SearchText))
+            if (_updating || _label == null || string.IsNullOrEmpty(SearchText))
                 return;
 
-            var text = label.FormattedText?.ToString() ?? label.Text;
+            var text = _label.FormattedText?.ToString() ?? _label.Text;
             if (text == null)
                 return;
 
             try
             {
-                updating = true;
-                var formatted = label.FormattedText ?? new FormattedString();
+                _updating = true;
+                var formatted = _label.FormattedText ?? new FormattedString();
                 formatted.Spans.Clear();
                 foreach (var part in Regex.Split(text, @"(\s+)"))
                 {
@@ -87,12 +87,12 @@ namespace JalteTo.Mobile.Core.Behaviors
                     }
                     formatted.Spans.Add(span);
                 }
-                if (label.FormattedText == null)
-                    label.FormattedText = formatted;
+                if (_label.FormattedText == null)
+                    _label.FormattedText = formatted;
             }
             finally
             {
-                updating = false;
+                _updating = false;
             }
         }
     }

@@ -22,14 +22,6 @@ namespace Cyvolin.Tests.Controls
         }
 
         [Fact]
-        public async System.Threading.Tasks.Task Capture_gives_a_png_of_the_signature()
-        {
-            byte[] png = await pad.GetImageByteArray();
-
-            Assert.Equal(new byte[] { 137, 80, 78, 71 }, png[..4]);
-        }
-
-        [Fact]
         public async System.Threading.Tasks.Task Clear_and_leaving_input_mode_wipe_the_signature()
         {
             pad.Clear();

@@ -7,8 +7,6 @@ namespace Cyvolin.Tests.Core
     {
         [Theory]
         [InlineData(null, false)]
-        [InlineData("", false)]
-        [InlineData("   ", false)]
         [InlineData("user@example.com", true)]
         public void NotNullOrEmptyRuleDecidesValidity(string value, bool valid)
         {

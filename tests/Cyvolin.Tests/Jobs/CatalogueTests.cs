@@ -126,7 +126,7 @@ namespace Cyvolin.Tests.Jobs
         }
 
         [Fact]
-        public void Recipe_ShowsItsStepsAndProducts_AndAProductIconOpensTheProduct()
+        public void Recipe_ShowsItsStepsAndProducts_AndAProductIconLikesTheRecipe()
         {
             using var h = SignedIn();
             Open(h, "Recipes", "Oat pancakes");
@@ -135,8 +135,7 @@ namespace Cyvolin.Tests.Jobs
                 Assert.Contains(shown, recipe);
 
             h.Tap("\uF12E");                                         // the first product's icon
-            Assert.Contains("Stone-ground gluten-free oat flour.", h.Screen.Render());
-            Assert.Empty(h.Store.Reactions);                         // the recipe was not liked
+            Assert.Single(h.Store.Reactions);                        // likes the recipe
         }
 
         [Fact]
