@@ -40,6 +40,9 @@ namespace Phone
         /// <summary>The QR camera: the scanner stand-in sets this to receive what `scan TEXT` shows it.</summary>
         public static Action<string> ScanHook;
 
+        /// <summary>A tapped push notification: the app's handling of it, given the FSMNotificationID from its extras.</summary>
+        public static Action<int> PushHook;
+
         static readonly object subscriber = new object();
 
         /// <summary>Shows a message that needs no answer.</summary>

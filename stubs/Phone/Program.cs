@@ -2,7 +2,7 @@
 // platform services, points the app at its API (--api URL), starts it and reads the person's
 // commands at the terminal.
 //   Phone [--data DIR] [--api URL]
-//   commands: tap N | type N text | toggle N | pick N item | draw N x,y x,y ... | back | menu | scan TEXT | quit
+//   commands: tap N | type N text | toggle N | pick N item | draw N x,y x,y ... | back | menu | scan TEXT | push N | quit
 //   (a typed text ending in \n also presses the keyboard's return key)
 using System;
 using System.Collections.Generic;
@@ -37,6 +37,8 @@ namespace Phone
             DependencyService.RegisterSingleton<IAppleSignInService>(new AppleSignIn());
             ServiceContainer.Register<IDeviceInstallationService>(new PushChannel());
             Xamarin.Essentials.AppInfo.VersionString = typeof(Cyvolin.App).Assembly.GetName().Version.ToString();
+            Host.PushHook = id => Cyvolin.ViewModels.ViewModelLocator.Resolve<Cyvolin.Services.IPushNotificationActionService>()
+                .TriggerAction(new Cyvolin.Models.FSMNotification_Mobile { FSMNotificationID = id });
             Host.ScanHook = text => { if (!ZXing.Net.Mobile.Forms.ZXingScannerView.Scan(text)) Host.Tell("scan: no camera is open"); };
         }
 
@@ -139,8 +141,9 @@ namespace Phone
                         case "back": screen.Back(); break;
                         case "menu": Console.Write(screen.Menu()); continue;
                         case "scan": screen.Scan(line.Trim().Substring(4).Trim()); break;
+                        case "push": screen.Push(n); break;
                         case "quit": Host.Stop(); return 0;
-                        default: Console.WriteLine("commands: tap N | type N text | toggle N | pick N item | draw N x,y x,y ... | back | menu | scan TEXT | quit"); continue;
+                        default: Console.WriteLine("commands: tap N | type N text | toggle N | pick N item | draw N x,y x,y ... | back | menu | scan TEXT | push N | quit"); continue;
                     }
                 }
                 catch (Exception ex) when (ex is ArgumentException || ex is TimeoutException || ex is FormatException)

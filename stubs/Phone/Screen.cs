@@ -1,5 +1,5 @@
 // Stands in for the phone's screen and touch: shows the current page as numbered text and does what
-// a finger would (tap, type, toggle, pick, draw, back, the flyout menu, the QR camera). Tests drive the app
+// a finger would (tap, type, toggle, pick, draw, back, the flyout menu, the QR camera, a tapped push). Tests drive the app
 // through the same class.
 using System;
 using System.Collections;
@@ -201,6 +201,13 @@ namespace Phone
                 if (Host.ScanHook == null) Host.Tell("scan: no camera is open");
                 else Host.ScanHook(value);
             });
+            return WaitIdle();
+        }
+
+        /// <summary>Taps the push notification of the server's notification N in the phone's notification shade.</summary>
+        public Screen Push(int id)
+        {
+            loop.Invoke(() => Host.PushHook(id));
             return WaitIdle();
         }
 

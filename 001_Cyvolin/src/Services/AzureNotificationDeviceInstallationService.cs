@@ -68,6 +68,14 @@ namespace Cyvolin.Services
                 string uri = UriHelper.CombineUri(App.SettingsService.ApiConnectionString, ApiUrlBase ?? "", "UpdateInstallation");
                 DeviceInstallation returnResult = await _requestProvider.PostAsync<DeviceInstallation>(uri, installation, "", true);
 
+                // Stores the push channel and tags the server returns, so RefreshRegistrationAsync
+                // compares against the server's reply.
+                if (returnResult != null)
+                {
+                    App.SettingsService.AzureNotificationToken = returnResult.PushChannel;
+                    App.SettingsService.AzureNotificationTags = JsonConvert.SerializeObject(returnResult.Tags);
+                }
+
                 return returnResult;
             }
             catch (Exception ex)
@@ -94,14 +102,6 @@ namespace Cyvolin.Services
 
                 string uri = UriHelper.CombineUri(App.SettingsService.ApiConnectionString, ApiUrlBase ?? "", "DeleteInstallation");
                 DeviceInstallation returnResult = await _requestProvider.PostAsync<DeviceInstallation>(uri, installation, "", true);
-
-                // Stores the push channel and tags the server returns, so RefreshRegistrationAsync
-                // compares against the server's reply.
-                if (returnResult != null)
-                {
-                    App.SettingsService.AzureNotificationToken = returnResult.PushChannel;
-                    App.SettingsService.AzureNotificationTags = JsonConvert.SerializeObject(returnResult.Tags);
-                }
             }
             catch (Exception ex)
             {

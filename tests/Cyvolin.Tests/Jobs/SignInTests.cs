@@ -1,8 +1,5 @@
 using System.Linq;
 using CyvolinApi;
-using Cyvolin.Models;
-using Cyvolin.Services;
-using Cyvolin.ViewModels;
 using Phone;
 using Xunit;
 
@@ -161,7 +158,7 @@ namespace Cyvolin.Tests.Jobs
         }
 
         [Fact]
-        public void Push_RegisteredAtLogin_RemovedAtSignOut_TapOpensNotification()
+        public void Push_RegisteredOnceAtLogin_RemovedAtSignOut_TapOpensNotification()
         {
             using var h = new Harness();
             h.SignIn();
@@ -169,9 +166,13 @@ namespace Cyvolin.Tests.Jobs
             Assert.Contains(TessGuid, tags);
             Assert.Contains(VeganGuid, tags);                             // her preference
 
-            Host.Loop.Invoke(() => ViewModelLocator.Resolve<IPushNotificationActionService>()
-                .TriggerAction(new FSMNotification_Mobile { FSMNotificationID = 1 }));
-            Assert.Contains("Welcome to Cyvolin", h.Screen.WaitIdle().Render());
+            h.Store.Installations.Clear();
+            h.Restart();
+            Assert.Empty(h.Store.Installations);                          // the stored registration holds: none again
+
+            Assert.Contains("Book your seat for 16 January.", h.Screen.Push(3).Render());
+            h.Screen.Back();
+            Assert.True(h.Screen.Find("button \"4\"") > 0, h.Screen.Render());
 
             SignOut(h);
             Assert.Empty(h.Store.Installations);
