@@ -52,6 +52,7 @@ public static class Program
         var builder = WebApplication.CreateBuilder(args);
         builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
         var store = new Store(File.ReadAllText(builder.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json")));
+        if (int.TryParse(builder.Configuration["otp-seconds"], out var otpSeconds)) store.OtpLifetime = TimeSpan.FromSeconds(otpSeconds);
         builder.Services.AddSingleton(store);
         var app = builder.Build();
         var gate = new SemaphoreSlim(1);
@@ -250,23 +251,24 @@ public static class Program
             foreach (var old in store.Otps.Where(o => o.Value.Email == email).ToList()) store.Otps.Remove(old.Key);
             var g = Guid.NewGuid();
             int code = RandomNumberGenerator.GetInt32(1000, 10000);
-            store.Otps[g] = (email, code, store.Now() + OtpLifetime);
+            store.Otps[g] = (email, code, store.Now() + store.OtpLifetime);
             app.Logger.LogInformation("OTP for {Email}: {Code}", email, code);
             b["GUID"] = g;
             b["OTP"] = 0;
             return J(b);
         });
 
-        // {GUID, OTP} -> true once for the right code before it expires.
+        // {GUID, OTP} -> IsSuccessful once for the right code before it expires; the right code after it, IsExpired.
         app.MapPost("api/OTP/Validate", async (HttpRequest req) =>
         {
             var b = await Body(req);
             var g = G<Guid>(b, "GUID");
-            if (!store.Otps.TryGetValue(g, out var otp) || otp.Code != G<int>(b, "OTP")) return J(false);
+            JsonObject Result(bool successful, bool expired) => new() { ["IsSuccessful"] = successful, ["IsExpired"] = expired };
+            if (!store.Otps.TryGetValue(g, out var otp) || otp.Code != G<int>(b, "OTP")) return J(Result(false, false));
             store.Otps.Remove(g);
-            if (store.Now() > otp.Expires) return J(false);
-            store.OtpVerified[otp.Email] = store.Now() + OtpLifetime;
-            return J(true);
+            if (store.Now() > otp.Expires) return J(Result(false, true));
+            store.OtpVerified[otp.Email] = store.Now() + store.OtpLifetime;
+            return J(Result(true, false));
         });
     }
 

@@ -21,12 +21,14 @@ public class Store
     public static readonly JsonNodeOptions NodeOpts = new() { PropertyNameCaseInsensitive = true };
     /// <summary>Page sizes the app counts on: beauty tips and recipes; other lists; point movements.</summary>
     public const int PageSize = 10, ListPageSize = 30, MovementPageSize = 50;
-    public static readonly TimeSpan OtpLifetime = TimeSpan.FromMinutes(5), TokenLifetime = TimeSpan.FromHours(1);
+    public static readonly TimeSpan TokenLifetime = TimeSpan.FromHours(1);
     public static readonly Kind Tip = new(1, "BeautyTipID", "BeautyTipSteps", "BeautyTipProducts");
     public static readonly Kind Rec = new(2, "RecipeID", "RecipeSteps", "RecipeProducts");
 
     /// <summary>The server's clock; tests move it.</summary>
     public Func<DateTimeOffset> Now = () => DateTimeOffset.UtcNow;
+    /// <summary>How long an OTP code holds (--otp-seconds).</summary>
+    public TimeSpan OtpLifetime = TimeSpan.FromMinutes(5);
 
     public readonly JsonArray Users, Profiles, OnlineCategories, Products, Categories, BeautyTips, Recipes, Featured, Promos,
         Outlets, Events, Gifts, Reasons, QRCodes, Movements, Notifications;

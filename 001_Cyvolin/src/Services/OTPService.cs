@@ -50,9 +50,7 @@ namespace Cyvolin.Services
                 _generated.OTP = otp;
                 string uri = UriHelper.CombineUri(App.SettingsService.ApiConnectionString, ApiUrlBase, "Validate");
 
-                bool isValid = await _requestProvider.PostAsync<bool>(uri, _generated);
-
-                return new OTPResult() { IsSuccessful = isValid };
+                return await _requestProvider.PostAsync<OTPResult>(uri, _generated);
             }
             catch (Exception ex)
             {

@@ -676,10 +676,10 @@ namespace Cyvolin.ViewModels
                     if (SignUpMode == Enumerations.SystemLoginType.Email)
                     {
                         // In Email mode, Contact only advances after a successful OTP result.
-                        // Without one, the OTP modal opens and Next returns before the errors are
-                        // shown. The result is cleared once used, so any later pass through
+                        // Without one, and with no errors to show, the OTP modal opens and Next
+                        // returns. The result is cleared once used, so any later pass through
                         // Contact asks for verification again.
-                        if (OTPResult == null || OTPResult.IsSuccessful != true)
+                        if (errors.Count == 0 && (OTPResult == null || OTPResult.IsSuccessful != true))
                         {
                             Functions.Analytics_TrackEvent("SignUp_3_Verification");
                             await NavigateToModalAsync<OTPViewModel>(User.Email.Trim());

@@ -17,6 +17,8 @@ namespace Cyvolin.Views
         {
             // Builds the compiled layout; named elements stay null until this runs.
             InitializeComponent();
+            // Apple sign-in is offered on iOS only; a table's cell cannot be hidden, so it is taken out.
+            if (Device.RuntimePlatform != Device.iOS) socialSection.Remove(appleCell);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using CyvolinApi;
 using Phone;
@@ -66,12 +67,24 @@ namespace Cyvolin.Tests.Jobs
         public void ForgotPassword_WithOtp_NewPasswordWorksAtNextLogin()
         {
             using var h = new Harness();
-            h.Tap("Forgot Password");
-            h.Type("Email", Harness.Email);
-            int next = h.Screen.Find("Email") + 1;
-            h.Screen.Type(next, "NewPass#123");
-            h.Screen.Type(next + 1, "NewPass#123");
-            h.Tap("Accept");
+            void Request()
+            {
+                h.Tap("Forgot Password");
+                h.Type("Email", Harness.Email);
+                int next = h.Screen.Find("Email") + 1;
+                h.Screen.Type(next, "NewPass#123");
+                h.Screen.Type(next + 1, "NewPass#123");
+                h.Tap("Accept");
+            }
+            Request();
+            h.Store.Now = () => DateTimeOffset.UtcNow.AddMinutes(10);       // the code is typed after it expired
+            EnterOtp(h);
+            Assert.Contains("The verification code has expired.", h.Shown);
+            h.Store.Now = () => DateTimeOffset.UtcNow;
+            h.Screen.Back();
+            h.Screen.Back();
+
+            Request();
             EnterOtp(h);
             Assert.Contains("Please sign in with your new password", h.Shown);
 
@@ -95,6 +108,9 @@ namespace Cyvolin.Tests.Jobs
             h.Type("Password", "Secret#123");
             h.Type("Confirm Password", "Secret#123");
             h.Tap("Next");
+            h.Tap("Next");
+            Assert.Contains("Email is required.", h.Shown);
+            Assert.Empty(h.Store.Otps);
             h.Type("Email", "ann@example.com");
             h.Tap("Next");
             EnterOtp(h);
