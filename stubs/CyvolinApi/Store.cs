@@ -223,7 +223,7 @@ public class Store
                 items = items.OrderByDescending(i => G<DateTimeOffset>(i, "DateCreated"));
                 break;
         }
-        return items.Skip(Math.Max(0, G<int>(p, "Skip"))).Take(PageSize).Select(i => ItemOut(k, i, userId));
+        return Page(items, p, PageSize).Select(i => ItemOut(k, i, userId));
     }
 
     // ---- points
