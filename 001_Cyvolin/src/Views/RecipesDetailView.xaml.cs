@@ -16,6 +16,8 @@ namespace Cyvolin.Views
             InitializeComponent();
             // Each step shows its name, its text (product names tappable) and its media.
             BindableLayout.SetItemTemplate(stackSteps, new DataTemplate(CreateRecipeSectionView));
+            // Each product shows its photo and name; a tap opens its product page.
+            BindableLayout.SetItemTemplate(stackProducts, new DataTemplate(LoadRecipeProductTemplate));
         }
     }
 }

@@ -126,16 +126,20 @@ namespace Cyvolin.Tests.Jobs
         }
 
         [Fact]
-        public void Recipe_ShowsItsStepsAndProducts_AndAProductIconLikesTheRecipe()
+        public void Recipe_ShowsItsStepsAndProducts_LikeIsStored_AndAProductOpensItsPage()
         {
             using var h = SignedIn();
-            Open(h, "Recipes", "Oat pancakes");
+            Open(h, "Recipes", "Almond energy bites");
             var recipe = h.Screen.Render();
-            foreach (var shown in new[] { "Fluffy gluten-free pancakes.", "Mix", "Whisk 200 g oat flour", "Fry", "Oat Flour", "Greek Yogurt" })
+            foreach (var shown in new[] { "No-bake snack in ten minutes.", "Blend", "Roll into balls and chill.", "Almond Butter", "Oat Flour" })
                 Assert.Contains(shown, recipe);
 
-            h.Tap("\uF12E");                                         // the first product's icon
-            Assert.Single(h.Store.Reactions);                        // likes the recipe
+            h.Tap("button \"0\"");                                   // the recipe's Like button
+            Assert.Single(h.Store.Reactions);
+
+            h.Screen.Tap(h.Screen.Find("Oat Flour"));                // the product's tile
+            Assert.IsType<Cyvolin.Views.ProductView>(h.Screen.CurrentPage);
+            Assert.Contains("Stone-ground gluten-free oat flour.", h.Screen.Render());
         }
 
         [Fact]
