@@ -416,8 +416,7 @@ namespace Cyvolin.Services
         }
 
         /// <summary>
-        /// Async void: the rethrow cannot reach the caller and surfaces as an unhandled exception
-        /// on the synchronization context.
+        /// Async void: nothing can await it, so a failure is logged here and not rethrown.
         /// </summary>
         public virtual async void UploadAllPending()
         {
@@ -428,7 +427,6 @@ namespace Cyvolin.Services
             catch (Exception ex)
             {
                 ExceptionHandler.LogException(ex);
-                throw ex;
             }
         }
     }

@@ -222,10 +222,7 @@ namespace Cyvolin.ViewModels
             }
             catch (Exception ex)
             {
-                ExceptionHandler.LogException(ex);
-                // This rethrow happens inside async void, so it goes to the synchronization
-                // context and not to OnViewAppearing.
-                throw ex;
+                ExceptionHandler.HandleException(ex);
             }
             finally
             {

@@ -4,6 +4,7 @@ using Cyvolin.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 using Xamarin.Essentials;
 using System.Windows.Input;
@@ -34,6 +35,7 @@ namespace Cyvolin.ViewModels
         bool _isLoading_Popular;
         bool _isLoading_New;
         bool _isLoading_Favorites;
+        int _reloads;
         bool _isPreferredProductsOnly;
         bool _isRefreshingData;
         int _remainingItemsThreshold_Recent;
@@ -357,7 +359,7 @@ namespace Cyvolin.ViewModels
 
                 // Categories load in the background while the constructor returns; until the
                 // result arrives AllCategories is an empty list and the search shows no
-                // categories.
+                // categories. The result is taken on the main thread.
                 CategoryService.GetItemsLiveAsync(1).ContinueWith(task =>
                 {
                     try
@@ -369,11 +371,12 @@ namespace Cyvolin.ViewModels
                             // Categories are sorted by description once here, so the filtered
                             // search results keep that order.
                             AllCategories = task.Result.OrderBy(x => x.Description).ToList();
-                            CategorySource = new ObservableCollection<Category>(AllCategories);
+                            // The setter shows them filtered by what was typed so far.
+                            SearchText = SearchText;
                         }
                     }
                     catch (Exception ex) { ExceptionHandler.HandleException(ex); }
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
             }
             catch (Exception ex) { ExceptionHandler.HandleException(ex); }
         }
@@ -436,11 +439,12 @@ namespace Cyvolin.ViewModels
                 RemainingItemsThreshold_Recent = -1;
 
                 // Clearing the flags lets the reloads below start even if older requests are still
-                // running, and makes those older results be dropped when they arrive.
+                // running; counting the reload makes those older results be dropped when they arrive.
                 IsLoading_Favorites = false;
                 IsLoading_New = false;
                 IsLoading_Popular = false;
                 IsLoading_Recent = false;
+                _reloads++;
                 LoadDataSource_Recent(true);
                 LoadDataSource_Popular(true);
                 LoadDataSource_Favorites(true);
@@ -460,7 +464,7 @@ namespace Cyvolin.ViewModels
             {
                 IsLoading_Recent = true;
 
-                int skip = 0;
+                int skip = 0, reload = _reloads;
                 if (!cleanAll && BeautyTipsRecent != null)
                     skip = BeautyTipsRecent.Count;
 
@@ -468,12 +472,10 @@ namespace Cyvolin.ViewModels
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        // The load flag doubles as a cancellation token: LoadDataSources clears
-                        // every flag before restarting, so a result from a request started under
-                        // the old filter finds the flag already cleared and is dropped here. A
-                        // newer request sets the flag again, so an older result landing after that
-                        // is still applied.
-                        if (!IsLoading_Recent) return;
+                        // A result from a request started before LoadDataSources restarted the
+                        // lists (under the old filter) is dropped here, whether it lands before or
+                        // after the newer request's.
+                        if (!IsLoading_Recent || reload != _reloads) return;
 
                         try
                         {
@@ -532,7 +534,7 @@ namespace Cyvolin.ViewModels
             {
                 IsLoading_Popular = true;
 
-                int skip = 0;
+                int skip = 0, reload = _reloads;
                 if (!cleanAll && BeautyTipsPopular != null)
                     skip = BeautyTipsPopular.Count;
 
@@ -540,7 +542,7 @@ namespace Cyvolin.ViewModels
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        if (!IsLoading_Popular) return;
+                        if (!IsLoading_Popular || reload != _reloads) return;
 
                         try
                         {
@@ -585,7 +587,7 @@ namespace Cyvolin.ViewModels
             {
                 IsLoading_Favorites = true;
 
-                int skip = 0;
+                int skip = 0, reload = _reloads;
                 if (!cleanAll && BeautyTipsFavorites != null)
                     skip = BeautyTipsFavorites.Count;
 
@@ -593,7 +595,7 @@ namespace Cyvolin.ViewModels
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        if (!IsLoading_Favorites) return;
+                        if (!IsLoading_Favorites || reload != _reloads) return;
 
                         try
                         {
@@ -638,7 +640,7 @@ namespace Cyvolin.ViewModels
             {
                 IsLoading_New = true;
 
-                int skip = 0;
+                int skip = 0, reload = _reloads;
                 if (!cleanAll && BeautyTipsNew != null)
                     skip = BeautyTipsNew.Count;
 
@@ -646,7 +648,7 @@ namespace Cyvolin.ViewModels
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        if (!IsLoading_New) return;
+                        if (!IsLoading_New || reload != _reloads) return;
 
                         try
                         {

@@ -143,13 +143,13 @@ namespace Cyvolin.ViewModels
 
         async void OnSendCommentTapped()
         {
-            // This guard checks IsBusy while the send sets only IsLoading, so it blocks a send
-            // only while a delete is running.
+            // A send or a delete that is running blocks this one.
             if (IsBusy)
                 return;
 
             try
             {
+                IsBusy = true;
                 IsLoading = true;
 
                 var result = await CommentService.InsertOrUpdateItemLiveAsync(Comment);
@@ -190,6 +190,7 @@ namespace Cyvolin.ViewModels
             }
             finally
             {
+                IsBusy = false;
                 IsLoading = false;
             }
         }

@@ -118,13 +118,12 @@ namespace Cyvolin.ViewModels
 
         async void OnSendTapped()
         {
-            // The guard checks IsBusy but the send sets only IsLoading, so it does not block a
-            // second tap during a send.
             if (IsBusy)
                 return;
 
             try
             {
+                IsBusy = true;
                 IsLoading = true;
 
                 // Content must hold more than whitespace; no Content at all counts as empty.
@@ -154,6 +153,7 @@ namespace Cyvolin.ViewModels
             }
             finally
             {
+                IsBusy = false;
                 IsLoading = false;
             }
         }

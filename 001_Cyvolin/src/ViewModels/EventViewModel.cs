@@ -184,10 +184,8 @@ namespace Cyvolin.ViewModels
                             Events.AddOrReplace(event_);
                     }
 
-                    // The next offset is the count of events in this page that have already
-                    // started, not the page size; with 30 returned and 4 started, the next call
-                    // skips 4.
-                    Skip = liveEvents.Where(x => x.StartDate <= DateTimeOffset.Now).Count();
+                    // The next page starts after the events already loaded.
+                    Skip = Events.Count;
                 }
             }
             catch (Exception ex)

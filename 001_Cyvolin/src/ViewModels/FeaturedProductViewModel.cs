@@ -9,6 +9,7 @@ using Cyvolin.Views;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 
@@ -217,8 +218,8 @@ namespace Cyvolin.ViewModels
                 SearchText = string.Empty;
                 AllCategories = new List<ProductOnlineCategory>();
                 IsPreferredProductsOnly = false;
-                // Categories load in the background without awaiting; the continuation may run off
-                // the UI thread and replaces CategorySource when done.
+                // Categories load in the background without awaiting; the continuation runs on the
+                // main thread and replaces CategorySource when done.
                 ProductOnlineCategoryService.GetItemsLiveAsync().ContinueWith(task =>
                 {
                     try
@@ -229,11 +230,12 @@ namespace Cyvolin.ViewModels
                         {
                             //Sort categories by description
                             AllCategories = task.Result.OrderBy(x => x.Description).ToList();
-                            CategorySource = new System.Collections.ObjectModel.ObservableCollection<ProductOnlineCategory>(AllCategories);
+                            // The setter shows them filtered by what was typed so far.
+                            SearchText = SearchText;
                         }
                     }
                     catch (Exception e) { ExceptionHandler.HandleException(e); }
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
             }
             catch (Exception ex)
             {
@@ -245,8 +247,10 @@ namespace Cyvolin.ViewModels
         {
             try
             {
-                //Load ALL online products!
-                LoadDataSources(false);
+                // Reloads only when the list is empty or older than one hour; otherwise it keeps
+                // its items (a load-more is the list's own).
+                if (LastForceRefresh == null || DateTimeOffset.Now > ((DateTimeOffset)LastForceRefresh).AddHours(1) || FeaturedProducts == null || FeaturedProducts.Count == 0)
+                    LoadDataSources(true);
                 // Not awaited; the load continues after this returns.
                 base.OnViewAppearing();
             }

@@ -539,8 +539,7 @@ namespace Cyvolin.ViewModels
             }
             catch (Exception ex)
             {
-                ExceptionHandler.LogException(ex);
-                throw ex;
+                ExceptionHandler.HandleException(ex);
             }
             finally
             {

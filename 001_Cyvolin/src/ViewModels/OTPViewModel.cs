@@ -201,7 +201,11 @@ namespace Cyvolin.ViewModels
                             else
                                 ClearOTP();
                         }
-                        catch { }
+                        catch
+                        {
+                            ClearOTP();
+                            throw;
+                        }
                         finally
                         {
                             if (base.IsLoading)
@@ -259,8 +263,7 @@ namespace Cyvolin.ViewModels
             }
             catch (Exception ex)
             {
-                ExceptionHandler.LogException(ex);
-                throw ex;
+                ExceptionHandler.HandleException(ex);
             }
         }
     }

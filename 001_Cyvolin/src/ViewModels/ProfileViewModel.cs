@@ -1029,8 +1029,7 @@ namespace Cyvolin.ViewModels
             }
             catch (Exception ex)
             {
-                ExceptionHandler.LogException(ex);
-                throw ex;
+                ExceptionHandler.HandleException(ex);
             }
             finally
             {

@@ -264,7 +264,7 @@ namespace Cyvolin.ViewModels
                 IsSearchByOutlet = true;
                 IsSearchByCategory = false;
 
-                // Fire-and-forget; the continuation runs on a thread-pool thread and replaces the
+                // Fire-and-forget; the continuation runs on the main thread and replaces the
                 // lists whenever the service answers. A faulted task throws at task.Result and is
                 // handled below.
                 OutletPromoService.GetItemsLiveAsync().ContinueWith((task) =>
@@ -274,14 +274,15 @@ namespace Cyvolin.ViewModels
                         if (task.Result != null)
                         {
                             AllOutletPromo = task.Result.OrderBy(x => x.Name).ToList();
-                            OutletPromoSource = new ObservableCollection<OutletPromo>(AllOutletPromo);
+                            // The setter shows them filtered by what was typed so far.
+                            SearchText = SearchText;
                         }
                     }
                     catch (Exception ex)
                     {
                         ExceptionHandler.HandleException(ex);
                     }
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
 
                 // Same pattern as the outlet load, with categories sorted by Description.
                 ProductOnlineCategoryService.GetItemsLiveAsync().ContinueWith((task) =>
@@ -298,7 +299,7 @@ namespace Cyvolin.ViewModels
                     {
                         ExceptionHandler.HandleException(ex);
                     }
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
 
                 OutletPromos = new ObservableCollection<OutletPromo>();
             }

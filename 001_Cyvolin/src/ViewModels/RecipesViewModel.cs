@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 
 using Xamarin.Forms;
@@ -41,6 +42,7 @@ namespace Cyvolin.ViewModels
         private bool _isLoading_Popular;
         private bool _isLoading_New;
         private bool _isLoading_Favorites;
+        private int _reloads;
         private bool _isPreferredProductsOnly;
         private bool _isRefreshingData;
         private int _remainingItemsThreshold_Recent;
@@ -84,7 +86,7 @@ namespace Cyvolin.ViewModels
                 IsPreferredProductsOnly = false;
 
                 // Categories load in the background, so CategorySource stays empty until this
-                // continuation runs. AllCategories starts as an empty list so that SearchText
+                // continuation runs on the main thread. AllCategories starts as an empty list so that SearchText
                 // filtering before then yields an empty source rather than throwing.
                 this.CategoryService.GetItemsLiveAsync(2).ContinueWith(task =>
                  {
@@ -97,14 +99,15 @@ namespace Cyvolin.ViewModels
                              // Sorting here once keeps every filtered CategorySource built from
                              // AllCategories in alphabetical order as well.
                              AllCategories = task.Result.OrderBy(x => x.Description).ToList(); ;
-                             CategorySource = new ObservableCollection<Category>(AllCategories);
+                             // The setter shows them filtered by what was typed so far.
+                             SearchText = SearchText;
                          }
                      }
                      catch (Exception ex)
                      {
                          ExceptionHandler.HandleException(ex);
                      }
-                 });
+                 }, TaskScheduler.FromCurrentSynchronizationContext());
             }
             catch (Exception ex)
             {
@@ -512,7 +515,7 @@ namespace Cyvolin.ViewModels
         /// <summary>
         /// Clears the paging thresholds and loading flags before reloading every list from the
         /// start. Clearing the flags lets the new loads start even while earlier requests are still
-        /// pending. A pending callback that finds its flag false discards its result.
+        /// pending. A pending callback started before this reload discards its result.
         /// </summary>
         private void LoadDataSources()
         {
@@ -528,7 +531,7 @@ namespace Cyvolin.ViewModels
                 IsLoading_New = false;
                 IsLoading_Popular = false;
                 IsLoading_Recent = false;
-
+                _reloads++;
 
                 #endregion
 
@@ -559,7 +562,7 @@ namespace Cyvolin.ViewModels
 
                 // Skip is the number of items already held. For example, 20 shown items requests
                 // the page starting at item 21.
-                int skip = 0;
+                int skip = 0, reload = _reloads;
                 if (!cleanAll && RecipesRecent != null)
                     skip = RecipesRecent.Count;
 
@@ -571,9 +574,9 @@ namespace Cyvolin.ViewModels
                     // the continuation may run elsewhere.
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        // A reset by LoadDataSources clears this flag, so a callback arriving
-                        // afterwards is dropped rather than applied.
-                        if (!this.IsLoading_Recent)
+                        // A callback of a request started before a reset by LoadDataSources is
+                        // dropped rather than applied.
+                        if (!this.IsLoading_Recent || reload != _reloads)
                             return;
 
                         try
@@ -642,7 +645,7 @@ namespace Cyvolin.ViewModels
             {
                 this.IsLoading_Popular = true;
 
-                int skip = 0;
+                int skip = 0, reload = _reloads;
                 if (!cleanAll && RecipesPopular != null)
                     skip = RecipesPopular.Count;
 
@@ -650,7 +653,7 @@ namespace Cyvolin.ViewModels
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        if (!this.IsLoading_Popular)
+                        if (!this.IsLoading_Popular || reload != _reloads)
                             return;
 
                         try
@@ -707,7 +710,7 @@ namespace Cyvolin.ViewModels
             {
                 this.IsLoading_Favorites = true;
 
-                int skip = 0;
+                int skip = 0, reload = _reloads;
                 if (!cleanAll && RecipesFavorites != null)
                     skip = RecipesFavorites.Count;
 
@@ -715,7 +718,7 @@ namespace Cyvolin.ViewModels
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        if (!this.IsLoading_Favorites)
+                        if (!this.IsLoading_Favorites || reload != _reloads)
                             return;
 
                         try
@@ -772,7 +775,7 @@ namespace Cyvolin.ViewModels
             {
                 this.IsLoading_New = true;
 
-                int skip = 0;
+                int skip = 0, reload = _reloads;
                 if (!cleanAll && RecipesNew != null)
                     skip = RecipesNew.Count;
 
@@ -780,7 +783,7 @@ namespace Cyvolin.ViewModels
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        if (!this.IsLoading_New)
+                        if (!this.IsLoading_New || reload != _reloads)
                             return;
 
                         try

@@ -761,9 +761,9 @@ namespace Cyvolin.ViewModels
                     User.PasswordEncrypted = Encryption.GenerateHash(
                         this.User.Password ?? "", Definitions.PasswordKey);
 
-                    // Preferences and allergens are appended to any mappings already on User, so
-                    // calling SignUp again, for example after a duplicate email error, adds them a
-                    // second time.
+                    // Preferences and allergens replace the mappings of an earlier attempt, for
+                    // example one refused for a duplicate email, so none is sent twice.
+                    User.UserProductProfileMappings.Clear();
                     if (UserProductProfileMappings_Preference != null && UserProductProfileMappings_Preference.Count > 0)
                         User.UserProductProfileMappings.AddRange(UserProductProfileMappings_Preference);
                     if (UserProductProfileMappings_Allergen != null && UserProductProfileMappings_Allergen.Count > 0)

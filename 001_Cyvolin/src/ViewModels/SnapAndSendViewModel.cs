@@ -92,15 +92,13 @@ namespace Cyvolin.ViewModels
             }
         }
 
-        /// <summary>
-        /// IsBusy is checked here but never set, so a second tap can still start a second upload.
-        /// </summary>
         async void AcceptPictureAsync()
         {
             if (IsBusy) return;
 
             try
             {
+                IsBusy = true;
                 if (SnapAndSend != null)
                 {
                     // An item with no picture bytes, or with zero bytes, is never sent to the
@@ -126,6 +124,10 @@ namespace Cyvolin.ViewModels
             catch (Exception ex)
             {
                 JalteTo.Mobile.Core.Exceptions.ExceptionHandler.HandleException(ex);
+            }
+            finally
+            {
+                IsBusy = false;
             }
         }
 

@@ -226,8 +226,7 @@ namespace Cyvolin.ViewModels
             }
             catch (Exception ex)
             {
-                JalteTo.Mobile.Core.Exceptions.ExceptionHandler.LogException(ex);
-                throw ex;
+                JalteTo.Mobile.Core.Exceptions.ExceptionHandler.HandleException(ex);
             }
         }
 

@@ -14,13 +14,13 @@ namespace Cyvolin.Views
             InitializeComponent();
         }
 
-        protected override void OnDisappearing()
+        protected override async void OnDisappearing()
         {
             try
             {
                 base.OnDisappearing();
 
-                ViewModelBase.InitializeAsync("");
+                await ViewModelBase.InitializeAsync("");
             }
             catch (Exception ex)
             {

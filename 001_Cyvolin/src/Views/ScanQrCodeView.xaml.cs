@@ -89,10 +89,13 @@ namespace Cyvolin.Views
                 if (!ViewModel.IsBusy)
                 {
                     // The busy flag is only set once this delegate runs on the main thread, so
-                    // results that arrive before then can still queue extra handlers; IsAnalyzing
-                    // is turned off first to stop further decoding while OnScanned awaits.
+                    // results that arrive before then can still queue extra handlers: each checks
+                    // it again there. IsAnalyzing is turned off first to stop further decoding
+                    // while OnScanned awaits.
                     Device.BeginInvokeOnMainThread(async () =>
                     {
+                        if (ViewModel.IsBusy)
+                            return;
                         ViewModel.IsBusy = true;
                         try
                         {

@@ -37,6 +37,12 @@ namespace Cyvolin.Tests.Jobs
             h.Screen.Scan("CYV-WELCOME-2026");
             Assert.Contains("You have already earned the points of this QR code.", h.Shown);
             Assert.Equal(150, h.Store.MovementsOf(1).Sum(m => G<int>(m, "Points")));
+
+            lock (Phone.Host.Log) Phone.Host.Log.Clear();
+            h.Tap("Scan a QR code");
+            h.AtOnce<object>(_ => { Phone.Host.ScanHook("CYV-STORE-500"); Phone.Host.ScanHook("CYV-STORE-500"); });   // seen twice
+            Assert.Contains("You have earned 500 points.", h.Shown);
+            Assert.DoesNotContain("already earned", h.Shown);
         }
 
         [Theory]
@@ -124,7 +130,7 @@ namespace Cyvolin.Tests.Jobs
 
             h.Screen.Type(h.Screen.Find("entry"), "Hello");
             h.Screen.Type(h.Screen.Find("editor"), "I love the app");
-            h.Tap("Submit");
+            h.AtOnce<Cyvolin.ViewModels.ContactUsViewModel>(vm => { vm.CommandSend.Execute(null); vm.CommandSend.Execute(null); });   // two quick taps on Submit
             Assert.Contains("Thank you Tess, your message has been sent.", h.Shown);
             var sent = Assert.Single(h.Store.Contacts);
             Assert.Equal("I love the app", G<string>(sent, "Content"));
@@ -247,6 +253,41 @@ namespace Cyvolin.Tests.Jobs
             Assert.True(h.Screen.Find("Allergens | " + shown) > 0, h.Screen.Render());
             h.Tap("Save");
             Assert.Equal(profiles, Ints(Tester(h), "ProductProfileIDs").OrderBy(i => i));
+        }
+
+        [Fact]
+        public void Offline_EachPageSaysLoadingFailed_AndTheAppGoesOn()
+        {
+            using var h = Home();
+            h.Offline();
+            h.Tap("button \"50\"");                                           // the points balance
+            h.Screen.Back();
+            h.Tap("button \"\"");                                             // notifications: the unread count is unknown now
+            h.Tap("Mark All as Read");
+            h.Screen.Back();
+            h.Tap("\"TT\"");
+            Phone.Host.Answers.Enqueue("{\"Id\":\"g-77\",\"Email\":\"tester@example.com\",\"GivenName\":\"Tess\"}");
+            h.Tap("Google");
+            h.Tap("Account Removal Request");                                 // its reasons
+            Assert.Contains("toast: Loading data failed.", h.Shown);
+            Assert.DoesNotContain("app error", h.Shown);
+        }
+
+        [Fact]
+        public void Profile_EmailChange_Offline_TheCodeIsClearedAndAskedAgain()
+        {
+            using var h = Profile();
+            Phone.Host.Answers.Enqueue("tess.new@example.com");
+            h.Tap("Email");
+            h.Tap("Save");                                                    // the code page opens online
+            h.Offline();
+            int first = h.Screen.Find("entry");
+            for (int i = 0; i < 4; i++) h.Screen.Type(first + i, "1");
+            Assert.Contains("toast: Loading data failed.", h.Shown);
+            Assert.DoesNotContain("entry \"\": 1", h.Screen.Render());       // cleared for another try
+            h.Screen.Back();
+            h.Tap("Save");                                                    // a new code is asked for offline
+            Assert.DoesNotContain("app error", h.Shown);
         }
 
         [Fact]

@@ -55,6 +55,22 @@ namespace Cyvolin.Tests.Jobs
             Assert.Contains("Morning glow routine", h.Screen.Render());
         }
 
+        [Theory]
+        [InlineData("Beauty Tips", "Hair", "Morning glow routine")]
+        [InlineData("Recipes", "Desserts", "Oat pancakes")]
+        public void Lists_ACategoryPickedAndClearedAtOnce_ShowEverythingAgain(string menu, string category, string outside)
+        {
+            using var h = SignedIn();
+            h.Menu(menu);
+            h.AtOnce<dynamic>(vm =>
+            {
+                foreach (var c in vm.CategorySource)
+                    if (c.Description == category) vm.CommandCategorySelected.Execute(c);
+                vm.CommandClearFilter.Execute(null);
+            });
+            Assert.Contains(outside, h.Screen.Render());
+        }
+
         [Fact]
         public void BeautyTip_LikeThenUnlike_CountFollowsAndStaysOnTheServer()
         {
@@ -100,8 +116,13 @@ namespace Cyvolin.Tests.Jobs
             h.Tap("swipe \"Delete\"");
             Assert.True(Store.G<bool>(h.Store.Comments.Single(), "IsDeleted"));
             Assert.DoesNotContain("Lovely, quick recipe", h.Screen.Render());
+
+            h.Type("Write a comment", "Made it again");                      // after a delete, two quick taps on send
+            h.AtOnce<Cyvolin.ViewModels.CommentViewModel>(vm => { vm.CommandSendCommentTapped.Execute(null); vm.CommandSendCommentTapped.Execute(null); });
+            System.IO.File.WriteAllText("/tmp/scratch/c.txt", string.Join("\n", h.Store.Comments.Select(c => c.ToJsonString())));
+            Assert.Equal(2, h.Store.Comments.Count);
             h.Screen.Tap(1);
-            Assert.Equal(comment, h.Screen.Find("button \"0\"") + 1);
+            Assert.Equal(comment, h.Screen.Find("button \"1\""));
         }
 
         [Fact]

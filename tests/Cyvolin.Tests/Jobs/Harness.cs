@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection.Emit;
 using CyvolinApi;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
@@ -36,8 +37,23 @@ namespace Cyvolin.Tests.Jobs
         /// <summary>Starts the app as a new process on the phone would: the container of the view models starts anew.</summary>
         Screen Start()
         {
-            typeof(Cyvolin.ViewModels.ViewModelLocator).TypeInitializer.Invoke(null, null);
+            NewViewModelContainer();
             return Screen = Host.Start(Phone.Program.CreateApp, DataDir);
+        }
+
+        /// <summary>
+        /// Runs ViewModelLocator's static constructor again, so its singletons go as with a new process
+        /// (reflection's TypeInitializer.Invoke only makes sure that it ran once).
+        /// </summary>
+        static readonly Action NewViewModelContainer = CallStaticConstructor(typeof(Cyvolin.ViewModels.ViewModelLocator));
+
+        static Action CallStaticConstructor(Type type)
+        {
+            var method = new DynamicMethod("NewViewModelContainer", null, System.Type.EmptyTypes, type, true);
+            var il = method.GetILGenerator();
+            il.Emit(OpCodes.Call, type.TypeInitializer);
+            il.Emit(OpCodes.Ret);
+            return (Action)method.CreateDelegate(typeof(Action));
         }
 
         public Store Store => Api.Services.GetRequiredService<Store>();
@@ -47,6 +63,20 @@ namespace Cyvolin.Tests.Jobs
         {
             Host.Stop();
             return Start();
+        }
+
+        /// <summary>The phone loses its connection: the server can no longer be reached.</summary>
+        public void Offline() => Api.StopAsync().GetAwaiter().GetResult();
+
+        /// <summary>
+        /// Does, through the current page's view model, what a person does faster than the app answers
+        /// (two quick taps, say): all in one turn of the main thread; then waits until the app is idle.
+        /// </summary>
+        public Screen AtOnce<TViewModel>(Action<TViewModel> act)
+        {
+            var viewModel = (TViewModel)Screen.CurrentPage.BindingContext;
+            Host.Loop.Invoke(() => act(viewModel));
+            return Screen.WaitIdle();
         }
 
         /// <summary>What the phone showed outside the page (alerts, toasts, opened links), newest last.</summary>

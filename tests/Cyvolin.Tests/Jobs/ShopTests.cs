@@ -78,6 +78,21 @@ namespace Cyvolin.Tests.Jobs
         }
 
         [Fact]
+        public void Events_LongerThanAPage_LoadTheRest()
+        {
+            using var h = new Harness();
+            for (int i = 1; i <= 40; i++)
+            {
+                var start = new System.DateTimeOffset(2028, 1, 1, 10, 0, 0, System.TimeSpan.Zero).AddDays(i);
+                h.Store.Events.Add(new System.Text.Json.Nodes.JsonObject { ["EventID"] = 100 + i, ["GUID"] = System.Guid.NewGuid(), ["Name"] = $"Meetup {i}",
+                    ["StartDate"] = start, ["EndDate"] = start, ["StartDateTimeUTC"] = start });
+            }
+            h.SignIn();
+            h.Menu("Events");
+            Assert.Contains("Autumn tasting", h.Screen.Render());                 // the oldest, past the first page of 30
+        }
+
+        [Fact]
         public void Gift_Detail_ContactUsAboutIt()
         {
             using var h = Open("Gifts");

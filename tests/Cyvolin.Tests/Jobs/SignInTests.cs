@@ -141,6 +141,39 @@ namespace Cyvolin.Tests.Jobs
         }
 
         [Fact]
+        public void GoogleSignIn_Offline_SaysLoadingFailed()
+        {
+            using var h = new Harness();
+            h.Offline();
+            Host.Answers.Enqueue("{\"Id\":\"g-1\",\"Email\":\"tester@example.com\",\"GivenName\":\"Tess\"}");
+            h.Tap("Google");
+            Assert.Contains("toast: Loading data failed.", h.Shown);
+            Assert.DoesNotContain("app error", h.Shown);
+        }
+
+        [Fact]
+        public void GoogleSignUp_RefusedForATakenEmail_TriedAgain_SendsEachPreferenceOnce()
+        {
+            using var h = new Harness();
+            Host.Answers.Enqueue("{\"Id\":\"g-3\",\"Email\":\"neo@example.com\",\"GivenName\":\"Neo\",\"FamilyName\":\"Lee\"}");
+            h.Tap("Google");
+            h.Screen.Toggle(h.Screen.Find("Other"));
+            h.Screen.Pick(h.Screen.Find("Month"), "May");
+            h.Screen.Pick(h.Screen.Find("Day"), "3");
+            h.Tap("Next");
+            h.Type("Email", Harness.Email);
+            h.Tap("Next");
+            h.Tap("Next");
+            h.Tap("I have read");
+            h.Tap("Next");
+            Assert.Contains("already", h.Shown);
+            h.Tap("Next");
+            var mappings = ((Cyvolin.ViewModels.SignUpViewModel)h.Screen.CurrentPage.BindingContext).User.UserProductProfileMappings;
+            Assert.NotEmpty(mappings);
+            Assert.Equal(mappings.Select(m => m.ProductProfileID).Distinct().Count(), mappings.Count);
+        }
+
+        [Fact]
         public void GoogleSignUp_WithoutPassword_SignsInAgainWithGoogle()
         {
             using var h = new Harness();
