@@ -258,17 +258,17 @@ namespace Cyvolin.Tests.Jobs
         [Fact]
         public void Offline_EachPageSaysLoadingFailed_AndTheAppGoesOn()
         {
-            using var h = Home();
+            using var h = Profile();
             h.Offline();
+            Phone.Host.Answers.Enqueue("{\"Id\":\"g-77\",\"Email\":\"tester@example.com\",\"GivenName\":\"Tess\"}");
+            h.Tap("Google");
+            h.Tap("Account Removal Request");                                 // its reasons
+            h.Screen.Back();
+            h.Screen.Back();
             h.Tap("button \"50\"");                                           // the points balance
             h.Screen.Back();
             h.Tap("button \"\"");                                             // notifications: the unread count is unknown now
             h.Tap("Mark All as Read");
-            h.Screen.Back();
-            h.Tap("\"TT\"");
-            Phone.Host.Answers.Enqueue("{\"Id\":\"g-77\",\"Email\":\"tester@example.com\",\"GivenName\":\"Tess\"}");
-            h.Tap("Google");
-            h.Tap("Account Removal Request");                                 // its reasons
             Assert.Contains("toast: Loading data failed.", h.Shown);
             Assert.DoesNotContain("app error", h.Shown);
         }

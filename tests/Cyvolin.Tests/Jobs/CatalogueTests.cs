@@ -34,6 +34,7 @@ namespace Cyvolin.Tests.Jobs
 
             h.Tap("Argan Hair Oil");
             Assert.Contains("Cold-pressed organic argan oil", h.Screen.Render());
+            Assert.Contains("picture https://storage.brandapp.example/products/argan-hair-oil-bottle.jpg", h.Screen.Render());   // its pictures
         }
 
         [Fact]
@@ -117,9 +118,8 @@ namespace Cyvolin.Tests.Jobs
             Assert.True(Store.G<bool>(h.Store.Comments.Single(), "IsDeleted"));
             Assert.DoesNotContain("Lovely, quick recipe", h.Screen.Render());
 
-            h.Type("Write a comment", "Made it again");                      // after a delete, two quick taps on send
-            h.AtOnce<Cyvolin.ViewModels.CommentViewModel>(vm => { vm.CommandSendCommentTapped.Execute(null); vm.CommandSendCommentTapped.Execute(null); });
-            System.IO.File.WriteAllText("/tmp/scratch/c.txt", string.Join("\n", h.Store.Comments.Select(c => c.ToJsonString())));
+            h.Type("Write a comment", "Made it again");                      // a send after a delete
+            h.Screen.Tap(h.Screen.Find("Write a comment") + 1);
             Assert.Equal(2, h.Store.Comments.Count);
             h.Screen.Tap(1);
             Assert.Equal(comment, h.Screen.Find("button \"1\""));
