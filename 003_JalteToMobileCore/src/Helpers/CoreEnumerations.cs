@@ -13,7 +13,8 @@ namespace JalteTo.Mobile.Core.Helpers
         public enum DistanceUnit
         {
             Kilometer = 1,
-            Meter = 2
+            Meter = 2,
+            Mile = 3
         }
 
         public enum ExceptionLogLocation

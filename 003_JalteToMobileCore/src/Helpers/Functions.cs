@@ -39,17 +39,15 @@ namespace JalteTo.Mobile.Core.Helpers
                 Math.Cos(deg2rad(lat1)) *
                 Math.Cos(deg2rad(lat2)) *
                 Math.Cos(deg2rad(theta));
-            // For identical points, rounding can push dist just above 1, and Math.Acos then
-            // returns NaN.
-            dist = Math.Acos(dist);
+            // For identical or opposite points, rounding can push dist just past 1 or -1, so it
+            // is kept within Math.Acos's range.
+            dist = Math.Acos(Math.Max(-1, Math.Min(1, dist)));
             dist = rad2deg(dist);
             dist = dist * 60 * 1.1515;
             if (unit == CoreEnumerations.DistanceUnit.Kilometer)
                 dist = dist * 1.609344;
             else if (unit == CoreEnumerations.DistanceUnit.Meter)
                 dist = dist * 1.609344 * 1000;
-            else
-                dist = dist * 0.8684;
             return dist;
         }
 
@@ -198,15 +196,15 @@ namespace JalteTo.Mobile.Core.Helpers
         }
 
         /// <summary>
-        /// The factor is decimals × 10, not a power of ten. With decimals = 2 the factor is 20, so
-        /// 1.26 becomes Truncate(25.2) / 20 = 1.25. Zero or negative decimals truncate to a whole
+        /// Truncates to the given number of decimal places: with decimals = 2 the factor is 100, so
+        /// 1.269 becomes Truncate(126.9) / 100 = 1.26. Zero or negative decimals truncate to a whole
         /// number.
         /// </summary>
         public static decimal ToDecimalFloor(decimal value, decimal decimals)
         {
             decimal val;
             if (decimals > decimal.Zero)
-                val = Math.Truncate(value * decimals * 10) / (decimals * 10);
+                val = Math.Truncate(value * (decimal)Math.Pow(10, (double)decimals)) / (decimal)Math.Pow(10, (double)decimals);
             else
                 val = Math.Truncate(value);
         

@@ -27,6 +27,24 @@ namespace Cyvolin.Tests.Core
             Assert.Equal(new[] { 2026, 2025, 2024 }, Functions.GetYearsSouce(2024, 2026));
         }
 
+        // One degree of arc is 69.09 statute miles or 111.19 km; a point to itself is 0.
+        [Theory]
+        [InlineData(CoreEnumerations.DistanceUnit.Mile, 1, 69.09)]
+        [InlineData(CoreEnumerations.DistanceUnit.Kilometer, 1, 111.19)]
+        [InlineData(CoreEnumerations.DistanceUnit.Meter, 0, 0)]
+        public void DistanceIsTheArcInTheUnit(CoreEnumerations.DistanceUnit unit, double degrees, double expected)
+        {
+            Assert.Equal(expected, Functions.Distance(52.6, 13.4, 52.6 + degrees, 13.4, unit), 2);
+        }
+
+        [Theory]
+        [InlineData(2, 1.26)]
+        [InlineData(3, 1.269)]
+        public void FloorKeepsTheGivenDecimals(int decimals, decimal expected)
+        {
+            Assert.Equal(expected, Functions.ToDecimalFloor(1.2699m, decimals));
+        }
+
         [Fact]
         public void MonthsAreNumberedOneToTwelveInCultureOrder()
         {
