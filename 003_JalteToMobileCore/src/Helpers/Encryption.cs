@@ -9,17 +9,17 @@ namespace JalteTo.Mobile.Core.Helpers
     public static class Encryption
     {
         /// <summary>
-        /// Encrypts with the RSA public key given in keyString, using PKCS#1 padding, and returns
-        /// the ciphertext as Base64. Failures are logged and then rethrown.
+        /// Encrypts with the RSA public key given in keyString (Base64 of its DER SubjectPublicKeyInfo),
+        /// using PKCS#1 padding, and returns the ciphertext as Base64. Failures are logged and then rethrown.
         /// </summary>
         public static string Encrypt(string testToEncrypt, string keyString)
         {
             try
             {
                 var rsa = AsymmetricKeyAlgorithmProvider.OpenAlgorithm(PCLCrypto.AsymmetricAlgorithm.RsaPkcs1);
-                // The key text is turned into bytes as UTF-8 and read as an X.509
-                // SubjectPublicKeyInfo blob, so the key string must carry that exact byte layout.
-                var key = Encoding.UTF8.GetBytes(keyString);
+                // The key string is the Base64 of an X.509 SubjectPublicKeyInfo blob (DER), as in a
+                // PEM body.
+                var key = Convert.FromBase64String(keyString);
                 var publicKey = rsa.ImportPublicKey(key, CryptographicPublicKeyBlobType.X509SubjectPublicKeyInfo);
 
                 var testString = Encoding.UTF8.GetBytes(testToEncrypt);
@@ -46,7 +46,7 @@ namespace JalteTo.Mobile.Core.Helpers
                 var rsa = AsymmetricKeyAlgorithmProvider.OpenAlgorithm(PCLCrypto.AsymmetricAlgorithm.RsaPkcs1);
                 var hashAlgoProvider = HashAlgorithmProvider.OpenAlgorithm(PCLCrypto.HashAlgorithm.Sha1);
 
-                var key = Encoding.UTF8.GetBytes(keyString);
+                var key = Convert.FromBase64String(keyString);
                 var publicKey = rsa.ImportPublicKey(key, CryptographicPublicKeyBlobType.X509SubjectPublicKeyInfo);
 
                 // A non-Base64 input throws FormatException here, which is logged and rethrown.
@@ -64,15 +64,15 @@ namespace JalteTo.Mobile.Core.Helpers
         }
 
         /// <summary>
-        /// Returns the Base64 HMAC-SHA1 of the UTF-8 input under the upper-cased key. Both sides
-        /// must upper-case the key the same way, or their signatures will differ.
+        /// Returns the Base64 HMAC-SHA1 of the UTF-8 input under the key upper-cased in the invariant
+        /// culture. Both sides must upper-case the key the same way, or their signatures will differ.
         /// </summary>
         public static string GenerateHash(string input, string key) 
         {
             try
             {
                 // Part 1 - Uppercase morbkey
-                key = key.ToUpper();
+                key = key.ToUpperInvariant();
 
                 // Part 2 - Create morbkey instance
                 var algorithm = MacAlgorithmProvider.OpenAlgorithm(PCLCrypto.MacAlgorithm.HmacSha1);
