@@ -22,7 +22,7 @@ namespace JalteTo.Mobile.Core
 
         // Authorization / Logout
         public const string Logout_1_Request = "Logout_1_Request";
-        public const string Logout_2_Completed = "Logout_2_Completed ";
-        public const string Logout_3_Failed = "Logout_3_Failed ";
+        public const string Logout_2_Completed = "Logout_2_Completed";
+        public const string Logout_3_Failed = "Logout_3_Failed";
     }
 }

@@ -110,9 +110,9 @@ namespace Cyvolin.Services
 
                     result = await _requestProvider.PutAsync<UserSession>(uri, param);
                 }
-                if (result == null) Functions.Analytics_TrackEvent("Logout_3_Failed ");
+                if (result == null) Functions.Analytics_TrackEvent("Logout_3_Failed");
                 App.SettingsService.Logout();
-                Functions.Analytics_TrackEvent("Logout_2_Completed ");
+                Functions.Analytics_TrackEvent("Logout_2_Completed");
 
                 return result;
             }
