@@ -110,26 +110,33 @@ namespace JalteTo.Mobile.Controls
             try
             {
                 // The list is built on the main thread after this method returns, so DataSource
-                // stays null until then and the try/catch here does not see errors thrown inside
-                // the callback.
+                // stays null until then, and errors thrown inside the callback are handled there,
+                // out of reach of the try/catch here.
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    if (dataSource != null)
+                    try
                     {
-                        // ToList forces the projection to run once now, so each item's
-                        // PickerDisplayText is filled before the list is shown or searched.
-                        dataSource = dataSource.Select(x =>
-                                    {
-                                        // Reads the property named by DisplayMemberPath through
-                                        // reflection and stores it in PickerDisplayText, which the
-                                        // default template, the filter and the exact-match lookup
-                                        // all use. A name that is not a property, or a null value,
-                                        // throws inside the callback.
-                                        x.PickerDisplayText = x.GetType().GetProperty(DisplayMemberPath).GetValue(x, null).ToString();
-                                        return x;
-                                    }).ToList();
-                        this.DataSource = dataSource.ToList();
-                        this.collectionView.ItemsSource = this.DataSource;
+                        if (dataSource != null)
+                        {
+                            // ToList forces the projection to run once now, so each item's
+                            // PickerDisplayText is filled before the list is shown or searched.
+                            dataSource = dataSource.Select(x =>
+                                        {
+                                            // Reads the property named by DisplayMemberPath through
+                                            // reflection and stores it in PickerDisplayText, which the
+                                            // default template, the filter and the exact-match lookup
+                                            // all use. A name that is not a property, or a null value,
+                                            // throws and is handled below.
+                                            x.PickerDisplayText = x.GetType().GetProperty(DisplayMemberPath).GetValue(x, null).ToString();
+                                            return x;
+                                        }).ToList();
+                            this.DataSource = dataSource.ToList();
+                            this.collectionView.ItemsSource = this.DataSource;
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        ExceptionHandler.HandleException(ex);
                     }
                 });
             }

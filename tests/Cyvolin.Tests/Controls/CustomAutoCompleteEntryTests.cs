@@ -5,6 +5,7 @@ using Cyvolin.Tests.Services;
 using JalteTo.Mobile.Controls;
 using JalteTo.Mobile.Core.Base;
 using JalteTo.Mobile.Core.Models.Base;
+using Phone;
 using Xamarin.Forms;
 using Xunit;
 
@@ -54,6 +55,19 @@ namespace Cyvolin.Tests.Controls
             search.Text = text;
 
             Assert.Equal(shown, string.Join(",", ((IEnumerable)list.ItemsSource).Cast<Fruit>().Select(f => f.Name)));
+        }
+
+        [Theory]
+        [InlineData(nameof(Fruit.Name))] // the second fruit has no name
+        [InlineData("Colour")]
+        [InlineData(null)]
+        public void A_display_member_that_cannot_be_read_does_not_end_the_app(string displayMemberPath)
+        {
+            int errors = Host.Loop.Errors.Count;
+
+            OnMain(() => new CustomAutoCompleteEntry(caller, new[] { apple, new Fruit() }, displayMemberPath));
+
+            Assert.Equal(errors, Host.Loop.Errors.Count);
         }
 
         [Fact]
