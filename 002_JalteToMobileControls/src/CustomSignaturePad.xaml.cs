@@ -151,9 +151,10 @@ namespace JalteTo.Mobile.Controls
 
                 if (stream != null)
                 {
-                    // The factory hands back this same stream object, so the source can only be
-                    // read once; a second load finds it already consumed.
-                    ImageSource source = ImageSource.FromStream(() => stream);
+                    // The picture is read once, and the factory hands each load a new stream over
+                    // it, so the source loads again, e.g. after the view re-renders.
+                    byte[] bytes = Functions.ConvertToByteArray(stream);
+                    ImageSource source = ImageSource.FromStream(() => new System.IO.MemoryStream(bytes));
                     return source;
                 }
 

@@ -1,5 +1,6 @@
 using Cyvolin.Tests.Services;
 using JalteTo.Mobile.Controls;
+using JalteTo.Mobile.Core.Helpers;
 using SignaturePad.Forms;
 using Xamarin.Forms;
 using Xunit;
@@ -31,6 +32,17 @@ namespace Cyvolin.Tests.Controls
             OnMain(() => pad.IsInputMode = false); // the XAML binding follows on the main thread
             Assert.Null(await pad.GetImageByteArray());
             Assert.False(surface.IsVisible);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task The_image_source_loads_again()
+        {
+            byte[] png = await pad.GetImageByteArray();
+            var source = (StreamImageSource)await pad.GetImageSource();
+
+            for (int load = 0; load < 2; load++)
+                using (var stream = await source.Stream(System.Threading.CancellationToken.None))
+                    Assert.Equal(png, Functions.ConvertToByteArray(stream));
         }
     }
 }
