@@ -52,11 +52,11 @@ namespace JalteTo.Mobile.Controls
 
                 CustomViewCell sfTextInputLayout = (CustomViewCell)bindable;
 
-                // A null new value raises nothing, so clearing Text while IsPassword is set leaves
-                // the masked label showing its last value.
-                if (newValue != null && sfTextInputLayout != null)
+                // A null new value is announced too, so clearing Text while IsPassword is set
+                // empties the masked label.
+                if (sfTextInputLayout != null)
                 {
-                    string valor = newValue.ToString();
+                    string valor = newValue?.ToString();
 
                     // TextPassword is computed and not backed by a bindable property, so the
                     // change has to be announced by hand for the masked label to refresh.
@@ -215,6 +215,7 @@ namespace JalteTo.Mobile.Controls
         private async void CustomViewCell_Tapped(object sender, EventArgs e)
         {
             ViewModelBase VM = null;
+            bool isBusySet = false;
             
             if (BindingContext is ViewModelBase viewModel)
                 VM = viewModel;
@@ -229,7 +230,7 @@ namespace JalteTo.Mobile.Controls
                 // The busy flag is only set when a prompt will follow, so a tap that just runs
                 // CommandTapped does not lock the view model.
                 if (VM != null && IsPromptEnabled)
-                    VM.IsBusy = true;
+                    VM.IsBusy = isBusySet = true;
 
                 // CommandTapped runs synchronously before the prompt opens, so whatever it changes
                 // is already in place when the prompt reads Label, Text or InputType.
@@ -291,10 +292,8 @@ namespace JalteTo.Mobile.Controls
             }
             finally
             {
-                // IsPromptEnabled is read again here, not cached, so if it changes while a prompt
-                // is open the busy flag set above may never be cleared, or may be cleared when it
-                // was not set.
-                if (VM != null && IsPromptEnabled)
+                // Cleared exactly when set above, whatever IsPromptEnabled has become since.
+                if (isBusySet)
                     VM.IsBusy = false;
             }
         }
