@@ -86,8 +86,8 @@ namespace Cyvolin.ViewModels
                 IsPreferredProductsOnly = false;
 
                 // Categories load in the background, so CategorySource stays empty until this
-                // continuation runs on the main thread. AllCategories starts as an empty list so that SearchText
-                // filtering before then yields an empty source rather than throwing.
+                // continuation runs on the main thread. AllCategories starts as an empty list so
+                // that SearchText filtering before then yields an empty source rather than throwing.
                 this.CategoryService.GetItemsLiveAsync(2).ContinueWith(task =>
                  {
                      try
