@@ -111,8 +111,6 @@ namespace JalteTo.Mobile.Core.Database
 
                 try
                 {
-                    string str = GetDatabaseFilePath();
-
                     exists = File.Exists(GetDatabaseFilePath());
                 }
                 catch (Exception)
@@ -135,8 +133,8 @@ namespace JalteTo.Mobile.Core.Database
         {
             try
             {
-                var _databasePathService = DependencyService.Get<IDatabasePathService>();
-                return Path.Combine(_databasePathService.GetDatabasePath(), this.DatabaseFileName);
+                var databasePathService = DependencyService.Get<IDatabasePathService>();
+                return Path.Combine(databasePathService.GetDatabasePath(), this.DatabaseFileName);
             }
             catch (Exception e)
             {

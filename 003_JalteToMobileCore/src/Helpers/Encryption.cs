@@ -12,7 +12,7 @@ namespace JalteTo.Mobile.Core.Helpers
         /// Encrypts with the RSA public key given in keyString (Base64 of its DER SubjectPublicKeyInfo),
         /// using PKCS#1 padding, and returns the ciphertext as Base64. Failures are logged and then rethrown.
         /// </summary>
-        public static string Encrypt(string testToEncrypt, string keyString)
+        public static string Encrypt(string textToEncrypt, string keyString)
         {
             try
             {
@@ -22,10 +22,10 @@ namespace JalteTo.Mobile.Core.Helpers
                 var key = Convert.FromBase64String(keyString);
                 var publicKey = rsa.ImportPublicKey(key, CryptographicPublicKeyBlobType.X509SubjectPublicKeyInfo);
 
-                var testString = Encoding.UTF8.GetBytes(testToEncrypt);
-                var encyptedValue = CryptographicEngine.Encrypt(publicKey, testString);
+                var textBytes = Encoding.UTF8.GetBytes(textToEncrypt);
+                var encryptedValue = CryptographicEngine.Encrypt(publicKey, textBytes);
 
-                var result = Convert.ToBase64String(encyptedValue);
+                var result = Convert.ToBase64String(encryptedValue);
                 return result;
             }
             catch (Exception ex)
@@ -71,19 +71,19 @@ namespace JalteTo.Mobile.Core.Helpers
         {
             try
             {
-                // Part 1 - Uppercase morbkey
+                // Part 1 - Uppercase key
                 key = key.ToUpperInvariant();
 
-                // Part 2 - Create morbkey instance
+                // Part 2 - Create HMAC key instance
                 var algorithm = MacAlgorithmProvider.OpenAlgorithm(PCLCrypto.MacAlgorithm.HmacSha1);
                 var sharedKeyBuffer = PCLCrypto.WinRTCrypto.CryptographicBuffer.ConvertStringToBinary(key, Encoding.UTF8);
-                var morbkey = algorithm.CreateKey(sharedKeyBuffer);
+                var hmacKey = algorithm.CreateKey(sharedKeyBuffer);
 
                 // Part 3 - Convert input string to bytes
                 var inputBytes = PCLCrypto.WinRTCrypto.CryptographicBuffer.ConvertStringToBinary(input, Encoding.UTF8);
 
                 // Part 4 - Convert bytes to hash
-                var signatureBuffer = PCLCrypto.WinRTCrypto.CryptographicEngine.Sign(morbkey, inputBytes);
+                var signatureBuffer = PCLCrypto.WinRTCrypto.CryptographicEngine.Sign(hmacKey, inputBytes);
 
                 // Part 5 - Convert bytes to base64 string
                 var result = PCLCrypto.WinRTCrypto.CryptographicBuffer.EncodeToBase64String(signatureBuffer);
