@@ -153,7 +153,6 @@ namespace JalteTo.Mobile.Controls
                 if (this.DataSource == null)
                     return;
                 var newTextValue = e.NewTextValue;
-                var oldTextValue = e.OldTextValue;
                 // Blank or whitespace-only text shows the whole list again.
                 if (String.IsNullOrWhiteSpace(newTextValue))
                 {

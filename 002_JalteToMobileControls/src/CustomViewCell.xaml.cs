@@ -50,18 +50,16 @@ namespace JalteTo.Mobile.Controls
             try
             {
 
-                CustomViewCell sfTextInputLayout = (CustomViewCell)bindable;
+                CustomViewCell customViewCell = (CustomViewCell)bindable;
 
                 // A null new value is announced too, so clearing Text while IsPassword is set
                 // empties the masked label.
-                if (sfTextInputLayout != null)
+                if (customViewCell != null)
                 {
-                    string valor = newValue?.ToString();
-
                     // TextPassword is computed and not backed by a bindable property, so the
                     // change has to be announced by hand for the masked label to refresh.
-                    if (sfTextInputLayout.IsPassword)
-                        sfTextInputLayout.OnPropertyChanged("TextPassword");
+                    if (customViewCell.IsPassword)
+                        customViewCell.OnPropertyChanged("TextPassword");
                 }
             }
             catch (Exception ex)
