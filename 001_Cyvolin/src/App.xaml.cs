@@ -1,106 +1,111 @@
-using JalteTo.Mobile.Controls;
 using JalteTo.Mobile.Core.Base;
-using FFImageLoading.Forms;
+using Cyvolin.LocalDatabases;
+using Cyvolin.Services;
+using Cyvolin.TemplateSelectors;
+using Cyvolin.ViewModels;
+using Cyvolin.Views;
+using Plugin.Media;
+
 using Xamarin.Forms;
+using FFImageLoading.Forms;
+using ZXing.Mobile;
+using Xamarin.Forms.PancakeView;
+using Cyvolin;
+using Microsoft.AppCenter.Crashes;
+using Microsoft.AppCenter.Analytics;
+using Acr.UserDialogs;
+using Xamarin.Forms.Xaml;
+using JalteTo.Mobile.Controls;
 
 namespace Cyvolin
 {
     public partial class App : BaseApp
     {
-        /// <summary>
-        /// Each call builds a new template; the factory runs once per item view created.
-        /// </summary>
-        public override DataTemplate AppFeaturedTemplate()
+        public App()
         {
-            return new DataTemplate(() =>
+            // Loads App.xaml resources; templates and size keys are missing until this runs.
+            InitializeComponent();
+            // The item templates the pages look up by key.
+            Resources["EventDataTemplate"] = new DataTemplate(LoadEventCardTemplate);
+            Resources["FeaturedProductDataTemplate"] = AppFeaturedTemplate();
+            Resources["NotificationDataTemplate"] = CreateNotificationTemplate();
+            Resources["MediaTemplateSelector"] = new MediaTemplateSelector
             {
-                // Padding is zero so the image sits flush against the rounded edge; the height of
-                // 100 matches the image request.
-                Frame FrameContainer = new Frame
-                {
-                    BackgroundColor = (Color)Application.Current.Resources["Primary"],
-                    BorderColor = (Color)Application.Current.Resources["Primary"],
-                    CornerRadius = 10,
-                    Padding = new Thickness(0),
-                    HeightRequest = 100
-                };
+                ImageTemplate = CreateImageMediaTemplate(),
+                URLTemplate = LoadDataTemplate(),
+                YouTubeTemplate = CreateMediaItemTemplate(),
+                FacebookTemplate = (DataTemplate)Resources["MediaTemplate"],
+                InstagramTemplate = new DataTemplate(() => new MediaItemTemplate().LoadDataTemplate())
+            };
 
-                TapGestureRecognizer featuredTapGesture = new TapGestureRecognizer();
-                // The item's own BindingContext is the product, so the command is looked up on the
-                // nearest ContentPageBase ancestor's BindingContext instead.
-                featuredTapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.CommandFeaturedProductTapped", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ContentPageBase))));
-                // "." passes the whole bound product as the command parameter, not one of its
-                // properties.
-                featuredTapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
-                FrameContainer.GestureRecognizers.Add(featuredTapGesture);
+            // Settings come before the database: its schema upgrade logs the user out.
+            SettingsService = ViewModelLocator.Resolve<ISettingsService>();
+            SettingsService.LoadTheme();
+            LocalDatabase = new MainDatabase();
 
-                Grid gridLayout = new Grid()
-                {
-                    ColumnDefinitions = {
-                         new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") },
-                         new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto")}
-                    }
-                };
+            MainPage = SettingsService.IsLoggedIn ? (Page)new AppShellView() : new NavigationPage(new LoginView());
+        }
 
-                StackLayout textLayout = new StackLayout()
-                {
-                    Spacing = 0,
-                    Padding = 5
-                };
+        /// <summary>
+        /// Builds a fresh card tree on each call; every binding is relative, so each card takes its
+        /// data from the recipe set as its binding context.
+        /// </summary>
+        private object LoadRecipeTemplate()
+        {
+            var container = new Grid
+            {
+                Padding = new Thickness(10, 0, 0, 0),
+                BackgroundColor = Color.Transparent
+            };
 
-                            Label title = new Label
-                            {
-                                Style = (Style)Application.Current.Resources["StyleSpecialDealTitle"],
-                                TextColor = (Color)Application.Current.Resources["White"]
-                            };
-                            title.SetBinding(Label.TextProperty, new Binding("ProductName"));
-                            textLayout.Children.Add(title);
+            var frame = new Frame
+            {
+                BackgroundColor = (Color)Resources["Primary"],
+                Padding = new Thickness(0),
+                CornerRadius = 5f,
+                WidthRequest = 150
+            };
 
-                            //description
-                            Label sub_title = new Label()
-                            {
-                                TextColor = (Color)Application.Current.Resources["White"],
-                                MaxLines = 6,
-                                LineBreakMode = LineBreakMode.TailTruncation
-                            };
-                            sub_title.SetBinding(Label.TextProperty, new Binding("Description"));
-                            // A dynamic resource lets the font size follow later changes to the
-                            // TinySize resource.
-                            sub_title.SetDynamicResource(Label.FontSizeProperty, "TinySize");
-                            textLayout.Children.Add(sub_title);
+            var tap = new TapGestureRecognizer();
+            // The command is looked up on the nearest ContentPageBase ancestor's binding context,
+            // so it follows whichever page hosts the card; outside such a page the binding finds
+            // no source and taps do nothing.
+            tap.SetBinding(TapGestureRecognizer.CommandProperty,
+                new Binding("BindingContext.CommandRecipeTapped",
+                    source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ContentPageBase))));
+            // Binding to "." passes the card's own binding context, the recipe item, as the
+            // command parameter.
+            tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+            frame.GestureRecognizers.Add(tap);
 
-                // No column is set, so the text stays in column 0.
-                gridLayout.Children.Add(textLayout);
+            var content = new Grid();
+            // Fixed rows: 150 for the photo, matching the frame width, and 50 for the name, so
+            // four lines may be cut by the row height before truncation.
+            content.RowDefinitions.Add(new RowDefinition { Height = new GridLength(150) });
+            content.RowDefinitions.Add(new RowDefinition { Height = new GridLength(50) });
 
-                CustomImage image_left = new CustomImage
-                {
-                    VerticalOptions = LayoutOptions.Center,
-                    Aspect = Aspect.AspectFit,
-                    HeightRequest = 100,
-                    WidthRequest = 100
-                };
+            var image = new CustomImage();
+            image.SetBinding(CachedImage.SourceProperty, new Binding("MediaURL"));
+            image.SetValue(CachedImage.AspectProperty, Aspect.AspectFill);
+            content.Children.Add(image);
 
-                image_left.SetBinding(CachedImage.SourceProperty, new Binding("ImageURL"));
+            var name = new Label
+            {
+                HorizontalTextAlignment = TextAlignment.Center,
+                Padding = new Thickness(5, 0),
+                LineBreakMode = LineBreakMode.TailTruncation,
+                MaxLines = 4
+            };
+            Grid.SetRow(name, 1);
+            name.SetBinding(Label.TextProperty, new Binding("Name"));
+            // Dynamic so a later change to "LittleSize" resizes existing cards.
+            name.SetDynamicResource(Label.FontSizeProperty, "LittleSize");
+            name.TextColor = (Color)Resources["White"];
+            content.Children.Add(name);
 
-                //if image exists, show
-                Grid imageLayout = new Grid()
-                {
-                    BackgroundColor = Color.White,
-                    Children = { image_left },
-                };
-                Grid.SetColumn(imageLayout, 1);
-
-                // The image column is hidden when ImageURL is null or empty, as judged by the
-                // StringNullOrEmptyBoolConverter resource; column 1 is Auto, so the text column
-                // then takes the full width.
-                imageLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("ImageURL", converter: Application.Current.Resources["StringNullOrEmptyBoolConverter"] as IValueConverter));
-
-                gridLayout.Children.Add(imageLayout);
-
-                FrameContainer.Content = gridLayout;
-
-                return FrameContainer;
-            });
+            frame.Content = content;
+            container.Children.Add(frame);
+            return container;
         }
     }
 }

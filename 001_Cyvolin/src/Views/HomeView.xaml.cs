@@ -27,7 +27,7 @@ namespace Cyvolin.Views
             SetupControlsForDevice();
 
             // The featured-product card is the app's; the promo card and the notification row are
-            // this page's own templates (HomeView.2, HomeView.3).
+            // this page's own templates (HomeView.PromoTemplate, HomeView.NotificationTemplate).
             carouselFeaturedProducts.ItemTemplate = (Application.Current as BaseApp)?.AppFeaturedTemplate();
             carouselPromos.ItemTemplate = new DataTemplate(() => new ad { root = this, parentValues = new object[] { this } }.LoadDataTemplate());
             BindableLayout.SetItemTemplate(stackNotifications, new DataTemplate(LoadDataTemplate));

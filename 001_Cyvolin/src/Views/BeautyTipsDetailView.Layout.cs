@@ -36,7 +36,7 @@ namespace Cyvolin.Views
 		{
 			beautyTipsDetailView = this;
 			StyleId = "beautyTipsDetailView";
-			// The product template finds the page by this name (BeautyTipsDetailView.4).
+			// The product template finds the page by this name (BeautyTipsDetailView.ProductTemplate).
 			INameScope nameScope = new NameScope();
 			NameScope.SetNameScope(this, nameScope);
 			nameScope.RegisterName(StyleId, this);
