@@ -51,15 +51,15 @@ namespace Cyvolin.Services
                 // Each broadcast tag is added only while its opt-in setting is on; re-registering
                 // after a setting changes is what removes the tag.
                 if (App.SettingsService.IsAgreeNotifications_BeautyTips)
-                    tags.Add("cyvolin_beautytips_broadcast");
+                    tags.Add(Definitions.NotificationBroadcastTag_BeautyTips);
                 if (App.SettingsService.IsAgreeNotifications_Events)
-                    tags.Add("cyvolin_event_broadcast");
+                    tags.Add(Definitions.NotificationBroadcastTag_Event);
                 if (App.SettingsService.IsAgreeNotifications_FeaturedProducts)
-                    tags.Add("cyvolin_featuredproduct_broadcast");
+                    tags.Add(Definitions.NotificationBroadcastTag_FeaturedProduct);
                 if (App.SettingsService.IsAgreeNotifications_Promos)
-                    tags.Add("cyvolin_promo_broadcast");
+                    tags.Add(Definitions.NotificationBroadcastTag_Promo);
                 if (App.SettingsService.IsAgreeNotifications_Recipes)
-                    tags.Add("cyvolin_recipe_broadcast");
+                    tags.Add(Definitions.NotificationBroadcastTag_Recipe);
 
                 IDeviceInstallationService installationService = ServiceContainer.Resolve<IDeviceInstallationService>();
                 DeviceInstallation installation = installationService.GetDeviceInstallation(tags.ToArray());
@@ -101,7 +101,7 @@ namespace Cyvolin.Services
                 };
 
                 string uri = UriHelper.CombineUri(App.SettingsService.ApiConnectionString, ApiUrlBase ?? "", "DeleteInstallation");
-                DeviceInstallation returnResult = await _requestProvider.PostAsync<DeviceInstallation>(uri, installation, "", true);
+                await _requestProvider.PostAsync<DeviceInstallation>(uri, installation, "", true);
             }
             catch (Exception ex)
             {

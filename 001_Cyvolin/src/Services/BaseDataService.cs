@@ -10,11 +10,11 @@ using System.Threading.Tasks;
 
 namespace Cyvolin.Services
 {
+    /// <summary>
+    /// Shared CRUD over the REST endpoint at ApiUrlBase and the local SQLite table of T.
+    /// </summary>
     public partial class BaseDataService<T> where T : new()
     {
-        /// <summary>
-        /// Shared CRUD over the REST endpoint at ApiUrlBase and the local SQLite table of T.
-        /// </summary>
         public readonly IRequestProvider _requestProvider;
         public readonly string ApiUrlBase;
         public readonly bool IsLocalData;
@@ -66,9 +66,7 @@ namespace Cyvolin.Services
                     table = table.Where(whereClauses);
 
 
-                var query = await table.ToListAsync();
-
-                return query;
+                return await table.ToListAsync();
             }
             catch (Exception ex)
             {
@@ -86,9 +84,7 @@ namespace Cyvolin.Services
                 if (whereClauses != null)
                     table = table.Where(whereClauses);
 
-                var query = table.ToList();
-
-                return query;
+                return table.ToList();
             }
             catch (Exception ex)
             {
@@ -176,7 +172,7 @@ namespace Cyvolin.Services
                 // Download items
                 var liveData = await GetItemsLiveAsync();
 
-                // Store items locally if none null
+                // Store items locally if not null
                 if (liveData != null)
                     await InsertRangeLocalAsync(liveData, clearExisting);
 

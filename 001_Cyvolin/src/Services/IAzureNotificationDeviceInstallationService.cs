@@ -11,7 +11,7 @@ namespace Cyvolin.Services
 		Task<DeviceInstallation> RegisterDeviceAsync();
 		Task DeregisterDeviceAsync();
 		/// <summary>
-		/// Registers again with the current token and tags, for when either has changed.
+		/// Registers again, with the current tags, when the platform's push token has changed.
 		/// </summary>
 		Task RefreshRegistrationAsync();
 	}

@@ -20,7 +20,7 @@ namespace Cyvolin.Services
         /// </summary>
         Task<bool> UpdateReadLiveAsync(int fsmNotificationDetailID);
 
-        Task<FSMNotification_Mobile> GetItemLiveAsync(int fsmMobileNotificationID);
+        Task<FSMNotification_Mobile> GetItemLiveAsync(int fsmNotificationID);
 
         /// <summary>
         /// Unread count, for badge display.

@@ -49,14 +49,14 @@ namespace Cyvolin.Services
         /// The default handler opens the notification detail screen for the notification's ID. Its
         /// own errors go to HandleException and are not rethrown to TriggerAction.
         /// </summary>
-        public event EventHandler<FSMNotification_Mobile> ActionTriggered = (sender, not) =>
+        public event EventHandler<FSMNotification_Mobile> ActionTriggered = (sender, notification) =>
         {
             try
             {
                 var navigationService = ViewModelLocator.Resolve<INavigationService>();
                 // The navigation task is not awaited, so failures after its first await do not
                 // reach this catch.
-                navigationService.NavigateToAsync<NotificationDetailViewModel>(not.FSMNotificationID);
+                navigationService.NavigateToAsync<NotificationDetailViewModel>(notification.FSMNotificationID);
             }
             catch (Exception ex)
             {

@@ -11,8 +11,7 @@ using JalteTo.Mobile.Core.Services;
 namespace Cyvolin.Services
 {
     /// <summary>
-    /// Data service for reasons on the "api/Reason" route; unlike the other services here it builds
-    /// no mock data.
+    /// Data service for reasons on the "api/Reason" route.
     /// </summary>
     public class ReasonService : BaseDataService<Models.Reason>, IReasonService
     {

@@ -355,8 +355,8 @@ namespace Cyvolin.Services
 			try
 			{
 				IsGuestUser = true;
-				UserID = 3; //hardset guest id 3
-				UserGUID = "E25B1EBA-1069-4348-941B-8DA3EDED9078"; //default guest GUID
+				UserID = Definitions.GuestUserID;
+				UserGUID = Definitions.GuestUserGUID;
 				Password = "GUEST_PASSWORD_PLACEHOLDER"; //default encrypted guest user password
 				// The next call gets a token for the guest's credentials.
 				AccessToken = string.Empty;
@@ -468,18 +468,18 @@ namespace Cyvolin.Services
 		{
 			try
 			{
-				var window = Application.Current.Resources.MergedDictionaries;
-				if (window != null)
+				var mergedDictionaries = Application.Current.Resources.MergedDictionaries;
+				if (mergedDictionaries != null)
 				{
-					var themeResource = window.ToList().Last();
-					window.Remove(themeResource);
+					var themeResource = mergedDictionaries.ToList().Last();
+					mergedDictionaries.Remove(themeResource);
 					if (App.SettingsService.IsDarkTheme)
 					{
-						window.Add(new DarkTheme());
+						mergedDictionaries.Add(new DarkTheme());
 					}
 					else
 					{
-						window.Add(new LightTheme());
+						mergedDictionaries.Add(new LightTheme());
 					}
 				}
 			}
@@ -503,8 +503,7 @@ namespace Cyvolin.Services
 				List<Guid> oldList = JsonConvert.DeserializeObject<List<Guid>>(AzureNotificationTags) ?? new List<Guid>();
 				List<Guid> newList = guidTags.Where(x => !oldList.Contains(x)).ToList();
 				oldList.AddRange(newList);
-				string json = JsonConvert.SerializeObject(oldList);
-				AzureNotificationTags = json;
+				AzureNotificationTags = JsonConvert.SerializeObject(oldList);
 			}
 			catch (Exception ex)
 			{
@@ -556,7 +555,7 @@ namespace Cyvolin.Services
 
 		#endregion
 
-		#region PROTECTED METHODS
+		#region PRIVATE METHODS
 		/// <summary>
 		/// Stores a value in Application.Current.Properties and persists it; a failed save is only
 		/// written to the console, so callers never see it and the awaited task still completes.

@@ -26,7 +26,7 @@ namespace Cyvolin.Services
 				// The base URL comes from settings, so changing ApiConnectionString redirects this
 				// call.
 				string uri = UriHelper.CombineUri(App.SettingsService.ApiConnectionString, ApiUrlBase);
-				HttpResponseMessage response = await _requestProvider.PostAsync(uri, (object)param, "");
+				HttpResponseMessage response = await _requestProvider.PostAsync(uri, param, "");
 				if (response.IsSuccessStatusCode)
 				{
 					string serialized = await response.Content.ReadAsStringAsync();

@@ -20,8 +20,7 @@ namespace Cyvolin.Services
             try
             {
                 string uri = UriHelper.CombineUri(App.SettingsService.ApiConnectionString, ApiUrlBase, "balance");
-                UserPointBalance list = await _requestProvider.GetAsync<UserPointBalance>(uri, true);
-                return list;
+                return await _requestProvider.GetAsync<UserPointBalance>(uri, true);
             }
             catch (Exception ex)
             {

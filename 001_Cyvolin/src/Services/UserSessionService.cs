@@ -1,4 +1,5 @@
 using Acr.UserDialogs;
+using JalteTo.Mobile.Core;
 using JalteTo.Mobile.Core.Exceptions;
 using JalteTo.Mobile.Core.Helpers;
 using JalteTo.Mobile.Core.Resources;
@@ -36,7 +37,7 @@ namespace Cyvolin.Services
         {
             try
             {
-                Functions.Analytics_TrackEvent("Login_1_Request");
+                Functions.Analytics_TrackEvent(CoreAnalyticsEventNames.Login_1_Request);
                 string uri = UriHelper.CombineUri(App.SettingsService.ApiConnectionString, ApiUrlBase);
                 _ = Guid.TryParse(App.SettingsService.UserGUID, out Guid userGUID);
                 UserSession param = new UserSession()
@@ -52,7 +53,7 @@ namespace Cyvolin.Services
                         Email = App.SettingsService.Email
                     },
                     Password = App.SettingsService.Password,
-                    StatusID = 1,
+                    StatusID = (int)CoreEnumerations.SystemUserSessionStatus.Login,
                     SystemLoginTypeID = (byte)type
                 };
 
@@ -61,7 +62,7 @@ namespace Cyvolin.Services
                 HttpResponseMessage response = await _requestProvider.PostAsync(uri, param);
                 if (response.IsSuccessStatusCode)
                 {
-                    Functions.Analytics_TrackEvent("Login_2_Completed");
+                    Functions.Analytics_TrackEvent(CoreAnalyticsEventNames.Login_2_Completed);
                     string content = await response.Content.ReadAsStringAsync();
                     result = await Task.Run(() => JsonConvert.DeserializeObject<UserSession>(content, RequestProvider.SerializerSettings));
 
@@ -73,7 +74,7 @@ namespace Cyvolin.Services
                         }
                 }
 
-                Functions.Analytics_TrackEvent("Login_3_Failed");
+                Functions.Analytics_TrackEvent(CoreAnalyticsEventNames.Login_3_Failed);
                 //else user not found or wrong password
                 App.SettingsService.SetUser(null);
                 if (response.StatusCode == HttpStatusCode.Forbidden)
@@ -96,7 +97,7 @@ namespace Cyvolin.Services
         {
             try
             {
-                Functions.Analytics_TrackEvent("Logout_1_Request");
+                Functions.Analytics_TrackEvent(CoreAnalyticsEventNames.Logout_1_Request);
                 string uri = UriHelper.CombineUri(App.SettingsService.ApiConnectionString, ApiUrlBase);
                 UserSession result = null;
                 // No session is stored when none was opened on the server: nothing to close there.
@@ -105,14 +106,14 @@ namespace Cyvolin.Services
                     UserSession param = new UserSession()
                     {
                         UserSessionGUID = userSessionGUID,
-                        StatusID = 2
+                        StatusID = (int)CoreEnumerations.SystemUserSessionStatus.Logout
                     };
 
                     result = await _requestProvider.PutAsync<UserSession>(uri, param);
                 }
-                if (result == null) Functions.Analytics_TrackEvent("Logout_3_Failed");
+                if (result == null) Functions.Analytics_TrackEvent(CoreAnalyticsEventNames.Logout_3_Failed);
                 App.SettingsService.Logout();
-                if (result != null) Functions.Analytics_TrackEvent("Logout_2_Completed");
+                if (result != null) Functions.Analytics_TrackEvent(CoreAnalyticsEventNames.Logout_2_Completed);
 
                 return result;
             }
