@@ -28,7 +28,7 @@ namespace Cyvolin
             // model must expose the command or taps do nothing.
             tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(path: "BindingContext.CommandEventTapped", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ContentPageBase))));
             // Binding "." passes the card's own bound item as the parameter, so the command learns
-            // which offer was tapped.
+            // which event was tapped.
             tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
             frame.GestureRecognizers.Add(tap);
             var mainGrid = new Grid();

@@ -37,8 +37,8 @@ namespace Cyvolin
                 Grid gridLayout = new Grid()
                 {
                     ColumnDefinitions = {
-                         new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") },
-                         new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto")}
+                         new ColumnDefinition { Width = GridLength.Star },
+                         new ColumnDefinition { Width = GridLength.Auto}
                     }
                 };
 
@@ -72,7 +72,7 @@ namespace Cyvolin
                 // No column is set, so the text stays in column 0.
                 gridLayout.Children.Add(textLayout);
 
-                CustomImage image_left = new CustomImage
+                CustomImage image = new CustomImage
                 {
                     VerticalOptions = LayoutOptions.Center,
                     Aspect = Aspect.AspectFit,
@@ -80,13 +80,13 @@ namespace Cyvolin
                     WidthRequest = 100
                 };
 
-                image_left.SetBinding(CachedImage.SourceProperty, new Binding("ImageURL"));
+                image.SetBinding(CachedImage.SourceProperty, new Binding("ImageURL"));
 
                 //if image exists, show
                 Grid imageLayout = new Grid()
                 {
                     BackgroundColor = Color.White,
-                    Children = { image_left },
+                    Children = { image },
                 };
                 Grid.SetColumn(imageLayout, 1);
 

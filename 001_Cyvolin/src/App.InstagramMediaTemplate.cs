@@ -10,7 +10,7 @@ namespace Cyvolin
 {
     public partial class App : BaseApp
     {
-        private sealed partial class MediaItemTemplate
+        private sealed partial class InstagramMediaTemplate
         {
             #region  --      Methdods        --
 
@@ -35,9 +35,9 @@ namespace Cyvolin
                 {
                     TextColor = (Color)Application.Current.Resources["PrimaryDark"],
                     Padding = 5d,
-                    FontAttributes = (FontAttributes)new FontAttributesConverter().ConvertFromInvariantString("Bold"),
+                    FontAttributes = FontAttributes.Bold,
                     HorizontalOptions = LayoutOptions.Center,
-                    HorizontalTextAlignment = (TextAlignment) new TextAlignmentConverter().ConvertFromInvariantString("Center"),
+                    HorizontalTextAlignment = TextAlignment.Center,
                     MaxLines = 3,
                 };
                 // Row 1 is the star-sized row below the auto-sized icon row, so the description
@@ -59,13 +59,13 @@ namespace Cyvolin
                         RowSpacing = 0,
                         RowDefinitions =
                         {
-                            new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") },
-                            new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*")    }
+                            new RowDefinition { Height = GridLength.Auto },
+                            new RowDefinition { Height = GridLength.Star}
                         },
                         Children =
                         {
                             // Image Icon
-                            new Label { Style = (Style) Application.Current.Resources["FontIconLabel"], Text = "\uDB80\uDEFE" , TextColor = Color.Black, FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("40"), HorizontalOptions = LayoutOptions.Center},
+                            new Label { Style = (Style) Application.Current.Resources["FontIconLabel"], Text = "\uDB80\uDEFE" , TextColor = Color.Black, FontSize = 40, HorizontalOptions = LayoutOptions.Center},
 
                             descriptionLabel
                         }

@@ -27,7 +27,7 @@ namespace Cyvolin
 				{
 					BackgroundColor = (Color)resourceDictionary["Primary"],
 					BorderColor = (Color)resourceDictionary["Primary"],
-					CornerRadius = (float)10,
+					CornerRadius = 10,
 					Padding = 0,
 					HeightRequest = 95,
 

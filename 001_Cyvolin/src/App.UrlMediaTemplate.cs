@@ -10,7 +10,7 @@ namespace Cyvolin
     public partial class App : BaseApp
     {
         /// <summary>
-        /// Builds the card template used for each media item; the template factory runs once per
+        /// Builds the card template of a URL (web link) media item; the template factory runs once per
         /// realized item, so every card gets its own controls and tap recognizer.
         /// </summary>
         protected override DataTemplate LoadDataTemplate()
@@ -42,7 +42,7 @@ namespace Cyvolin
                 }
                 };
                 #region Head
-                var label_avatar = new Label
+                var iconLabel = new Label
                 {
                     TextColor = (Color)Resources["PrimaryDark"],
                     Style = (Style)Resources["FontIconLabel"],
@@ -51,13 +51,13 @@ namespace Cyvolin
                     HorizontalOptions = LayoutOptions.Center
                 };
 
-                grid.Children.Add(label_avatar);
+                grid.Children.Add(iconLabel);
 
                 #endregion
 
                 #region Main
 
-                var label_nickname = new Label
+                var descriptionLabel = new Label
                 {
                     TextColor = (Color)Resources["PrimaryDark"],
                     HorizontalOptions = LayoutOptions.Center,
@@ -66,14 +66,14 @@ namespace Cyvolin
                 };
 
                 // Dynamic so the caption follows later changes to the LittleSize resource.
-                label_nickname.SetDynamicResource(Label.FontSizeProperty, "LittleSize");
-                label_nickname.SetBinding(Label.TextProperty, "Media_Description");
+                descriptionLabel.SetDynamicResource(Label.FontSizeProperty, "LittleSize");
+                descriptionLabel.SetBinding(Label.TextProperty, "Media_Description");
 
-                label_nickname.Padding = 5;
-                label_nickname.SetValue(Grid.RowProperty, 1);
-                label_nickname.FontAttributes = FontAttributes.Bold;
+                descriptionLabel.Padding = 5;
+                descriptionLabel.SetValue(Grid.RowProperty, 1);
+                descriptionLabel.FontAttributes = FontAttributes.Bold;
 
-                grid.Children.Add(label_nickname);
+                grid.Children.Add(descriptionLabel);
 
                 #endregion
 

@@ -11,7 +11,7 @@ namespace Cyvolin
 {
     public partial class App : BaseApp
     {
-        private DataTemplate CreateMediaItemTemplate()
+        private DataTemplate CreateYouTubeMediaTemplate()
         {
             // The factory runs once per realized item, so every tile gets its own labels, grid and
             // gesture recogniser; Resources lookups throw if a key is missing from the application

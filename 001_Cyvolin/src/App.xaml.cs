@@ -33,9 +33,9 @@ namespace Cyvolin
             {
                 ImageTemplate = CreateImageMediaTemplate(),
                 URLTemplate = LoadDataTemplate(),
-                YouTubeTemplate = CreateMediaItemTemplate(),
+                YouTubeTemplate = CreateYouTubeMediaTemplate(),
                 FacebookTemplate = (DataTemplate)Resources["MediaTemplate"],
-                InstagramTemplate = new DataTemplate(() => new MediaItemTemplate().LoadDataTemplate())
+                InstagramTemplate = new DataTemplate(() => new InstagramMediaTemplate().LoadDataTemplate())
             };
 
             // Settings come before the database: its schema upgrade logs the user out.

@@ -43,9 +43,6 @@ namespace Cyvolin
         {
             AccountRemovalRequest = 1
         }
-        /// <summary>
-        /// User.DisplayPreferences and DisplayAllergens test the raw values 1 and 2 directly.
-        /// </summary>
         public enum SystemProductProfileType
         {
             Preference = 1,

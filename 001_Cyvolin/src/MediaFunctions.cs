@@ -96,10 +96,6 @@ namespace Cyvolin
                 // gallery opens.
                 if (permissionResult != PermissionStatus.Granted) return null;
 
-                // Create file path and name
-                string fileExtension = "jpg";
-                string fileName = $"{Guid.NewGuid().ToString()}.{fileExtension}";
-
                 // Pick Photo
                 var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions { PhotoSize = PhotoSize.MaxWidthHeight, MaxWidthHeight = 1000 });
                 // A null file means the user left the gallery without choosing a photo.

@@ -108,7 +108,7 @@ namespace Cyvolin.Models
         }
 
         /// <summary>
-        /// Only active mappings of type 1 (SystemProductProfileType.Preference) are listed; an
+        /// Only active mappings of type SystemProductProfileType.Preference are listed; an
         /// empty or null list gives "N/A".
         /// </summary>
         [JsonIgnore]
@@ -122,7 +122,7 @@ namespace Cyvolin.Models
                     {
                         // Errors while reading mappings are swallowed so the label falls back to
                         // "N/A".
-                        List<string> lst = UserProducProfileMapping.Where(x => x.SystemProductProfileTypeID == 1 && x.IsActive).Select(x => x.Description).ToList();
+                        List<string> lst = UserProducProfileMapping.Where(x => x.SystemProductProfileTypeID == (int)SystemProductProfileType.Preference && x.IsActive).Select(x => x.Description).ToList();
                         if (lst.Count > 0)
                             return string.Join(", ", lst);
                     }
@@ -132,7 +132,7 @@ namespace Cyvolin.Models
             }
         }
         /// <summary>
-        /// Same as DisplayPreferences but for type 2 (SystemProductProfileType.Allergen).
+        /// Same as DisplayPreferences but for type SystemProductProfileType.Allergen.
         /// </summary>
         [JsonIgnore]
         public string DisplayAllergens
@@ -143,7 +143,7 @@ namespace Cyvolin.Models
                 {
                     try
                     {
-                        List<string> lst = UserProducProfileMapping.Where(x => x.SystemProductProfileTypeID == 2 && x.IsActive).Select(x => x.Description).ToList();
+                        List<string> lst = UserProducProfileMapping.Where(x => x.SystemProductProfileTypeID == (int)SystemProductProfileType.Allergen && x.IsActive).Select(x => x.Description).ToList();
                         if (lst.Count > 0)
                             return string.Join(", ", lst);
                     }
