@@ -122,8 +122,8 @@ namespace Cyvolin.ViewModels
                 return;
             try
             {
-                // Only IsLoading is set here, so the IsBusy check above does not block repeated
-                // taps unless IsLoading also sets IsBusy.
+                // Only IsLoading is set here, and it is independent of IsBusy, so the IsBusy check
+                // above does not block repeated taps.
                 IsLoading = true;
 
                 bool dataIsValid = ValidateData();

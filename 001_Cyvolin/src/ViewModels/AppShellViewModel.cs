@@ -173,8 +173,7 @@ namespace Cyvolin.ViewModels
         /// </summary>
         private async void Logout()
         {
-            // IsBusy prevents a second logout or menu navigation from starting while one is still
-            // running.
+            // A menu navigation that is still running (IsBusy) stops a logout from starting.
             if (IsBusy)
                 return;
             try

@@ -128,7 +128,7 @@ namespace Cyvolin.ViewModels
         async void OnBeautyTipMediaTapped(BeautyTipMedia param)
         {
             // IsBusy blocks repeated taps while a navigation or request is still running. The
-            // finally block always clears it again, including after the early returns for guests.
+            // finally block always clears it again.
             if (this.IsBusy)
             {
                 return;

@@ -360,7 +360,7 @@ namespace Cyvolin.ViewModels
                 // Categories load in the background while the constructor returns; until the
                 // result arrives AllCategories is an empty list and the search shows no
                 // categories. The result is taken on the main thread.
-                CategoryService.GetItemsLiveAsync(1).ContinueWith(task =>
+                CategoryService.GetItemsLiveAsync((int)CategoryType.BeautyTip).ContinueWith(task =>
                 {
                     try
                     {
@@ -690,7 +690,8 @@ namespace Cyvolin.ViewModels
 
         private async void OnBeautyTipTapped(BeautyTip param)
         {
-            // Guards against a second tap opening details twice while the first is still loading.
+            // Only IsLoading is set here, and it is independent of IsBusy, so this check does not
+            // block a second tap while the first is still loading.
             if (IsBusy) return;
 
             try
@@ -700,7 +701,7 @@ namespace Cyvolin.ViewModels
                 //Get Live Item
                 BeautyTip liveItem = await BeautyTipService.GetItemLiveAsync(param.BeautyTipID);
                 //Navigate to Details
-                await NavigateToAsync<BeautyTipsDetailViewModel>((object)liveItem);
+                await NavigateToAsync<BeautyTipsDetailViewModel>(liveItem);
                 //Track Event
                 Functions.Analytics_TrackEvent("BeautyTip", null);
             }

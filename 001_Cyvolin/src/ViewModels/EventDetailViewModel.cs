@@ -153,13 +153,13 @@ namespace Cyvolin.ViewModels
                 Event = await EventService.GetItemLiveAsync(eventID);
                 if (Event != null && Event.EventMedias != null)
                 {
-                    // Media type 1 goes to the images; every other type is listed as a link.
-                    var images = Event.EventMedias.Where(x => x.SystemMediaTypeID == 1).ToList();
+                    // Image media goes to the images; every other type is listed as a link.
+                    var images = Event.EventMedias.Where(x => x.SystemMediaTypeID == (int)Enumerations.SystemMediaType.Image).ToList();
                     EventImageSource = new ObservableCollection<EventMedia>(images);
                 }
                 if (Event != null && Event.EventMedias != null)
                 {
-                    var links = Event.EventMedias.Where(x => x.SystemMediaTypeID != 1).ToList();
+                    var links = Event.EventMedias.Where(x => x.SystemMediaTypeID != (int)Enumerations.SystemMediaType.Image).ToList();
                     EventLinksSource = new ObservableCollection<EventMedia>(links);
                 }
             }

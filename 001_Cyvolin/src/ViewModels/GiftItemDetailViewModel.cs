@@ -124,8 +124,7 @@ namespace Cyvolin.ViewModels
                 GiftItemImageSource = null;
                 IsLoading = true;
 
-                var liveGiftItem = await GiftItemService.GetItemLiveAsync(giftItemID);
-                GiftItem = liveGiftItem;
+                GiftItem = await GiftItemService.GetItemLiveAsync(giftItemID);
                 if (GiftItem != null && GiftItem.GiftItemMedias != null)
                 {
                     // Only media whose type is Image are shown; a null type counts as 0.

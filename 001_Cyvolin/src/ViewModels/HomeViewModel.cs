@@ -394,9 +394,9 @@ namespace Cyvolin.ViewModels
         /// All intervals are in milliseconds: 5000 for featured products, 4000 for promos and 7300
         /// for events.
         /// </summary>
-        int _notificationInterval = 5000;
-        int _notificationInterval_Promos = 4000;
-        int _notificationInterval_Events = 7300;
+        int _featuredProductInterval = 5000;
+        int _promoInterval = 4000;
+        int _eventInterval = 7300;
 
         #region Constructor
 
@@ -442,13 +442,11 @@ namespace Cyvolin.ViewModels
         /// </summary>
         public override Task InitializeAsync(object navigationData)
         {
-            decimal pointBalance = 0;
             try
             {
-                if (navigationData is decimal)
+                if (navigationData is decimal addedPoints)
                 {
-                    pointBalance = (decimal)navigationData;
-                    PointBalance += pointBalance;
+                    PointBalance += addedPoints;
                 }
 
                 return base.InitializeAsync(navigationData);
@@ -765,7 +763,7 @@ namespace Cyvolin.ViewModels
                 // This is a one-shot timer, with an infinite period. Each tick reschedules it, so
                 // ticks never overlap. Any existing timer is disposed first, so only one is ever
                 // live.
-                _timerFeaturedProduct = new Timer(DisplayNextFeaturedProduct, null, _notificationInterval, Timeout.Infinite);
+                _timerFeaturedProduct = new Timer(DisplayNextFeaturedProduct, null, _featuredProductInterval, Timeout.Infinite);
             }
             catch (Exception ex)
             {
@@ -828,7 +826,7 @@ namespace Cyvolin.ViewModels
                     // The null-conditional call covers a Stop that disposed and cleared the timer
                     // between ticks. The reschedule happens right after posting, without waiting
                     // for the main-thread update.
-                    _timerFeaturedProduct?.Change(_notificationInterval, Timeout.Infinite);
+                    _timerFeaturedProduct?.Change(_featuredProductInterval, Timeout.Infinite);
                 }
             }
             catch (Exception)
@@ -890,7 +888,7 @@ namespace Cyvolin.ViewModels
                     _timerEvent.Dispose();
 
                 // The first advance waits the events interval.
-                _timerEvent = new Timer(DisplayNextEvent, null, _notificationInterval_Events, Timeout.Infinite);
+                _timerEvent = new Timer(DisplayNextEvent, null, _eventInterval, Timeout.Infinite);
             }
             catch (Exception ex)
             {
@@ -943,7 +941,7 @@ namespace Cyvolin.ViewModels
                 }
                 finally
                 {
-                    _timerEvent?.Change(_notificationInterval_Events, Timeout.Infinite);
+                    _timerEvent?.Change(_eventInterval, Timeout.Infinite);
                 }
             }
             catch (Exception)
@@ -1000,7 +998,7 @@ namespace Cyvolin.ViewModels
                     _timerPromo.Dispose();
 
                 // The first promo advance waits the promo interval.
-                _timerPromo = new Timer(DisplayNextPromo, null, _notificationInterval_Promos, Timeout.Infinite);
+                _timerPromo = new Timer(DisplayNextPromo, null, _promoInterval, Timeout.Infinite);
             }
             catch (Exception ex)
             {
@@ -1053,7 +1051,7 @@ namespace Cyvolin.ViewModels
                 }
                 finally
                 {
-                    _timerPromo?.Change(_notificationInterval_Promos, Timeout.Infinite);
+                    _timerPromo?.Change(_promoInterval, Timeout.Infinite);
                 }
             }
             catch (Exception)

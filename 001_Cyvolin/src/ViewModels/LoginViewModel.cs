@@ -153,7 +153,7 @@ namespace Cyvolin.ViewModels
                 }
               
 
-                UserSession result = await _userSessionService.LoginAsync(type);
+                await _userSessionService.LoginAsync(type);
 
                 if (App.SettingsService.IsLoggedIn)
                 {
@@ -558,21 +558,21 @@ namespace Cyvolin.ViewModels
 
                     Functions.Analytics_TrackEvent("SignUp_6_Finalizing");
 
-                    UserSignUp User = new UserSignUp();
+                    UserSignUp userSignUp = new UserSignUp();
 
-                    User.SetAppleProfile(apple);
+                    userSignUp.SetAppleProfile(apple);
 
-                    User.PasswordEncrypted = Encryption.GenerateHash(User.Password ?? "", Definitions.PasswordKey);
+                    userSignUp.PasswordEncrypted = Encryption.GenerateHash(userSignUp.Password ?? "", Definitions.PasswordKey);
 
                     ISignUpService signUpService = ViewModelLocator.Resolve<ISignUpService>();
-                    UserSignUp signUpResult = await signUpService.SignUpAsync(User);
+                    UserSignUp signUpResult = await signUpService.SignUpAsync(userSignUp);
                     if (signUpResult != null)
                     {
                         if (signUpResult.Result_IsSuccess)
                         {
                             Functions.Analytics_TrackEvent("SignUp_7_Finalized");
 
-                            Cyvolin.Models.User newUser = await _userService.GetUser_ByAppleId_Async(signUpResult.AppleId, true);
+                            User newUser = await _userService.GetUser_ByAppleId_Async(signUpResult.AppleId, true);
                             if (newUser != null)
                             {
                                 App.SettingsService.SetUser(newUser);
@@ -585,7 +585,7 @@ namespace Cyvolin.ViewModels
                                 {
                                     App.SettingsService.Password = password;
 
-                                    UserSession loginResult = await _userSessionService.LoginAsync(Enumerations.SystemLoginType.Apple);
+                                    await _userSessionService.LoginAsync(Enumerations.SystemLoginType.Apple);
 
                                     if (App.SettingsService.IsLoggedIn)
                                     {

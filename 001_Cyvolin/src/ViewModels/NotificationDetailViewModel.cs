@@ -56,8 +56,8 @@ namespace Cyvolin.ViewModels
         {
             try
             {
-                if (navigationData is FSMNotification_Mobile not)
-                    ReadNotification(not);
+                if (navigationData is FSMNotification_Mobile notification)
+                    ReadNotification(notification);
 
                 if (navigationData is int fsmNotificationID)
                     LoadNotificationDetail(fsmNotificationID);
@@ -71,17 +71,17 @@ namespace Cyvolin.ViewModels
             }
         }
 
-        private async void ReadNotification(FSMNotification_Mobile not)
+        private async void ReadNotification(FSMNotification_Mobile notification)
         {
             try
             {
-                Notification = not;
+                Notification = notification;
 
                 if (Notification.IsRead == false)
                 {
-                    IFSMNotificationService FSMNotificaitonService = ViewModelLocator.Resolve<IFSMNotificationService>();
+                    IFSMNotificationService fsmNotificationService = ViewModelLocator.Resolve<IFSMNotificationService>();
 
-                    bool success = await FSMNotificaitonService.UpdateReadLiveAsync(not.FSMNotificationDetailID);
+                    bool success = await fsmNotificationService.UpdateReadLiveAsync(notification.FSMNotificationDetailID);
                     if (success)
                     {
                         Notification.IsRead = true;
@@ -101,9 +101,9 @@ namespace Cyvolin.ViewModels
             {
                 IsLoading = true;
 
-                IFSMNotificationService FSMNotificaitonService = ViewModelLocator.Resolve<IFSMNotificationService>();
+                IFSMNotificationService fsmNotificationService = ViewModelLocator.Resolve<IFSMNotificationService>();
 
-                FSMNotification_Mobile notification = await FSMNotificaitonService.GetItemLiveAsync(fsmNotificationID);
+                FSMNotification_Mobile notification = await fsmNotificationService.GetItemLiveAsync(fsmNotificationID);
                 if (notification != null)
                 {
                     Notification = notification;

@@ -145,22 +145,22 @@ namespace Cyvolin.ViewModels
                 if (skip == 0)
                     RemainingItemsThreshold = -1;
 
-                var query = await FSMNotificationService.GetInboxLiveAsync(skip);
+                var page = await FSMNotificationService.GetInboxLiveAsync(skip);
 
-                if (query != null)
+                if (page != null)
                 {
                     if (skip == 0)
-                        Notifications = new System.Collections.ObjectModel.ObservableCollection<FSMNotification_Mobile>(query);
+                        Notifications = new System.Collections.ObjectModel.ObservableCollection<FSMNotification_Mobile>(page);
                     else
                     {
-                        foreach (FSMNotification_Mobile item in query)
+                        foreach (FSMNotification_Mobile item in page)
                             Notifications.AddOrReplace(item);
                     }
 
-                    if (query.Count < DefaultTake)
-                        RemainingItemsThreshold = -1; // Load More footer never appears.
+                    if (page.Count < DefaultTake)
+                        RemainingItemsThreshold = -1; // -1 turns off RemainingItemsThresholdReached, so no further page is requested.
                     else
-                        RemainingItemsThreshold = DefaultRemainingItemsThreshold; // One before reaching the end of collection, user wants to check next pages.
+                        RemainingItemsThreshold = DefaultRemainingItemsThreshold; // CommandLoadMore fires when this many items remain unseen.
                 }
             }
             catch (Exception ex)
@@ -206,7 +206,7 @@ namespace Cyvolin.ViewModels
             {
                 IsLoading = true;
 
-                int rowsUpdated = await FSMNotificationService.MarkAllAsRead();
+                await FSMNotificationService.MarkAllAsRead();
 
                 IsLoading = false;
 

@@ -8,7 +8,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
-using FormsApp = Xamarin.Forms.Application;
 
 namespace Cyvolin.ViewModels
 {
@@ -172,8 +171,7 @@ namespace Cyvolin.ViewModels
                     var sOTP = OTP1 + OTP2 + OTP3 + OTP4;
                     var OTP = 0;
 
-                    var parsed = int.TryParse(sOTP, out OTP);
-                    if (parsed)
+                    if (int.TryParse(sOTP, out OTP))
                     {
                         try
                         {
@@ -243,7 +241,7 @@ namespace Cyvolin.ViewModels
             {
                 // The code is requested for this email, device and user; Mobile is left null, so
                 // no phone number is sent.
-                var OTPModel = new OTPModel()
+                var otpModel = new OTPModel()
                 {
                     DeviceUniqueID = Functions.GetDeviceUniqueId(),
                     Email = Email,
@@ -251,7 +249,7 @@ namespace Cyvolin.ViewModels
                     Mobile = null
                 };
 
-                var generated = await OTPService.Generate_OTP(OTPModel);
+                var generated = await OTPService.Generate_OTP(otpModel);
 
                 // If no code was issued, the user is told and the page closes, returning null to
                 // the previous page.

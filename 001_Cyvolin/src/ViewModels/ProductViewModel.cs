@@ -12,7 +12,6 @@ using Cyvolin.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using static Cyvolin.Enumerations;
-using FormsApp = Xamarin.Forms.Application;
 using JalteTo.Mobile.Core.Helpers;
 
 namespace Cyvolin.ViewModels
@@ -277,7 +276,7 @@ namespace Cyvolin.ViewModels
         #region Private Methods
 
         /// <summary>
-        /// Media type 1 rows become photos and type 3 rows become web links; rows of any other type
+        /// Image media rows become photos and URL rows become web links; rows of any other type
         /// are ignored. A null ProductMedias throws here and is caught below.
         /// </summary>
         private void SetProduct(Product product)
@@ -286,8 +285,8 @@ namespace Cyvolin.ViewModels
             {
                 // Product must be set before the two refreshes, since both read Product.ProductID.
                 Product = product;
-                ProductImageSource = new ObservableCollection<ProductMedia>(product.ProductMedias.Where(m => m.SystemMediaTypeID == 1).ToList());
-                ProductLinkSource = new ObservableCollection<ProductMedia>(product.ProductMedias.Where(m => m.SystemMediaTypeID == 3).ToList());
+                ProductImageSource = new ObservableCollection<ProductMedia>(product.ProductMedias.Where(m => m.SystemMediaTypeID == (int)SystemMediaType.Image).ToList());
+                ProductLinkSource = new ObservableCollection<ProductMedia>(product.ProductMedias.Where(m => m.SystemMediaTypeID == (int)SystemMediaType.URL).ToList());
 
                 // Both refreshes are async void and run concurrently; neither is awaited, so they
                 // finish after SetProduct returns.
@@ -331,10 +330,10 @@ namespace Cyvolin.ViewModels
                     // Clear empties the list on screen at once, so promos from the previous
                     // product are not shown while the request is pending.
                     OutletPromos.Clear();
-                    var outlets = await OutletPromoService.GetOutletPromoByProductAsync(Product.ProductID);
-                    if (outlets != null)
+                    var outletPromos = await OutletPromoService.GetOutletPromoByProductAsync(Product.ProductID);
+                    if (outletPromos != null)
                     {
-                        OutletPromos = new ObservableCollection<OutletPromo>(outlets.OrderBy(x => x.Name));
+                        OutletPromos = new ObservableCollection<OutletPromo>(outletPromos.OrderBy(x => x.Name));
                     }
                 }
           
@@ -360,17 +359,17 @@ namespace Cyvolin.ViewModels
                 // The list is emptied for the duration of both requests; it is filled in one
                 // assignment at the end, so bindings update only once.
                 TryMeModels = new ObservableCollection<TryMeModel>();
-                var temp = new List<TryMeModel>();
+                var tryMeItems = new List<TryMeModel>();
 
                 var recipes = await RecipeService.GetRangeByProduct(Product.ProductID);
                 if (recipes != null)
-                    temp.AddRange(recipes.Select(x => new TryMeModel(x)));
+                    tryMeItems.AddRange(recipes.Select(x => new TryMeModel(x)));
 
                 var beautyTips = await BeautyTipService.GetRangeByProduct(Product.ProductID);
                 if (beautyTips != null)
-                    temp.AddRange(beautyTips.Select(x => new TryMeModel(x)));
+                    tryMeItems.AddRange(beautyTips.Select(x => new TryMeModel(x)));
 
-                TryMeModels = new ObservableCollection<TryMeModel>(temp);
+                TryMeModels = new ObservableCollection<TryMeModel>(tryMeItems);
             }
             catch (Exception ex)
             {

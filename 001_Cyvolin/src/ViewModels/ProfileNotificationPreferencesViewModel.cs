@@ -5,7 +5,6 @@ using JalteTo.Mobile.Core.Base;
 using JalteTo.Mobile.Core.Exceptions;
 using JalteTo.Mobile.Core.Services;
 using Xamarin.Forms;
-using FormsApp = Xamarin.Forms.Application;
 
 namespace Cyvolin.ViewModels
 {

@@ -33,7 +33,7 @@ namespace Cyvolin.ViewModels
                 // The "none" state is derived from the data each time a new collection is
                 // assigned. It is only ever true for allergens and is false whenever the value is
                 // null.
-                if (Type == SystemProductProfileType.Allergen && value != null && value.Where(x => x.IsActive == true && x.SystemProductProfileTypeID == 2).Count() == 0)
+                if (Type == SystemProductProfileType.Allergen && value != null && value.Where(x => x.IsActive == true && x.SystemProductProfileTypeID == (int)SystemProductProfileType.Allergen).Count() == 0)
                 {
                     IsAllergensNone = true;
                 }
@@ -146,8 +146,8 @@ namespace Cyvolin.ViewModels
                     LoadUserProductMapping();
                 }
 
-                // An empty list is ignored here, so Type keeps its previous value and no title or
-                // hint is chosen.
+                // An empty list is ignored here, so Type keeps its previous value, and the title and
+                // hint below follow that value.
                 if (navigationData is List<UserProductProfileMapping> userProductProfileMappings && userProductProfileMappings.Count() > 0)
                 {
                     // Type must be set before ProductProfileMapping, because the mapping setter
@@ -201,8 +201,8 @@ namespace Cyvolin.ViewModels
                     ExceptionHandler.HandleException(ex);
                 }
 
-                // A null result means the fetch threw and the error was already reported, so the
-                // screen closes instead of showing an empty list.
+                // A null result (the fetch threw and was reported, or the server sent no body) closes
+                // the screen instead of showing an empty list.
                 if (mappings == null)
                 {
                     await GoBackAsync();

@@ -160,8 +160,9 @@ namespace Cyvolin.ViewModels
 
         /// <summary>
         /// Receives results from the modal screens this page opens: a picture, preference or
-        /// allergen mappings, a one-time code result, a date, or notification choices. Each one
-        /// changes User only when it differs from the current value.
+        /// allergen mappings, a one-time code result, a date, or notification choices. Apart from a
+        /// picture, which is always staged, each one changes User only when it differs from the
+        /// current value.
         /// </summary>
         public override Task InitializeAsync(object navigationData)
         {
@@ -223,7 +224,7 @@ namespace Cyvolin.ViewModels
                 {
                     OTPResult = otpResult;
                     // Save re-runs validation and compares OldEmail again. OldEmail is refreshed
-                    // only by SetUser after a successful update.
+                    // only by SetUser, on loading the profile or after a successful update.
                     if (otpResult.IsSuccessful)
                         Save();
                 }
@@ -534,7 +535,7 @@ namespace Cyvolin.ViewModels
                 if (User.UserProducProfileMapping != null)
                 {
                     // Type ID 2 selects allergen mappings. Preferences use 1.
-                    List<UserProductProfileMapping> existingAllergens = User.UserProducProfileMapping.Where(x => x.SystemProductProfileTypeID == 2).ToList();
+                    List<UserProductProfileMapping> existingAllergens = User.UserProducProfileMapping.Where(x => x.SystemProductProfileTypeID == (int)Enumerations.SystemProductProfileType.Allergen).ToList();
                     if (existingAllergens.Count > 0)
                     {
                         await this.NavigateToModalAsync<ProfilePreferencesAllergensViewModel>(existingAllergens);
@@ -565,7 +566,7 @@ namespace Cyvolin.ViewModels
 
                 if (User.UserProducProfileMapping != null)
                 {
-                    List<UserProductProfileMapping> existingPreferences = User.UserProducProfileMapping.Where(x => x.SystemProductProfileTypeID == 1).ToList();
+                    List<UserProductProfileMapping> existingPreferences = User.UserProducProfileMapping.Where(x => x.SystemProductProfileTypeID == (int)Enumerations.SystemProductProfileType.Preference).ToList();
                     if (existingPreferences.Count > 0)
                     {
                         await this.NavigateToModalAsync<ProfilePreferencesAllergensViewModel>(existingPreferences);
@@ -608,9 +609,9 @@ namespace Cyvolin.ViewModels
                     HasProfileChanged = true;
                     // Gender IDs are 1 for male, 2 for female and 3 for other. ValidationRules
                     // treats 0 as not chosen.
-                    if (result == male) User.SystemGenderID = 1;
-                    else if (result == female) User.SystemGenderID = 2;
-                    else if (result == other) User.SystemGenderID = 3;
+                    if (result == male) User.SystemGenderID = (int)Enumerations.SystemGender.Male;
+                    else if (result == female) User.SystemGenderID = (int)Enumerations.SystemGender.Female;
+                    else if (result == other) User.SystemGenderID = (int)Enumerations.SystemGender.Other;
                 }
             }
             catch (Exception ex)

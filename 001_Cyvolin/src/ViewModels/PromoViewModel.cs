@@ -256,8 +256,8 @@ namespace Cyvolin.ViewModels
                 Promos = new ObservableCollection<Models.Promo>();
                 SelectedOutletPromo = null;
                 SelectedCategory = null;
-                // Setting the property rather than the field also fills OutletPromoSource from the
-                // empty AllOutletPromo assigned on the next line.
+                // Setting the property rather than the field also gives OutletPromoSource an empty
+                // list, since AllOutletPromo is still null here.
                 SearchText = string.Empty;
                 AllOutletPromo = new List<OutletPromo>();
                 AllCategories = new List<ProductOnlineCategory>();

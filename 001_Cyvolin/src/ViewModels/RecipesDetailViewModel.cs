@@ -361,8 +361,8 @@ namespace Cyvolin.ViewModels
             {
                 IsBusy = true;
 
-                // The product is identified by Product_Name here, while the other overload
-                // receives an id string from the view.
+                // The product is identified by Product_Name here; the other overload receives the
+                // tapped word from the step text. ProductViewModel looks up either string by name.
                 await NavigateToAsync<ProductViewModel>(param.Product_Name);
             }
             catch (Exception ex)

@@ -86,9 +86,9 @@ namespace Cyvolin.ViewModels
                 IsPreferredProductsOnly = false;
 
                 // Categories load in the background, so CategorySource stays empty until this
-                // continuation runs on the main thread. AllCategories starts as an empty list so
-                // that SearchText filtering before then yields an empty source rather than throwing.
-                this.CategoryService.GetItemsLiveAsync(2).ContinueWith(task =>
+                // continuation runs on the main thread. AllCategories starts as an empty list, so
+                // SearchText filtering before then yields an empty source.
+                this.CategoryService.GetItemsLiveAsync((int)CategoryType.Recipe).ContinueWith(task =>
                  {
                      try
                      {
@@ -831,8 +831,8 @@ namespace Cyvolin.ViewModels
         #region Events
         /// <summary>
         /// Fetches the live recipe before navigating, so the detail page receives current data
-        /// rather than the list copy. The IsBusy check ignores taps while a previous one is still
-        /// being handled.
+        /// rather than the list copy. IsBusy is not set here, so the check does not block a second
+        /// tap while the first is still loading.
         /// </summary>
         private async void OnRecipeTapped(Recipe param)
         {

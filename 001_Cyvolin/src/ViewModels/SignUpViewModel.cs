@@ -901,10 +901,10 @@ namespace Cyvolin.ViewModels
                 {
                     // Type ID 1 feeds the preference list and type ID 2 feeds the allergen list.
                     // Mappings with any other type ID are dropped here.
-                    this.UserProductProfileMappings_Preference = new ObservableCollection<UserProductProfileMapping>(mappings.Where(x => x.SystemProductProfileTypeID == 1));
+                    this.UserProductProfileMappings_Preference = new ObservableCollection<UserProductProfileMapping>(mappings.Where(x => x.SystemProductProfileTypeID == (int)Enumerations.SystemProductProfileType.Preference));
                     // Going through the property setter recomputes IsAllergensNone, so a freshly
                     // loaded list with no active items starts with "none" ticked.
-                    this.UserProductProfileMappings_Allergen = new ObservableCollection<UserProductProfileMapping>(mappings.Where(x => x.SystemProductProfileTypeID == 2));
+                    this.UserProductProfileMappings_Allergen = new ObservableCollection<UserProductProfileMapping>(mappings.Where(x => x.SystemProductProfileTypeID == (int)Enumerations.SystemProductProfileType.Allergen));
                 }
             }
             catch (Exception ex)
@@ -983,13 +983,11 @@ namespace Cyvolin.ViewModels
                     byte[] byteArray = null;
                     if (result == Translator.Translate("TakePicture"))
                     {
-                        var photoResult = await MediaFunctions.TakePhotoAsync(Plugin.Media.Abstractions.CameraDevice.Front, false);
-                        byteArray = photoResult;
+                        byteArray = await MediaFunctions.TakePhotoAsync(Plugin.Media.Abstractions.CameraDevice.Front, false);
                     }
                     else if (result == Translator.Translate("PictureGallery"))
                     {
-                        var photoResult = await MediaFunctions.PickPhotoAsync();
-                        byteArray = photoResult;
+                        byteArray = await MediaFunctions.PickPhotoAsync();
                     }
                     else if (result == Translator.Translate("RemovePicture"))
                     {

@@ -19,10 +19,10 @@ namespace Cyvolin.ViewModels
     public class UserChangePasswordViewModel : JalteTo.Mobile.Core.Base.ViewModelBase
     {
         /// <summary>
-        /// Every password is hashed with this salt before it is sent or stored. The server's stored
-        /// hashes depend on this value, so it must match.
+        /// Every password is hashed (HMAC) under this key before it is sent or stored. The server's
+        /// stored hashes depend on this value, so it must match.
         /// </summary>
-        private const string PasswordHashSalt = Definitions.PasswordKey;
+        private const string PasswordHashKey = Definitions.PasswordKey;
 
         private string _currentPassword;
 
@@ -95,7 +95,7 @@ namespace Cyvolin.ViewModels
             {
                 // When the stored password equals the hash of an empty string, the account has no
                 // password yet, so the current password is not asked for.
-                if (App.SettingsService.Password == Encryption.GenerateHash("", PasswordHashSalt) || IsRecoveryMode)
+                if (App.SettingsService.Password == Encryption.GenerateHash("", PasswordHashKey) || IsRecoveryMode)
                     return false;
 
                 return true;
@@ -106,9 +106,9 @@ namespace Cyvolin.ViewModels
         public ICommand CommandCancel => new Command(() => Cancel());
         public ICommand CommandValidateEmail => new Command(() => ValidateEmail());
 
-        public UserChangePasswordViewModel(INavigationService navigationService, IOTPService oTPService, IUserService userService) : base(navigationService)
+        public UserChangePasswordViewModel(INavigationService navigationService, IOTPService otpService, IUserService userService) : base(navigationService)
         {
-            OTPService = oTPService;
+            OTPService = otpService;
             UserService = userService;
             IsRecoveryMode = false;
         }
@@ -119,10 +119,10 @@ namespace Cyvolin.ViewModels
             {
                 // The OTP page returns here with its result. A successful code resumes Save with
                 // the fields the user already entered.
-                if (navigationData is OTPResult oTPResult)
+                if (navigationData is OTPResult otpResult)
                 {
-                    OTPResult = oTPResult;
-                    if (oTPResult.IsSuccessful)
+                    OTPResult = otpResult;
+                    if (otpResult.IsSuccessful)
                         Save();
                 }
                 else
@@ -201,15 +201,15 @@ namespace Cyvolin.ViewModels
                     param.UserID = validUser.UserID;
                     // Only hashes leave the device. In recovery mode CurrentPassword is left
                     // unset.
-                    param.NewPassword = Encryption.GenerateHash(NewPassword, PasswordHashSalt);
-                    param.ConfirmPassword = Encryption.GenerateHash(ConfirmPassword, PasswordHashSalt);
+                    param.NewPassword = Encryption.GenerateHash(NewPassword, PasswordHashKey);
+                    param.ConfirmPassword = Encryption.GenerateHash(ConfirmPassword, PasswordHashKey);
                 }
                 else
                 {
                     param.UserID = App.SettingsService.UserID;
-                    param.CurrentPassword = Encryption.GenerateHash(CurrentPassword, PasswordHashSalt);
-                    param.ConfirmPassword = Encryption.GenerateHash(ConfirmPassword, PasswordHashSalt);
-                    param.NewPassword = Encryption.GenerateHash(NewPassword, PasswordHashSalt);
+                    param.CurrentPassword = Encryption.GenerateHash(CurrentPassword, PasswordHashKey);
+                    param.ConfirmPassword = Encryption.GenerateHash(ConfirmPassword, PasswordHashKey);
+                    param.NewPassword = Encryption.GenerateHash(NewPassword, PasswordHashKey);
                 }
 
                 // The user service is resolved again here rather than using the injected
