@@ -111,7 +111,7 @@ namespace Cyvolin.Views
 
 			var stepsLayout = new StackLayout { Padding = GetResource<Thickness>("PaddingHorizontalMargins") };
 			stepsLayout.SetBinding(BindableLayout.ItemsSourceProperty, "BeautyTip.BeautyTipSteps");
-			BindableLayout.SetItemTemplate(stepsLayout, new DataTemplate(CreateBeautyTipTemplate));
+			BindableLayout.SetItemTemplate(stepsLayout, new DataTemplate(CreateBeautyTipStepView));
 			contentLayout.Children.Add(stepsLayout);
 
 			var productsLayout = new StackLayout { Padding = GetResource<Thickness>("PaddingHorizontalMargins") };
@@ -120,13 +120,13 @@ namespace Cyvolin.Views
 			var productsTitleLabel = new Label
 			{
 				Style = GetResource<Style>("SubTitleLabelStyle"),
-				Text = (string)((IMarkupExtension)new TranslateExtension { Text = "Products" }).ProvideValue(null)
+				Text = (string)new TranslateExtension { Text = "Products" }.ProvideValue(null)
 			};
 			productsLayout.Children.Add(productsTitleLabel);
 			productsLayout.Children.Add(new BoxView { Style = GetResource<Style>("BoxViewSeparatorStyle") });
 			var productsListLayout = new StackLayout();
 			productsListLayout.SetBinding(BindableLayout.ItemsSourceProperty, "BeautyTipProducts");
-			BindableLayout.SetItemTemplate(productsListLayout, new DataTemplate(() => new v { parentValues = new object[] { this } }.LoadDataTemplate()));
+			BindableLayout.SetItemTemplate(productsListLayout, new DataTemplate(() => new ProductTileTemplateLoader { parentValues = new object[] { this } }.LoadDataTemplate()));
 			productsLayout.Children.Add(productsListLayout);
 			contentLayout.Children.Add(productsLayout);
 

@@ -8,7 +8,7 @@ namespace Cyvolin.Views
 {
     public partial class BeautyTipsDetailView : ContentPageBase
     {
-        private sealed partial class v
+        private sealed partial class ProductTileTemplateLoader
         {
             internal object[] parentValues;
 

@@ -7,9 +7,9 @@ namespace Cyvolin.Views
     public partial class BeautyTipsDetailView : JalteTo.Mobile.Core.Base.ContentPageBase
     {
         /// <summary>
-        /// Plantilla de un consejo: título, texto con productos y galería de medios
+        /// Template for one step of the beauty tip: title, text with tappable products, and media gallery.
         /// </summary>
-        private View CreateBeautyTipTemplate()
+        private View CreateBeautyTipStepView()
         {
             var stackLayout = new StackLayout { Margin = new Thickness(0, 0, 0, 20) };
 
@@ -24,8 +24,8 @@ namespace Cyvolin.Views
                 HashtagColor = (Color)FindResource("Accent"),
                 SearchText = "product"
             };
-            // The binding goes through the page's BindingContext instead of the tip's, because
-            // inside the template the label's own context is a single tip, which does not hold the
+            // The binding goes through the page's BindingContext instead of the step's, because
+            // inside the template the label's own context is a single step, which does not hold the
             // product command.
             tappedBehavior.SetBinding(PatternTappedBehavior.CommandProperty,
                 new Binding("BindingContext.CommandProductTapped", source: beautyTipsDetailView));

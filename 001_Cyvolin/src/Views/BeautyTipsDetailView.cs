@@ -7,11 +7,11 @@ namespace Cyvolin.Views
     public partial class BeautyTipsDetailView : ContentPageBase
     {
         /// <summary>
-        /// Code-behind for the beauty tip detail page; layout lives in XAML.
+        /// Beauty tip detail page; its layout is built in code by InitializeComponent.
         /// </summary>
         public BeautyTipsDetailView()
         {
-            // Builds the XAML-declared controls; they are null before this call.
+            // Builds the page's controls in code; they are null before this call.
             InitializeComponent();
         }
     }

@@ -50,7 +50,7 @@ namespace Cyvolin.Views
                 // Unfocus dismisses the keyboard before the list is filtered by the tapped
                 // category.
                 this.entrySearch.Unfocus();
-                ((BeautyTipsViewModel)(object)this.ViewModelBase).OnCategorySelected((sender as Xamarin.Forms.View).BindingContext as Category);
+                ((BeautyTipsViewModel)this.ViewModelBase).OnCategorySelected((sender as Xamarin.Forms.View).BindingContext as Category);
             }
             catch (Exception ex)
             {
@@ -62,10 +62,10 @@ namespace Cyvolin.Views
         {
             try
             {
-                ((BeautyTipsViewModel)(object)this.ViewModelBase).OnSearchTapped();
+                ((BeautyTipsViewModel)this.ViewModelBase).OnSearchTapped();
 
                 // The search entry is focused only after the toggle has made it visible.
-                if (((BeautyTipsViewModel)(object)this.ViewModelBase).IsSearchVisible)
+                if (((BeautyTipsViewModel)this.ViewModelBase).IsSearchVisible)
                 {
                     this.entrySearch.Focus();
                 }

@@ -11,9 +11,9 @@ namespace Cyvolin.Views {
         #region " DataTemplate Notification"
 
         /// <summary>
-        /// Método que carrega template da notificação para o ListView da Home
+        /// Builds one notification row for the Home page's notification list (stackNotifications).
         /// </summary>
-        private object LoadDataTemplate() {
+        private object LoadNotificationTemplate() {
             #region " GestureRecognizers "
 
             // Each call builds a new recognizer and new labels, so the returned layout is meant to

@@ -7,7 +7,7 @@ namespace Cyvolin.Views
 {
     public partial class HomeView
     {
-        private sealed partial class ad
+        private sealed partial class PromoCardTemplateLoader
         {
             /// <summary>
             /// Builds one deal card per item, with its bindings relative to the item, so the same
@@ -90,7 +90,7 @@ namespace Cyvolin.Views
             /// <summary>
             /// Looks in each parent's own resources in the order given and returns the first match,
             /// then falls back to application resources; returns null if no dictionary has the key,
-            /// so the casts at the call sites would then throw.
+            /// so the Color casts at the call sites would then throw.
             /// </summary>
             private object FindResource(string key)
             {
@@ -117,12 +117,12 @@ namespace Cyvolin.Views
             }
         }
 
-        private sealed partial class ad
+        private sealed partial class PromoCardTemplateLoader
         {
             internal object[] parentValues;
             internal HomeView root;
 
-            public ad() { }
+            public PromoCardTemplateLoader() { }
         }
     }
 }

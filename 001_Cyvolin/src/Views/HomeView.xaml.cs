@@ -29,8 +29,8 @@ namespace Cyvolin.Views
             // The featured-product card is the app's; the promo card and the notification row are
             // this page's own templates (HomeView.PromoTemplate, HomeView.NotificationTemplate).
             carouselFeaturedProducts.ItemTemplate = (Application.Current as BaseApp)?.AppFeaturedTemplate();
-            carouselPromos.ItemTemplate = new DataTemplate(() => new ad { root = this, parentValues = new object[] { this } }.LoadDataTemplate());
-            BindableLayout.SetItemTemplate(stackNotifications, new DataTemplate(LoadDataTemplate));
+            carouselPromos.ItemTemplate = new DataTemplate(() => new PromoCardTemplateLoader { root = this, parentValues = new object[] { this } }.LoadDataTemplate());
+            BindableLayout.SetItemTemplate(stackNotifications, new DataTemplate(LoadNotificationTemplate));
         }
         #endregion
 

@@ -6,7 +6,7 @@ namespace Cyvolin.Views
 {
     public partial class ProductView : ContentPageBase
     {
-        private sealed partial class ProductNameTemplate
+        private sealed partial class OutletPromoTemplate
         {
             internal object[] parentValues;
 

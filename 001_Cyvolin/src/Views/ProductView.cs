@@ -247,7 +247,7 @@ namespace Cyvolin.Views
             {
                 Margin = new Thickness(0, 30, 0, 0),
                 ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical) { ItemSpacing = 10 },
-                ItemTemplate = new DataTemplate(() => new ProductNameTemplate { parentValues = new object[] { this } }.LoadDataTemplate())
+                ItemTemplate = new DataTemplate(() => new OutletPromoTemplate { parentValues = new object[] { this } }.LoadDataTemplate())
             };
             promosCollection.SetBinding(ItemsView.ItemsSourceProperty, "OutletPromos");
 
@@ -291,7 +291,7 @@ namespace Cyvolin.Views
 
         static string Translate(string key)
         {
-            return (string)((Xamarin.Forms.Xaml.IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
     }
 }

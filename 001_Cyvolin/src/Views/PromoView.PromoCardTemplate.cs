@@ -27,11 +27,11 @@ namespace Cyvolin.Views {
 				frame.BorderColor = (Color)FindResource("Primary");
 				// frame gesture with
 				// command: tap
-				// and parameter which is product model
+				// and parameter which is the promo
 				TapGestureRecognizer tapGesture = new TapGestureRecognizer();
 				// The command is looked up on the nearest ContentPageBase ancestor's
-				// BindingContext, not the card's own, because the card's context is the product
-				// item; the parameter binds "." so the whole product is passed.
+				// BindingContext, not the card's own, because the card's context is the promo
+				// item; the parameter binds "." so the whole promo is passed.
 				tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.CommandPromoTapped", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ContentPageBase))));
 				tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
 				frame.GestureRecognizers.Add(tapGesture);

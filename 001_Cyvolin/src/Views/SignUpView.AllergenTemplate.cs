@@ -13,11 +13,11 @@ namespace Cyvolin.Views
         #region Methods
 
         /// <summary>
-        /// Builds the allergen item template
+        /// Builds one allergen row for the allergen item template.
         /// </summary>
-        /// <returns>The data template.</returns>
+        /// <returns>The row layout.</returns>
 
-        StackLayout LoadDataTemplate() {
+        StackLayout LoadAllergenTemplate() {
 
 
             // One row per allergen: checkbox then description, laid out side by side. The 20-unit

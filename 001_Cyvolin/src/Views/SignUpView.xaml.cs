@@ -15,7 +15,7 @@ namespace Cyvolin.Views
             try
             {
                 InitializeComponent();
-                BindableLayout.SetItemTemplate(AllergensLayout, new DataTemplate(LoadDataTemplate));
+                BindableLayout.SetItemTemplate(AllergensLayout, new DataTemplate(LoadAllergenTemplate));
             }
             catch (Exception ex)
             {
